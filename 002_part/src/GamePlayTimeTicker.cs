@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class GamePlayTimeTicker : MonoBehaviour
+{
+    public static int CachedTime 
+    {
+        get { return PlayerPrefs.GetInt("GamePlayTime", 0); }
+        private set { PlayerPrefs.SetInt("GamePlayTime", value); }
+    }
+
+    private float _initialTime;
+    private float _lastCheckTime;
+    
+    // Use this for initialization
+    void Awake()
+    {
+        _lastCheckTime = Time.time;
+        _initialTime = PlayerPrefs.GetInt("GamePlayTime");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Time.time - _lastCheckTime > 3)
+        {
+            CachedTime = Mathf.RoundToInt(_initialTime + Time.realtimeSinceStartup);
+            _lastCheckTime = Time.time;
+        }
+    }
+}
