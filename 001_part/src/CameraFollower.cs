@@ -4,6 +4,10 @@ using UnityEngine;
 
 [System.Serializable]
 public partial class CameraFollower : MonoBehaviour {
+    public Transform target;
+    public bool followEnabled;
+    public Transform homePoint;
+
     // Update is called once per frame
     public virtual void Update () {
         //check to see our target still exists

@@ -2,6 +2,8 @@ using UnityEngine;
 
 [System.Serializable]
 public partial class DestroyWhenOffscreen : MonoBehaviour {
+	public float height;
+
 	/// <summary>
 	/// Runs every frame; destroys once y drops below height.
 	/// </summary>

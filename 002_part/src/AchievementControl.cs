@@ -452,7 +452,7 @@ public class AchievementControl : MonoBehaviour
 		foreach (ItemInfo cannon in StoreInfo.Get().cannonInfo.items.Values)
 		{
 			// One locked cannon is enough to withhold the award.
-			if (cannon.status == StoreInfo.ItemStatus.Lock)
+			if (cannon.status == BuyStatus.LOCKED)
 				return;
 		}
 

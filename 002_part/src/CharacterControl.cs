@@ -14,7 +14,8 @@ public enum BuyStatus
 {
     LOCKED,
     UNLOCKED,
-    EQUIPPED
+    EQUIPPED,
+    VOID
 }
 
 public struct PowerupUse

@@ -814,7 +814,7 @@ public class EnemyBase : MonoBehaviour
 			}
 		}
 		col.gameObject.SendMessage("MsgHitEnemy", this, SendMessageOptions.DontRequireReceiver);
-		if (bodyPart == BodyPartEnum.Head)
+		if (bodyPart == BodyPartEnum.HEAD)
 		{
 			GameControl.instance.hud.DisplayFloatingMessage(Localization.Get("HEADSHOT"), base.transform.position + base.transform.up * 1.8f, Color.green);
 		}

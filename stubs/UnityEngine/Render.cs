@@ -1,0 +1,329 @@
+// Plain stand-in for the Unity engine: what the scripts only set — rendering, particles,
+// sound, lights — is stored and does nothing else. Cameras project for real; animations and
+// sounds last their clip's length.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+	public class Texture : Object {
+		public int width = 64, height = 64;
+	}
+
+	public class Texture2D : Texture {}
+	public class Cubemap : Texture {}
+
+	public class Shader : Object {
+		public static Shader Find (string name) { return new Shader { name = name }; }
+	}
+
+	public class Material : Object {
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		public Shader shader;
+		readonly Dictionary<string, object> properties = new Dictionary<string, object> ();
+
+		public Material () {}
+		public Material (Material source) { color = source.color; mainTexture = source.mainTexture; shader = source.shader; name = source.name; }
+		public Material (Shader shader) { this.shader = shader; }
+
+		public void SetTexture (string property, Texture t) { properties[property] = t; }
+		public void SetColor (string property, Color c) { properties[property] = c; }
+		public void SetFloat (string property, float f) { properties[property] = f; }
+		public void SetVector (string property, Vector4 v) { properties[property] = v; }
+		public float GetFloat (string property) { object v; return properties.TryGetValue (property, out v) && v is float ? (float)v : 0; }
+		public void SetTextureOffset (string property, Vector2 offset) { mainTextureOffset = offset; }
+	}
+
+	public class Mesh : Object {
+		public Vector3[] vertices = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		public int[] triangles = new int[0];
+		public Color[] colors = new Color[0];
+		public Vector3[] normals = new Vector3[0];
+		public Bounds bounds;
+
+		public void Clear () { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
+
+		public void RecalculateBounds () {
+			if (vertices.Length == 0) { bounds = new Bounds (); return; }
+			var b = new Bounds (vertices[0], Vector3.zero);
+			foreach (Vector3 v in vertices) b.Encapsulate (v);
+			bounds = b;
+		}
+
+		public void RecalculateNormals () {}
+	}
+
+	public class MeshFilter : Component {
+		public Mesh mesh = new Mesh (), sharedMesh;
+	}
+
+	public class Renderer : Component {
+		public bool enabled = true, castShadows, receiveShadows;
+		Material[] _materials = { new Material () };
+
+		public Material material { get { return _materials[0]; } set { _materials = new[] { value }; } }
+		public Material sharedMaterial { get { return _materials[0]; } set { _materials = new[] { value }; } }
+		public Material[] materials { get { return _materials; } set { _materials = value; } }
+		public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class MeshRenderer : Renderer {}
+	public class SkinnedMeshRenderer : Renderer {}
+
+	public class LineRenderer : Renderer {
+		public bool useWorldSpace = true;
+		public void SetVertexCount (int count) {}
+		public void SetPosition (int index, Vector3 position) {}
+		public void SetWidth (float start, float end) {}
+		public void SetColors (Color start, Color end) {}
+	}
+
+	public class TrailRenderer : Renderer {
+		public float time, startWidth, endWidth;
+	}
+
+	public class ParticleSystem : Component {
+		public float startLifetime = 5, duration = 5, startSpeed = 5, startSize = 1, emissionRate = 10, playbackSpeed = 1;
+		public bool enableEmission = true, loop = true, playOnAwake = true;
+		public Color startColor = Color.white;
+		bool playing;
+		float playedAt;
+		Particle[] particles = new Particle[0];
+
+		public struct Particle {
+			public Vector3 position, velocity;
+			public float lifetime, size;
+			public Color32 color;
+		}
+
+		public bool isPlaying { get { return playing; } }
+		public int particleCount { get { return particles.Length; } }
+
+		// Alive while it loops, or until its last particle's lifetime after the duration.
+		public bool IsAlive () { return playing && (loop || Time.time < playedAt + duration + startLifetime); }
+
+		public void Play () { playing = true; playedAt = Time.time; }
+		public void Stop () { playing = false; }
+		public void Clear () { particles = new Particle[0]; }
+
+		public void Emit (int count) {
+			var emitted = new Particle[count];
+			for (int i = 0; i < count; i++) emitted[i] = new Particle { position = transform.position, lifetime = startLifetime, size = startSize, color = startColor };
+			particles = particles.Concat (emitted).ToArray ();
+		}
+
+		public int GetParticles (Particle[] into) {
+			int n = Mathf.Min (into.Length, particles.Length);
+			Array.Copy (particles, into, n);
+			return n;
+		}
+
+		public void SetParticles (Particle[] from, int count) { particles = from.Take (count).ToArray (); }
+	}
+
+	public class ParticleEmitter : Component {
+		public bool emit = true, enabled = true;
+		public Vector3 worldVelocity, localVelocity;
+		public float minSize, maxSize, minEnergy, maxEnergy, minEmission, maxEmission;
+		public int particleCount { get { return 0; } }
+		public void Emit () {}
+		public void Emit (int count) {}
+		public void ClearParticles () {}
+	}
+
+	public class ParticleAnimator : Component {
+		public bool autodestruct;
+		public float sizeGrow;
+	}
+
+	public class ParticleRenderer : Renderer {}
+
+	public class Light : Component {
+		public Color color = Color.white;
+		public float intensity = 1, range = 10;
+		public bool enabled = true;
+	}
+
+	public class AudioClip : Object {
+		public float length;
+	}
+
+	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1, pitch = 1, minDistance = 1, maxDistance = 500;
+		public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
+		public AudioRolloffMode rolloffMode;
+		float startedAt = float.NegativeInfinity;
+
+		// A looping source plays until stopped; otherwise it lasts its clip.
+		public bool isPlaying { get { return !float.IsNegativeInfinity (startedAt) && (loop || Time.realtimeSinceStartup < startedAt + (clip == null ? 0 : clip.length)); } }
+
+		public void Play () { startedAt = Time.realtimeSinceStartup; }
+		public void Stop () { startedAt = float.NegativeInfinity; }
+		public void Pause () { startedAt = float.NegativeInfinity; }
+		public void PlayOneShot (AudioClip clip) {}
+		public void PlayOneShot (AudioClip clip, float volumeScale) {}
+
+		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) {}
+		public static void PlayClipAtPoint (AudioClip clip, Vector3 position, float volume) {}
+	}
+
+	public class AudioListener : Behaviour {
+		public static float volume = 1;
+		public static bool pause;
+	}
+
+	public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
+	public enum PlayMode { StopSameLayer, StopAll }
+	public enum QueueMode { CompleteOthers, PlayNow }
+
+	public class AnimationClip : Object {
+		public float length;
+		public WrapMode wrapMode;
+	}
+
+	public class AnimationState {
+		public string name;
+		public AnimationClip clip;
+		public float speed = 1, weight, time, normalizedTime;
+		public WrapMode wrapMode;
+		public bool enabled;
+		public int layer;
+		public float length { get { return clip.length; } }
+		internal float startedAt = float.NegativeInfinity;
+	}
+
+	// Clips last their length (0 for placeholder clips, so they end at once).
+	public class Animation : Behaviour, IEnumerable {
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		readonly List<AnimationState> states = new List<AnimationState> ();
+
+		public AnimationState this[string name] { get { return states.FirstOrDefault (s => s.name == name); } }
+
+		public void AddClip (AnimationClip clip, string name) {
+			states.RemoveAll (s => s.name == name);
+			states.Add (new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode });
+		}
+
+		bool Playing (AnimationState s) {
+			bool loops = (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || wrapMode == WrapMode.Loop) && s.clip.length > 0;
+			return s.enabled && (loops || Time.time < s.startedAt + s.clip.length / Mathf.Max (Mathf.Abs (s.speed), 0.0001f));
+		}
+
+		public bool isPlaying { get { return states.Any (Playing); } }
+		public bool IsPlaying (string name) { AnimationState s = this[name]; return s != null && Playing (s); }
+
+		public bool Play () { return clip != null && Play (clip.name); }
+
+		public bool Play (string name) {
+			AnimationState s = this[name];
+			if (s == null) return false;
+			foreach (AnimationState o in states) o.enabled = false;
+			s.enabled = true;
+			s.startedAt = Time.time;
+			return true;
+		}
+
+		public bool Play (string name, PlayMode mode) { return Play (name); }
+		public void CrossFade (string name) { Play (name); }
+		public void CrossFade (string name, float fadeLength) { Play (name); }
+		public void CrossFade (string name, float fadeLength, PlayMode mode) { Play (name); }
+		public AnimationState CrossFadeQueued (string name) { Play (name); return this[name]; }
+		public AnimationState CrossFadeQueued (string name, float fadeLength) { Play (name); return this[name]; }
+		public AnimationState CrossFadeQueued (string name, float fadeLength, QueueMode queue) { Play (name); return this[name]; }
+		public void Blend (string name) { Blend (name, 1, 0.3f); }
+		public void Blend (string name, float weight, float fadeLength) { AnimationState s = this[name]; if (s != null && !s.enabled) { s.enabled = true; s.startedAt = Time.time; } }
+		public void Stop () { foreach (AnimationState s in states) s.enabled = false; }
+		public void Stop (string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
+		public void Rewind () { foreach (AnimationState s in states) s.startedAt = Time.time; }
+		public void Rewind (string name) { AnimationState s = this[name]; if (s != null) s.startedAt = Time.time; }
+		public void Sample () {}
+		public IEnumerator GetEnumerator () { return states.GetEnumerator (); }
+	}
+
+	public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
+
+	// Projects through a perspective camera of its field of view onto the Screen's size.
+	public class Camera : Behaviour {
+		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth, orthographicSize = 5;
+		public bool orthographic;
+		public Color backgroundColor;
+		public CameraClearFlags clearFlags;
+		public int cullingMask = -1;
+		public Rect rect = new Rect (0, 0, 1, 1);
+
+		public static Camera main {
+			get { return Object.FindObjectsOfType<Camera> ().FirstOrDefault (c => c.enabled && c.CompareTag ("MainCamera")); }
+		}
+
+		public static Camera current { get; private set; }
+		public static void SetupCurrent (Camera c) { current = c; }
+
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+		float Tan { get { return Mathf.Tan (fieldOfView * 0.5f * Mathf.Deg2Rad); } }
+
+		public Vector3 WorldToScreenPoint (Vector3 p) {
+			Vector3 v = Quaternion.Inverse (transform.rotation) * (p - transform.position);
+			float hy = orthographic ? orthographicSize : v.z * Tan;
+			float hx = hy * aspect;
+			return new Vector3 ((v.x / hx + 1) * 0.5f * Screen.width, (v.y / hy + 1) * 0.5f * Screen.height, v.z);
+		}
+
+		public Vector3 ScreenToWorldPoint (Vector3 s) {
+			float hy = orthographic ? orthographicSize : s.z * Tan;
+			float hx = hy * aspect;
+			var v = new Vector3 ((s.x / Screen.width * 2 - 1) * hx, (s.y / Screen.height * 2 - 1) * hy, s.z);
+			return transform.position + transform.rotation * v;
+		}
+
+		public Vector3 WorldToViewportPoint (Vector3 p) {
+			Vector3 s = WorldToScreenPoint (p);
+			return new Vector3 (s.x / Screen.width, s.y / Screen.height, s.z);
+		}
+
+		public Vector3 ViewportToWorldPoint (Vector3 v) { return ScreenToWorldPoint (new Vector3 (v.x * Screen.width, v.y * Screen.height, v.z)); }
+
+		public Ray ScreenPointToRay (Vector3 s) {
+			Vector3 far = ScreenToWorldPoint (new Vector3 (s.x, s.y, 1));
+			return new Ray (orthographic ? far - transform.forward : transform.position, orthographic ? transform.forward : far - transform.position);
+		}
+	}
+
+	public class GUIText : Behaviour { public string text; }
+
+	public static class Gizmos {
+		public static Color color;
+		public static void DrawLine (Vector3 from, Vector3 to) {}
+		public static void DrawWireSphere (Vector3 center, float radius) {}
+		public static void DrawSphere (Vector3 center, float radius) {}
+		public static void DrawWireCube (Vector3 center, Vector3 size) {}
+	}
+
+	public static class GUI {
+		public static float VerticalScrollbar (Rect position, float value, float size, float top, float bottom) { return value; }
+		public static float HorizontalScrollbar (Rect position, float value, float size, float left, float right) { return value; }
+		public static void Label (Rect position, string text) {}
+	}
+
+	public static class QualitySettings {
+		static int level;
+		public static int GetQualityLevel () { return level; }
+		public static void SetQualityLevel (int index) { level = index; }
+		public static void SetQualityLevel (int index, bool applyExpensiveChanges) { level = index; }
+	}
+
+	public static class RenderSettings {
+		public static bool fog;
+		public static Color ambientLight, fogColor;
+	}
+}
