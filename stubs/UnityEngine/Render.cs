@@ -108,6 +108,7 @@ namespace UnityEngine {
 		public bool IsAlive () { return playing && (loop || Time.time < playedAt + duration + startLifetime); }
 
 		public void Play () { playing = true; playedAt = Time.time; }
+		public void Play (bool withChildren) { Play (); }
 		public void Stop () { playing = false; }
 		public void Clear () { particles = new Particle[0]; }
 
@@ -139,6 +140,7 @@ namespace UnityEngine {
 	public class ParticleAnimator : Component {
 		public bool autodestruct;
 		public float sizeGrow;
+		public Color[] colorAnimation;
 	}
 
 	public class ParticleRenderer : Renderer {}
