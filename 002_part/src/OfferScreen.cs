@@ -378,6 +378,133 @@ public partial class OfferScreen : MonoBehaviour
     }
 
     /// <summary>
+    /// Applies all visual changes for a "coin" offer/purchase: the base price in coins for the
+    /// offer price.
+    /// </summary>
+    /// <param name="redFontButton">The font style for the buy button</param>
+    /// <param name="orangeFont">The font style for the offer title</param>
+    /// <param name="whiteFont">The font style for the offer description</param>
+    private void DisplayCoinOffer(UIFont redFontButton, UIFont orangeFont, UIFont whiteFont)
+    {
+        // Offer title -> coin offer title
+        _titleText.text = Localization.Get("OFFER_SCREEN_COIN_TITLE");
+        _titleText.updateText();
+        EaseAnim(_titleText);
+
+        // Buy button price label -> offer price
+        _priceText.text = ((int) Offer.Price).ToString();
+        _priceText.updateText();
+        EaseAnim(_priceText);
+
+        // Create the coins image at center
+        UISprite itemImage = ButtonToolkit.addSprite("get_more_coins.png", 0, 0);
+        itemImage.pixelsFromCenter(0, 0);
+        EaseAnim(itemImage);
+
+        // Create the description text for coins
+        UIText desc = whiteFont.addTextInstance(Localization.Get("OFFER_SCREEN_COIN"), 0, 0);
+        desc.updateText();
+        desc.pixelsFromCenter(46, 0);
+        EaseAnim(desc);
+
+        // Configure the method to be called after touch the buy button
+        _onPurchasePossible = () =>
+        {
+            StoreInfo.Get().coinBalance -= (int) Offer.Price;
+            StoreInfo.Get().AddCoins((int) Offer.BasePrice);
+        };
+    }
+
+    /// <summary>
+    /// Applies all visual changes for a "last resort" offer/purchase.
+    /// </summary>
+    /// <param name="redFontButton">The font style for the buy button</param>
+    /// <param name="orangeFont">The font style for the offer title</param>
+    /// <param name="whiteFont">The font style for the offer description</param>
+    private void DisplayLastResortOffer(UIFont redFontButton, UIFont orangeFont, UIFont whiteFont)
+    {
+        // Offer title -> last resort title
+        _titleText.text = Localization.Get("OFFER_SCREEN_LAST_RESORT_TITLE");
+        _titleText.updateText();
+        EaseAnim(_titleText);
+
+        // Buy button price label -> offer price
+        _priceText.text = ((int) Offer.Price).ToString();
+        _priceText.updateText();
+        EaseAnim(_priceText);
+
+        // Create the last resort image at center
+        UISprite itemImage = ButtonToolkit.addSprite("lastresort.png", 0, 0);
+        itemImage.pixelsFromCenter(0, 0);
+        EaseAnim(itemImage);
+
+        // Create the description text for a last resort
+        UIText desc = whiteFont.addTextInstance(Localization.Get("OFFER_SCREEN_LAST_RESORT"), 0, 0);
+        desc.updateText();
+        desc.pixelsFromCenter(46, 0);
+        EaseAnim(desc);
+
+        // Configure the method to be called after touch the buy button
+        _onPurchasePossible = () =>
+        {
+            StoreInfo.Get().coinBalance -= (int) Offer.Price;
+            StoreInfo.Get().AddLastResort(1);
+        };
+    }
+
+    /// <summary>
+    /// Applies all visual changes for a "power-up" offer/purchase; the power-up goes to the first
+    /// free queue slot.
+    /// </summary>
+    /// <param name="redFontButton">The font style for the buy button</param>
+    /// <param name="orangeFont">The font style for the offer title</param>
+    /// <param name="whiteFont">The font style for the offer description</param>
+    private void DisplayPowerupOffer(UIFont redFontButton, UIFont orangeFont, UIFont whiteFont)
+    {
+        // Offer title -> power-up name
+        _titleText.text = Offer.Item.name;
+        _titleText.updateText();
+        EaseAnim(_titleText);
+
+        // Buy button price label -> offer price
+        _priceText.text = ((int) Offer.Price).ToString();
+        _priceText.updateText();
+        EaseAnim(_priceText);
+
+        // Create power-up image at center
+        UISprite itemImage = ButtonToolkit.addSprite("powerup_icons/" + Offer.Item.icon, 0, 0);
+        itemImage.pixelsFromCenter(0, 0);
+        EaseAnim(itemImage);
+
+        // Create the description text for a power-up
+        UIText desc = whiteFont.addTextInstance(Localization.Get("OFFER_SCREEN_POWERUP"), 0, 0);
+        desc.updateText();
+        desc.pixelsFromCenter(46, 0);
+        EaseAnim(desc);
+
+        // Configure the method to be called after touch the buy button
+        _onPurchasePossible = () =>
+        {
+            for (int iqueue = 0; iqueue < StoreInfo.Get().availablePowerupSlots; iqueue++)
+            {
+                if (StoreInfo.Get().GetPowerupQueue(iqueue) == null)
+                {
+                    StoreInfo.Get().coinBalance -= (int) Offer.Price;
+                    StoreInfo.Get().SetPowerupQueue(iqueue, Offer.Item.id);
+
+                    // update GC if it's alive
+                    if (GameControl.instance != null)
+                    {
+                        var newPowerup = (GameObject)Instantiate(GameControl.instance.GetPowerupById(Offer.Item.id));
+                        GameControl.instance.powerupQueue[iqueue] = newPowerup.GetComponent<PowerupBase>();
+                    }
+                    return;
+                }
+            }
+        };
+    }
+
+    /// <summary>
     /// Configure animation for the glow sprite effect on upgrade
     /// </summary>
     /// <param name="sprite">The sprite that will animate the glow effect</param>

@@ -74,6 +74,10 @@ namespace UnityEngine {
 		}
 	}
 
+	public class ConstantForce : Behaviour {
+		public Vector3 force, relativeForce;
+	}
+
 	public struct RaycastHit {
 		public Vector3 point, normal;
 		public float distance;

@@ -177,6 +177,12 @@ namespace UnityEngine {
 		public static void PlayClipAtPoint (AudioClip clip, Vector3 position, float volume) {}
 	}
 
+	public enum AudioReverbPreset { Off, Drugged }
+
+	public class AudioReverbFilter : Behaviour {
+		public AudioReverbPreset reverbPreset;
+	}
+
 	public class AudioListener : Behaviour {
 		public static float volume = 1;
 		public static bool pause;
