@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public static class MenuScenes {
+	public static void Register () {}
+}
