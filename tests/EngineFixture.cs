@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,5 +8,7 @@ using Xunit;
 public abstract class GameTest {
 	protected GameTest () {
 		Engine.Reset ();
+		// The store is a plain singleton that lives as long as the process: each test is a new start.
+		typeof (StoreInfo).GetField ("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 	}
 }
