@@ -6,7 +6,10 @@ using UnityEngine;
 public static class Scenes {
 	/// Registers every scene and prefab the game loads by name.
 	public static void Register () {
-		Engine.RegisterScene ("FirstScene", () => Obj ("FirstScene").AddComponent<FirstScene> ());
+		Engine.RegisterScene ("FirstScene", () => {
+			Obj ("FirstScene").AddComponent<FirstScene> ();
+			Object.DontDestroyOnLoad (Add<GamePlayTimeTicker> ("GamePlayTimeTicker"));
+		});
 		MenuScenes.Register ();
 		LevelScenes.Register ();
 	}

@@ -8,6 +8,7 @@ using Xunit;
 public abstract class GameTest {
 	protected GameTest () {
 		Engine.Reset ();
+		UIToolkit.ReleaseTouches ();
 		// The store is a plain singleton that lives as long as the process: each test is a new start.
 		typeof (StoreInfo).GetField ("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 	}

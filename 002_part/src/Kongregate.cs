@@ -34,22 +34,20 @@ public class Kongregate:MonoBehaviour
 			"DoubleOrNothing",
 			"HeadKnocker",    
 			"ItsRainingCrates",
-			"HoneyIShrunkTheRunners",
+			"HoneyIShrunkTherunners",
 			"LeftysRevenge",
-			"TheBbGunFiesta",
+			"TheBBGunFiesta",
 			"HatTrick",
 			"UseWhatYouGet",
 			"HomeRun",
 			"DuckHunting",
 			"CannonCollector",
 			"IBelieveYouCantFly",
-			"WithALitlleHelpOfMyTanks",
+			"WithALittleHelpOfMyTanks",
 			"IWasBored",
 			"FightFireWithFire",
 			"AtomSplitParty",
 			"DesperateMeasures",	
-			"YouBetterSwim",
-			"OctopusHasNoFriends",
 			"JustLikePinball"
 		}), 
 	};
@@ -199,7 +197,7 @@ public class Kongregate:MonoBehaviour
 			
 			//Coins e dados de lugares do jogo do WindowsPhone
 			user["coins"] = PlayerPrefs.GetInt("coinBalance", 0); 
-			user["lastResort"] = PlayerPrefs.GetInt("lastResort", 0); 					// Pacote
+			user["lastResort"] = PlayerPrefs.GetInt("lastResortPowerupBalance", 0); 					// Pacote
 			user["powerupSlots"] = PlayerPrefs.GetInt("powerupSlots", 3); 				// Esqueleto
 			foreach (var cannon in cannonInfo.items.Values)
 			{
@@ -236,7 +234,7 @@ public class Kongregate:MonoBehaviour
 	        }
 					
 			// Queste Diario
-			user["gameCompleted"] = PlayerPrefs.GetInt("gameCompleted", 0); 
+			user["gameCompleted"] = PlayerPrefs.GetInt("gamesCompleted", 0); 
 			user["MissionsCompleted"] = PlayerPrefs.GetInt("MissionsCompleted", 0); 
 			user["LastDailyMissionDay"] = PlayerPrefs.GetInt("LastDailyMissionDay", 0); 
 			user["DailyTokens"] = PlayerPrefs.GetInt("DailyTokens", 0);
@@ -249,28 +247,29 @@ public class Kongregate:MonoBehaviour
 			
 			//Coins e dados de lugares do jogo do WindowsPhone
 			user["coins"] = 0; 
-			PlayerPrefs.SetInt("coins", 0);
+			PlayerPrefs.SetInt("coinBalance", 0);
 			user["lastResort"] = 0; 
-			PlayerPrefs.SetInt("lastResort", 0);					// Pacote
+			PlayerPrefs.SetInt("lastResortPowerupBalance", 0);					// Pacote
 			user["powerupSlots"] = 3; 	
 			PlayerPrefs.SetInt("powerupSlots", 3);					// Esqueleto
 			foreach (var cannon in cannonInfo.items.Values)
 			{
 				user["unlockCannon_" + cannon.id ]= 0;
            	    user["cannonUpgradeLevel_" + cannon.id] = 0;
-				PlayerPrefs.SetInt("unlockCannon_", 0);
-				PlayerPrefs.SetInt("cannonUpgradeLevel_", 0);
+				PlayerPrefs.SetInt("unlockCannon_" + cannon.id, 0);
+				PlayerPrefs.SetInt("cannonUpgradeLevel_" + cannon.id, 0);
         	}
 			foreach (var powerup in powerupInfo.items.Values)
 	        {
 	            user["itemAcquired" + powerup.id] = 0;
-				PlayerPrefs.SetInt("itemAcquired", 0);
+				PlayerPrefs.SetInt("itemAcquired" + powerup.id, 0);
 	        }
 			foreach (var level in levelInfo.items.Values)
 	        {
-	            if (!level.id.Equals("default")) 
+	            if (!level.id.Equals("default")) {
 	                user["unlockLevel_" + level.id] = 0;
-				PlayerPrefs.SetInt("unlockLevel_", 0);
+				PlayerPrefs.SetInt("unlockLevel_" + level.id, 0);
+				}
 	        }
 			
 			//Conquistas do Windows Phone
@@ -279,7 +278,7 @@ public class Kongregate:MonoBehaviour
 	            foreach (string enemyTip in sceneRunnersPair.Value)
 	            {
 	                user["shownEnemyTip_" + enemyTip] = 0;
-					PlayerPrefs.SetInt("shownEnemyTip_", 0);
+					PlayerPrefs.SetInt("shownEnemyTip_" + enemyTip, 0);
 	            }
 	        }
 			user["unlockRunnersWiki"] = 0;
@@ -292,15 +291,15 @@ public class Kongregate:MonoBehaviour
 	                user["achievementCompleted_" + nomeProeza]= 0;
 					user["achievementReported_" + nomeProeza]= 0;
 					user["achievementTick_" + nomeProeza]= "0";
-					PlayerPrefs.SetInt("achievementCompleted_", 0);
-					PlayerPrefs.SetInt("achievementReported_", 0);
-					PlayerPrefs.SetString("achievementTick_", "0");
+					PlayerPrefs.SetInt("achievementCompleted_" + nomeProeza, 0);
+					PlayerPrefs.SetInt("achievementReported_" + nomeProeza, 0);
+					PlayerPrefs.SetString("achievementTick_" + nomeProeza, "0");
 	            }
 	        }
 					
 			// Queste Diario
 			user["gameCompleted"] = 0; 
-			PlayerPrefs.SetInt("gameCompleted", 0);
+			PlayerPrefs.SetInt("gamesCompleted", 0);
 			user["MissionsCompleted"] = 0; 
 			PlayerPrefs.SetInt("MissionsCompleted", 0);
 			user["LastDailyMissionDay"] = 0; 
@@ -331,7 +330,7 @@ public class Kongregate:MonoBehaviour
 		
 			//Coins e dados de lugares do jogo do WindowsPhone
 			user["coins"] = PlayerPrefs.GetInt("coinBalance", 0); 
-			user["lastResort"] = PlayerPrefs.GetInt("lastResort", 0); 					// Pacote
+			user["lastResort"] = PlayerPrefs.GetInt("lastResortPowerupBalance", 0); 					// Pacote
 			user["powerupSlots"] = PlayerPrefs.GetInt("powerupSlots", 3); 				// Esqueleto
 			foreach (var cannon in cannonInfo.items.Values)
 			{
@@ -369,7 +368,7 @@ public class Kongregate:MonoBehaviour
 	        }
 					
 			// Queste Diario
-			user["gameCompleted"] = PlayerPrefs.GetInt("gameCompleted", 0); 
+			user["gameCompleted"] = PlayerPrefs.GetInt("gamesCompleted", 0); 
 			user["MissionsCompleted"] = PlayerPrefs.GetInt("MissionsCompleted", 0); 
 			user["LastDailyMissionDay"] = PlayerPrefs.GetInt("LastDailyMissionDay", 0); 
 			user["DailyTokens"] = PlayerPrefs.GetInt("DailyTokens", 0); 

@@ -142,7 +142,7 @@ public class UIPanelHandle : UIButton
 		{
 			// A slow release below two thirds of the range opens, otherwise it closes. A drag of
 			// more than 10 units from the start inverts that choice.
-			if (target_height < (maxHeight - minHeight) * (2f / 3))
+			if (target_height < minHeight + (maxHeight - minHeight) * (2f / 3))
 			{
 				targetIndex = 1;
 			}

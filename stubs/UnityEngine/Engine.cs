@@ -65,7 +65,10 @@ namespace UnityEngine {
 
 		/// Destroys everything and forgets all state; for a fresh start.
 		public static void Reset () {
-			foreach (GameObject go in objects.ToArray ()) DestroyNow (go);
+			foreach (GameObject go in objects) {
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear ();
 			behaviours.Clear ();
 			destroyQueue.Clear ();
@@ -78,6 +81,8 @@ namespace UnityEngine {
 			PlayerPrefs.DeleteAll ();
 			Social.Reset ();
 			Time.Reset ();
+			Screen.width = 1024;
+			Screen.height = 768;
 			Input.Reset ();
 			Application.loadedLevelName = null;
 			Application.loadedLevel = -1;

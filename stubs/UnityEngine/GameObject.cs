@@ -82,9 +82,24 @@ namespace UnityEngine {
 		internal Component AddComponentRaw (Type type) {
 			var c = (Component)Activator.CreateInstance (type);
 			c.gameObjectRaw = this;
+			if (type.Assembly != typeof (Component).Assembly) Serialized (c);
 			components.Add (c);
 			if (c is MonoBehaviour && !isAsset) Engine.behaviours.Add ((MonoBehaviour)c);
 			return c;
+		}
+
+		// As the engine's serializer does: serialized arrays, lists and strings are never null, and
+		// serializable class fields hold an instance.
+		static void Serialized (object o) {
+			for (Type t = o.GetType (); t != typeof (MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					Type ft = f.FieldType;
+					if (!(f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly) && !f.IsDefined (typeof (SerializeField), false) || f.GetValue (o) != null) continue;
+					if (ft.IsArray) f.SetValue (o, Array.CreateInstance (ft.GetElementType (), 0));
+					else if (ft == typeof (string)) f.SetValue (o, "");
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition () == typeof (List<>)) f.SetValue (o, Activator.CreateInstance (ft));
+					else if (ft.IsClass && ft.IsSerializable && !typeof (Object).IsAssignableFrom (ft) && ft.GetConstructor (Type.EmptyTypes) != null) f.SetValue (o, Activator.CreateInstance (ft));
+				}
 		}
 
 		public T GetComponent<T> () { return (T)(object)GetComponent (typeof (T)); }

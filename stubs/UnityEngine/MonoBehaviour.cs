@@ -113,6 +113,7 @@ namespace UnityEngine {
 		object waitingFor;
 		float resumeTime;
 		int resumeFrame;
+		Coroutine next; // waits for this one, and goes on as soon as this one ends, as in the engine
 
 		internal Coroutine (MonoBehaviour owner, IEnumerator routine, string name) {
 			this.owner = owner;
@@ -145,7 +146,7 @@ namespace UnityEngine {
 				IEnumerator top = stack.Peek ();
 				if (!top.MoveNext ()) {
 					stack.Pop ();
-					if (stack.Count == 0) { Stop (); return; }
+					if (stack.Count == 0) { Stop (); if (next != null && !next.done) next.Step (); return; }
 					continue;
 				}
 				object y = top.Current;
@@ -154,6 +155,7 @@ namespace UnityEngine {
 				resumeFrame = Time.frameCount;
 				if (y is WaitForSeconds) resumeTime = Time.time + ((WaitForSeconds)y).seconds;
 				if (y is Coroutine && ((Coroutine)y).done) continue;
+				if (y is Coroutine) ((Coroutine)y).next = this;
 				return;
 			}
 		}
