@@ -9,7 +9,14 @@ public abstract class GameTest {
 	protected GameTest () {
 		Engine.Reset ();
 		UIToolkit.ReleaseTouches ();
-		// The store is a plain singleton that lives as long as the process: each test is a new start.
-		typeof (StoreInfo).GetField ("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
+		// Statics live as long as the process: each test is a new start, on a freshly loaded page.
+		Static (typeof (StoreInfo), "instance", null);
+		Static (typeof (Kongregate), "isKongregate", false);
+		Static (typeof (Kongregate), "userId", 0u);
+		Static (typeof (GameLoader), "_loading", false);
+	}
+
+	static void Static (System.Type type, string field, object value) {
+		type.GetField (field, BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, value);
 	}
 }

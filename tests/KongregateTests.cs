@@ -122,8 +122,6 @@ public class KongregateTests : GameTest {
 
 	[Fact]
 	public void SubmitStatisticCallsThePageOnlyAfterLogin () {
-		// a fresh page: no login yet in this process
-		typeof (Kongregate).GetField ("isKongregate", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, false);
 		Open ();
 		Kongregate.instance.SubmitStatistic ("Score", 120);
 		Assert.DoesNotContain (Engine.externalCalls, c => c.StartsWith ("kongregate.stats.submit"));

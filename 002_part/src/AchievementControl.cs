@@ -125,7 +125,7 @@ public class AchievementControl : MonoBehaviour
 
 	void Start()
 	{
-	  
+		Authenticate();
 	}
 
     void OnPauseGame()
@@ -212,9 +212,7 @@ public class AchievementControl : MonoBehaviour
             if (result)
             {
             	Debug.Log("ACHIEVEMENTS: Successfully reported achievement " + achievementId);
-            	// This key uses the namespaced id, not the bare name that DoAchievement checks, so
-            	// a success here does not stop later reports.
-            	PlayerPrefs.SetInt("achievementReported_" + achievement.id, 1);
+            	PlayerPrefs.SetInt("achievementReported_" + achievementId, 1);
 				PlayerPrefs.Save ();
             }
             else

@@ -59,16 +59,16 @@ public class AchievementsScreen : MonoBehaviour {
                     "Double_Or_Nothing",
                     "Head_Knocker",
                     "Its_Raining_Crates",
-                    "Honey_I_Shrunk_The_Runners",
+                    "Honey_I_Shrunk_Therunners",
                     "Leftys_Revenge",
-                    "The_Bb_Gun_Fiesta",
+                    "The_BB_Gun_Fiesta",
                     "Hat_Trick",
                     "Use_What_You_Get",
                     "Home_Run",
                     "Duck_Hunting",
                     "Cannon_Collector",
                     "I_Believe_You_Cant_Fly",
-                    "With_A_Litlle_Help_Of_My_Tanks",
+                    "With_A_Little_Help_Of_My_Tanks",
                     "I_Was_Bored",
                     "Fight_Fire_With_Fire",
                     "Atom_Split_Party",
@@ -120,6 +120,7 @@ public class AchievementsScreen : MonoBehaviour {
    	}
 
     void Brag(int id, string name) {
+		UIToolkit.ReleaseTouches();
     }
 
 	public void Show () {

@@ -668,7 +668,8 @@ public class GameControl : MonoBehaviour {
 			
 			// When pausing is disabled, return skips the rest of Update, including the number-key
 			// powerups.
-			if (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Escape)) {
+			// The pause screen closes itself on P or Escape, so only an unpaused game opens it here.
+			if ((Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Escape)) && !PauseControl.instance.gamePaused) {
 				if(hud.pauseEnabled == false) {
 					return;
 				}

@@ -110,8 +110,8 @@ public class GameLoader : MonoBehaviour
 
     private void Update()
     {
-        // Debug input for waiting
-        if (Input.anyKeyDown)
+        // Debug input for waiting; only once the level has loaded, and only once
+        if (Input.anyKeyDown && _loading && sceneToLoadWhenReadyString == null && sceneToLoadWhenReadyInt == -1)
         {
             GoToGame();
         }

@@ -654,6 +654,8 @@ public class IngameStoreScreen : MonoBehaviour
     private void DestroyPowerupEntry(int i)
     {
         var powerupEntry = powerupEntries[i];
+        if (powerupEntry == null)
+            return;
 
         if (powerupEntry.itemRow != null)
         {
@@ -774,11 +776,6 @@ public class IngameStoreScreen : MonoBehaviour
             return;
         }
 
-        // Coins are deducted before any branch that can still return, so the no-free-slot and
-        // max-slot branches below exit after the charge.
-        StoreInfo.Get().coinBalance -= _selectedItem.price;
-        Kongregate.instance.salvaDados();
-
         if (_selectedItem.id == "powerup_slot")
         {
             if (StoreInfo.Get().availablePowerupSlots < GameControl.MAX_POWERUP_SLOTS)
@@ -870,6 +867,11 @@ public class IngameStoreScreen : MonoBehaviour
                 return;
             }
         }
+
+        // Coins are deducted only once the item is given: the no-free-slot and max-slot branches
+        // above return without a charge.
+        StoreInfo.Get().coinBalance -= _selectedItem.price;
+        Kongregate.instance.salvaDados();
 
         // First purchase of an item swaps its locked icon for the real one, removes the
         // early-unlock label and overlay, and shows its real description; these members must

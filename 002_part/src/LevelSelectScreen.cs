@@ -122,7 +122,6 @@ public class LevelSelectScreen : MonoBehaviour
             // levelEntries[i] do not reach it.
             dummy.userData = levelEntries[i];
             i++;
-            break;
         }
         
         // Paging and page size are applied again after endUpdates.

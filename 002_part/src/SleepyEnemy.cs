@@ -38,7 +38,6 @@ public class SleepyEnemy : MonoBehaviour
 	
 	void Update()
 	{
-		print(cannon.isSleepy);
 		if(PauseControl.instance.gamePaused)
 		{
 			return;
@@ -130,6 +129,7 @@ public class SleepyEnemy : MonoBehaviour
 		detachZzz();
 		if (sleeping)
 		{
+			cannon.isSleepy = false;
 			GameControl.instance.cannon.NumControlSlowers--;
 		}
 	}

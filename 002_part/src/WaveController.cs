@@ -233,7 +233,7 @@ public class WaveController : MonoBehaviour {
 				// Spawn times follow a power curve over the wave duration. Example: 5 enemies,
 				// exponent 2, duration 20 s gives spawns at 0, 1.25, 5, 11.25 and 20 s. Exponents
 				// above 1 pack enemies toward the end.
-				float percent_wave = (float) numSpawnedEnemies / (currentWaveInfo.numSpawnedEnemies - 1);
+				float percent_wave = (float) numSpawnedEnemies / Mathf.Max(currentWaveInfo.numSpawnedEnemies - 1, 1);
 				float next_spawn_time = Mathf.Pow(percent_wave, currentWaveInfo.curveExponent) * currentWaveInfo.waveDuration;
 
 				float delay = next_spawn_time - current_wave_time;

@@ -125,6 +125,7 @@ namespace UnityEngine {
 			ResumeCoroutines (null);
 			ForEach (b => b.Call ("LateUpdate"));
 			ForEach (b => b.Call ("OnGUI"));
+			Render ();
 			ResumeCoroutines (typeof (WaitForEndOfFrame));
 			EndFrame ();
 		}
@@ -154,6 +155,18 @@ namespace UnityEngine {
 				if (!Live (b)) continue;
 				foreach (Coroutine co in b.coroutines.ToArray ())
 					if (kind == null ? co.Ready () : co.WaitsFor (kind)) co.Step ();
+			}
+		}
+
+		// A renderer is seen while it is enabled on an active object and a camera is on; its
+		// object's scripts hear when that starts and stops.
+		static void Render () {
+			bool camera = Object.FindObjectsOfType<Camera> ().Any (c => c.enabled);
+			foreach (Renderer r in Object.FindObjectsOfType<Renderer> ()) {
+				bool seen = camera && r.enabled;
+				if (seen == r.visible) continue;
+				r.visible = seen;
+				r.gameObject.SendMessage (seen ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace UnityEngine {
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials = new[] { value }; } }
 		public Material[] materials { get { return _materials; } set { _materials = value; } }
 		public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+		[NonCopied] internal bool visible;
 	}
 
 	public class MeshRenderer : Renderer {}
