@@ -213,6 +213,7 @@ public class LevelTests : GameTest {
 		Engine.Run (1);
 		Vector3 head = sleeper.transform.position + Vector3.up * 1.8f;
 		float t = Vector3.Distance (head, game.cannon.transform.position) / game.cannon.launch_force;
+		head += sleeper.rigidbody.velocity * t;
 		game.cannon.transform.LookAt (head + Vector3.up * 4.9f * t * t);
 		Press (KeyCode.Space);
 		Engine.Run (1);

@@ -1,6 +1,6 @@
 // Plain stand-in for the Unity engine's physics: bodies move by their velocity and gravity,
-// rest on static colliders below them (sliding on them with friction), and overlapping bounds
-// send collision and trigger messages. No bounce; joints only keep their settings.
+// rest on static colliders below them, and overlapping bounds send collision and trigger
+// messages. No bounce or friction; joints only keep their settings.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -171,7 +171,6 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public static Vector3 gravity = new Vector3 (0, -9.81f, 0);
-		const float Friction = 0.6f;
 		static readonly HashSet<long> touching = new HashSet<long> ();
 
 		static IEnumerable<Collider> Colliders () {
@@ -196,9 +195,7 @@ namespace UnityEngine {
 				foreach (Collider ground in solid) {
 					Bounds g = ground.bounds;
 					if (!b.Intersects (g) || b.center.y < g.max.y) continue;
-					// Sliding friction (Unity's default 0.6) slows what moves along the ground.
-					Vector3 slide = new Vector3 (body.velocity.x, 0, body.velocity.z);
-					body.velocity = slide.normalized * Mathf.Max (0, slide.magnitude + Friction * gravity.y * dt);
+					body.velocity = new Vector3 (body.velocity.x, 0, body.velocity.z);
 					body.position += Vector3.up * (g.max.y - b.min.y);
 					break;
 				}

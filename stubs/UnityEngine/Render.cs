@@ -200,12 +200,24 @@ namespace UnityEngine {
 	public class AnimationState {
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1, weight, time, normalizedTime;
+		public float speed = 1, weight;
 		public WrapMode wrapMode;
 		public bool enabled;
 		public int layer;
 		public float length { get { return clip.length; } }
 		internal float startedAt = float.NegativeInfinity;
+		float setTime, setAt;
+
+		// The play position moves on at the state's speed while the state is enabled.
+		public float time {
+			get { return enabled ? setTime + (Time.time - setAt) * speed : setTime; }
+			set { setTime = value; setAt = Time.time; }
+		}
+
+		public float normalizedTime {
+			get { return length > 0 ? time / length : 0; }
+			set { time = value * length; }
+		}
 	}
 
 	// Clips last their length (0 for placeholder clips, so they end at once).
@@ -213,13 +225,20 @@ namespace UnityEngine {
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		readonly List<AnimationState> states = new List<AnimationState> ();
+		readonly List<AnimationState> clips = new List<AnimationState> ();
+		[NonCopied] List<AnimationState> own;
+
+		// Each copy of the object plays states of its own for the same clips.
+		List<AnimationState> states {
+			get { return own ?? (own = clips.Select (c => new AnimationState { name = c.name, clip = c.clip, wrapMode = c.wrapMode }).ToList ()); }
+		}
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault (s => s.name == name); } }
 
 		public void AddClip (AnimationClip clip, string name) {
-			states.RemoveAll (s => s.name == name);
-			states.Add (new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode });
+			clips.RemoveAll (s => s.name == name);
+			clips.Add (new AnimationState { name = name, clip = clip, wrapMode = clip.wrapMode });
+			own = null;
 		}
 
 		bool Playing (AnimationState s) {
@@ -238,6 +257,7 @@ namespace UnityEngine {
 			foreach (AnimationState o in states) o.enabled = false;
 			s.enabled = true;
 			s.startedAt = Time.time;
+			s.time = 0;
 			return true;
 		}
 
