@@ -8,38 +8,43 @@ public static class LevelScenes {
 	const int GroundLayer = 13;
 
 	static GameObject[] runners, powerups, cratePowerups;
-	static GameObject effect, sparkles, pickup, crate, anvil;
+	static GameObject effect, sparkles, pickup, crate, anvil, cloud;
 
 	public static void Register () {
 		Engine.RegisterScene ("Loading", BuildLoading);
 		Engine.RegisterScene ("default", BuildLevel);
 		Engine.RegisterScene ("pirates", BuildLevel);
-		Engine.RegisterScene ("medieval", BuildLevel);
+		Engine.RegisterScene ("medieval", () => { BuildLevel (); Whelp (); });
 		effect = Engine.Asset (() => Effect ("Effect"));
-		sparkles = Engine.Asset (() => Effect ("Sparkles"));
+		sparkles = Engine.Asset (() => new GameObject ("Sparkles"));
 		sparkles.AddComponent<ParticleEmitter> ();
-		sparkles.AddComponent<FollowAndRotate> ();
+		sparkles.AddComponent<FollowAndRotate> ().rotationAxis = new Vector3 (0, 0, 3);
 		RegisterCannonballs ();
-		anvil = Engine.Asset (() => Body ("Anvil", 0.5f));
+		anvil = Engine.Asset (() => Body ("Anvil", 1));
 		anvil.AddComponent<AudioSource> ();
 		anvil.AddComponent<Anvil> ().hitSounds = Scenes.Clips ("anvil", 2);
+		anvil.AddComponent<DeactivateWhenCollided> ();
 		pickup = Engine.Asset (Pickup);
 		crate = Engine.Asset (Crate);
+		cloud = Engine.Asset (() => new GameObject ("Cloud"));
+		cloud.AddComponent<MeshRenderer> ();
+		cloud.AddComponent<Cloud> ();
 		runners = Engine.Asset (() => new[] {
 			Runner ("NormalEnemy", 1), Runner ("ToughGuy", 2, typeof (ToughEnemy)),
 			Runner ("SleepyGuy", 1, typeof (SleepyEnemy)), Runner ("SpyGuy", 1, typeof (SpyEnemy)),
-			Runner ("TreasureGuy", 1, typeof (TreasureEnemy)) });
+			Runner ("TreasureGuy", 1, typeof (TreasureEnemy)), Parachuter (), Jetpacker (), BalloonRider (), Scuba () });
 		runners[2].GetComponent<SleepyEnemy> ().zzzPrefab = effect;
 		runners[4].GetComponent<TreasureEnemy> ().coinObject = Engine.Asset (() => Body ("Coin", 0.3f));
 		powerups = Engine.Asset (() => new[] {
 			Powerup<PowerupMoney> ("money"), Powerup<PowerupChicken> ("chicken", 1), Powerup<PowerupBoxingGlove> ("punch", 1),
-			Powerup<PowerupExtraLife> ("extra_life", 1), Powerup<PowerupSmallEnemies> ("small_enemies", 0, 10),
+			Powerup<PowerupExtraLife> ("extra_life"), Powerup<PowerupSmallEnemies> ("small_enemies", 0, 10),
 			Powerup<PowerupWackyControls> ("wacky_controls", 0, 10) });
 		cratePowerups = Engine.Asset (() => new[] {
 			Powerup<PowerupAnvilShower> ("anvil", 1), Powerup<PowerupPorcupine> ("porcupine", 1), Powerup<PowerupPiranha> ("piranha", 1),
 			Powerup<PowerupKomodo> ("komodo", 1), Powerup<PowerupOneHitFrenzy> ("one_hit_frenzy", 0, 10),
 			Powerup<PowerupSmallBalls> ("small_balls", 0, 10), Powerup<PowerupChickenSquad> ("chicken_squad", 1),
-			Powerup<PowerupExtraLife> ("extra_life", 1) });
+			Powerup<PowerupExtraLife> ("extra_life") });
+		ArmPowerups ();
 	}
 
 	// ---- the loading scene ----
@@ -165,7 +170,7 @@ public static class LevelScenes {
 		waves.transform.position = new Vector3 (38, 3, 30);
 		waves.transform.rotation = Quaternion.Euler (0, -90, 0);
 		waves.enemyPrefabs = runners;
-		waves.waves = new[] { Wave (3, 6, 0), Wave (5, 10, 0, 1), Wave (6, 12, 0, 1, 2), Wave (8, 14, 0, 1, 2, 3, 4) };
+		waves.waves = new[] { Wave (3, 6, 0), Wave (5, 10, 0, 1), Wave (6, 12, 0, 1, 2), Wave (8, 14, 0, 1, 2, 3, 4, 5, 6) };
 		waves.bridge = bridge;
 		waves.targetWaypoint = target;
 		waves.numIntroEnemies = 2;
@@ -175,17 +180,18 @@ public static class LevelScenes {
 
 		Scenes.Add<EnemySpawnArea> ("EnemySpawnArea", waves.transform).spawnAreaWidth = 4;
 		Area ("ParachuteEnemySpawn", new Vector3 (10, 20, 30));
-		Area ("WaterEnemySpawn", new Vector3 (38, -6, 30));
+		Area ("WaterEnemySpawn", new Vector3 (12, -5.5f, 42));
 		GameObject paths = Scenes.Obj ("JetpackPaths");
 		PathContainer container = paths.AddComponent<PathContainer> ();
 		container.Paths = new[] { new PathContainer.EnemyPath { Points = new[] {
 			Point ("JetpackPoint0", paths.transform, new Vector3 (38, 8, 30)), Point ("JetpackPoint1", paths.transform, new Vector3 (0, 6, 30)),
 			Point ("JetpackPoint2", paths.transform, new Vector3 (-38, 4, 30)) } } };
 		Scenes.Add<WaypointContainer> ("Waypoints");
-		Scenes.Obj ("BoxingGloveSpawn").transform.position = new Vector3 (0, 2, 30);
+		// The armed glove stands on the bridge; pickups and piranhas come up out of the water under it.
+		Scenes.Obj ("BoxingGloveSpawn").transform.position = new Vector3 (0, 1.5f, 28);
 		Scenes.Obj ("AirstrikeCenter").transform.position = new Vector3 (0, 30, 30);
 		PowerupSpawnerScript spawner = Scenes.Add<PowerupSpawnerScript> ("PowerupSpawner");
-		spawner.transform.position = new Vector3 (0, 0, 20);
+		spawner.transform.position = new Vector3 (0, -6, 30);
 		spawner.spawnAreaWidth = 12;
 		spawner.spawnInterval = 60;
 		spawner.powerupObject = pickup;
@@ -196,6 +202,7 @@ public static class LevelScenes {
 		crates.spawnAreaWidth = 12;
 		crates.spawnInterval = 25;
 		crates.crateObject = crate;
+		Surroundings (water.transform);
 		TankTrigger left = Tank (-20), right = Tank (20);
 		left.OtherTankTriggers = new[] { right };
 		right.OtherTankTriggers = new[] { left };
@@ -216,6 +223,8 @@ public static class LevelScenes {
 		control.OneHitFrenzyTrail = control.OneHitPowerupPickup = control.gravityEffects = effect;
 		control.OneHitPickupSpawn = GameObject.Find ("OneHitPickupSpawn").transform;
 		control.OneHitOverlay = Scenes.Obj ("RageOverlay", camera.transform);
+		control.OneHitOverlay.AddComponent<MeshRenderer> ();
+		control.OneHitOverlay.AddComponent<RageOverlay> ();
 		control.highPerformanceObjects = new GameObject[0];
 		control.extraLifeSound = control.punchSound = control.piranhaSound = control.lastResortSound = Scenes.Clip ("powerup");
 		ScoreControl score = ui.AddComponent<ScoreControl> ();
@@ -226,6 +235,8 @@ public static class LevelScenes {
 		music.GameMusicAudioSource = Scenes.Obj ("Music", ui.transform).AddComponent<AudioSource> ();
 		music.IngameStoreMusicAudioSource = Scenes.Obj ("StoreMusic", ui.transform).AddComponent<AudioSource> ();
 		music.arcadeMusic = music.survivalMusic = Scenes.Clip ("music");
+		music.IngameStoreMusicAudioSource.clip = Scenes.Clip ("store_music");
+		music.IngameStoreMusicAudioSource.loop = true;
 
 		Tutorial tutorial = Scenes.Add<Tutorial> ("Tutorial", ui.transform);
 		tutorial.toolkit = Scenes.Toolkit ("Tutorial", tutorial.transform);
@@ -245,12 +256,29 @@ public static class LevelScenes {
 		cutscene.hud = hud;
 	}
 
+	/// The splash systems, the waves on the water, the clouds and the screen flash.
+	static void Surroundings (Transform water) {
+		Scenes.Add<SmallSplashSystem> ("SmallSplashSystem").gameObject.AddComponent<ParticleEmitter> ();
+		Scenes.Add<LargeSplashSystem> ("LargeSplashSystem").gameObject.AddComponent<ParticleEmitter> ();
+		Scenes.Add<WavesSystem> ("WavesSystem").gameObject.AddComponent<ParticleSystem> ();
+		GameObject surface = Scenes.Obj ("WaterSurface", water);
+		surface.AddComponent<MeshRenderer> ();
+		surface.AddComponent<TextureScroller> ().scrollSpeed = new Vector2 (0.05f, 0.02f);
+		surface.AddComponent<WavesUpdateShaderTimes> ();
+		CloudControl clouds = Scenes.Add<CloudControl> ("CloudControl");
+		clouds.CloudPrefabs = new[] { cloud };
+		clouds.NumberOfClouds = 6;
+		Scenes.Add<FullscreenColor> ("FullscreenColor").material = new Material ();
+	}
+
 	/// A tank beyond the bridge with the target that makes it fire at the runners.
 	static TankTrigger Tank (float x) {
 		Tank tank = Scenes.Add<Tank> ("Tank");
 		tank.transform.position = new Vector3 (x, 0, 45);
 		tank.gameObject.AddComponent<AudioSource> ();
-		tank.gameObject.AddComponent<Animation> ();
+		Animation anim = tank.gameObject.AddComponent<Animation> ();
+		anim.clip = new AnimationClip { name = "fire", length = 1.5f };
+		anim.AddClip (anim.clip, "fire");
 		tank.CannonballPrefab = (GameObject)Resources.Load ("default_set/chrome_cannonball");
 		tank.SmokePrefab = effect;
 		tank.ParticleSystem = tank.gameObject.AddComponent<ParticleSystem> ();
@@ -304,14 +332,18 @@ public static class LevelScenes {
 		return go;
 	}
 
-	/// A floating power-up pickup; RandomizePowerup draws what it holds.
+	/// A floating power-up pickup; RandomizePowerup draws what it holds, Spin spins it up and the
+	/// drag settles it at its height.
 	static GameObject Pickup () {
 		var go = new GameObject ("Powerup");
 		go.AddComponent<MeshRenderer> ();
 		go.AddComponent<MeshFilter> ();
 		go.AddComponent<MeshCollider> ();
 		go.AddComponent<AudioSource> ();
-		go.AddComponent<Rigidbody> ().useGravity = false;
+		go.AddComponent<Rigidbody> ().drag = 5;
+		Spin spin = go.AddComponent<Spin> ();
+		spin.targetAngularSpeed = 3;
+		spin.maxAccel = 1;
 		PowerupScript p = go.AddComponent<PowerupScript> ();
 		p.target_y = 8;
 		p.pickup_effect = p.smokePrefab = effect;
@@ -327,7 +359,8 @@ public static class LevelScenes {
 		return go;
 	}
 
-	/// A crate coming down on its parachute (the drag stands for the parachute's pull).
+	/// A crate coming down on its parachute (the drag stands for the parachute's pull); one nobody
+	/// shoots floats where Buoyancy puts the water's surface, y = 0.
 	static GameObject Crate () {
 		var go = new GameObject ("Crate");
 		go.AddComponent<BoxCollider> ().size = Vector3.one * 2;
@@ -342,6 +375,135 @@ public static class LevelScenes {
 		c.parachute = Scenes.Add<Parachute> ("Parachute", go.transform).transform;
 		c.parachute.localPosition = Vector3.up * 3;
 		c.parachute.gameObject.AddComponent<Rigidbody> ().isKinematic = true;
+		c.ropes.AddComponent<StretchToPoint> ().target = c.parachute;
+		go.AddComponent<DestroyTogether> ().other = c.parachute.gameObject;
+		go.AddComponent<Buoyancy> ().body = go.rigidbody;
+		return go;
+	}
+
+	// ---- what the queued power-ups fire ----
+
+	static void ArmPowerups () {
+		GameObject chicken = Engine.Asset (Chicken);
+		powerups[1].GetComponent<PowerupChicken> ().bullet = chicken;
+		cratePowerups[6].GetComponent<PowerupChickenSquad> ().bullet = chicken;
+		powerups[2].GetComponent<PowerupBoxingGlove> ().glovePrefab = Engine.Asset (Glove);
+		powerups[3].GetComponent<PowerupExtraLife> ().pickupSound = Scenes.Clip ("extra_life");
+		cratePowerups[7].GetComponent<PowerupExtraLife> ().pickupSound = Scenes.Clip ("extra_life");
+		powerups[4].GetComponent<PowerupSmallEnemies> ().smokePrefab = effect;
+		cratePowerups[0].GetComponent<PowerupAnvilShower> ().spawnerPrefab = Engine.Asset (AnvilShower);
+		cratePowerups[1].GetComponent<PowerupPorcupine> ().bullet = Engine.Asset (Porcupine);
+		PowerupPiranha piranha = cratePowerups[2].GetComponent<PowerupPiranha> ();
+		piranha.bombPrefab = Engine.Asset (Piranha);
+		piranha.targetHeight = 3;
+		piranha.spawnRadius = 1;
+		cratePowerups[3].GetComponent<PowerupKomodo> ().bullet = Engine.Asset (Komodo);
+	}
+
+	/// The homing chicken (no collider: it blows up within explodeDist of its target), with its
+	/// crosshair and the feathers it trails.
+	static GameObject Chicken () {
+		var go = new GameObject ("Chicken");
+		go.AddComponent<MeshRenderer> ();
+		go.AddComponent<Rigidbody> ().drag = 1;
+		go.AddComponent<AudioSource> ();
+		ChickenScript c = go.AddComponent<ChickenScript> ();
+		c.crosshairPrefab = new GameObject ("Crosshair");
+		c.crosshairPrefab.AddComponent<MeshRenderer> ();
+		c.crosshairPrefab.AddComponent<FaceCamera> ();
+		c.cloudEffect = c.boomEffect = effect;
+		c.acceleration = 60;
+		c.turningRate = 360;
+		c.minimumTurning = 0.2f;
+		c.dampening = 0.5f;
+		c.engageDelay = 0.6f;
+		c.explodeDist = 2;
+		c.explosionForce = 20;
+		c.upwardsForceMultiplier = 0.5f;
+		c.spawnSound = c.squadSpawnSound = c.hitSound = c.lockOnSound = Scenes.Clip ("chicken");
+		c.regularMaterial = new Material { name = "chicken" };
+		c.squadMaterial = new Material { name = "chicken_squad" };
+		// One with nothing to chase leaves the level upward (a squad's) or falls away below it.
+		go.AddComponent<DestroyWhenAbovescreen> ().height = 60;
+		go.AddComponent<DestroyWhenOffscreen> ().height = -20;
+		GameObject feathers = Scenes.Obj ("Feathers", go.transform);
+		feathers.AddComponent<ParticleEmitter> ();
+		feathers.AddComponent<ParticleVelocityFromParent> ().dampening = 0.3f;
+		return go;
+	}
+
+	/// The boxing glove on its arm. Joints keep only their settings here, so the glove does not
+	/// shoot out on its spring: armed, it stands 2 ahead of the spawn point, on the bridge.
+	static GameObject Glove () {
+		BoxingGlove b = new GameObject ("BoxingGlove").AddComponent<BoxingGlove> ();
+		b.smoke = effect;
+		b.glove = Scenes.Obj ("Glove", b.transform);
+		b.glove.AddComponent<MeshRenderer> ();
+		b.glove.AddComponent<BoxCollider> ().size = new Vector3 (1.5f, 2, 2);
+		b.glove.AddComponent<Rigidbody> ().useGravity = false;
+		b.glove.AddComponent<SpringJoint> ();
+		b.glove.AddComponent<InstantDeath> ().soundToPlayOnDeath = Scenes.Clip ("punch");
+		return b.gameObject;
+	}
+
+	static GameObject AnvilShower () {
+		AnvilSpawner s = new GameObject ("AnvilShower").AddComponent<AnvilSpawner> ();
+		s.smokePrefab = effect;
+		s.spawnRadius = 12;
+		s.spawnInterval = 0.2f;
+		s.despawnDelay = 4;
+		s.downwardsForce = 10;
+		s.fallingSound = Scenes.Clip ("anvil_falling");
+		return s.gameObject;
+	}
+
+	static GameObject Porcupine () {
+		GameObject go = Body ("Porcupine", 0.5f);
+		PorcupineScript p = go.AddComponent<PorcupineScript> ();
+		p.spikesEffect = new GameObject ("Spikes");
+		p.spikesEffect.AddComponent<ParticleSystem> ().startLifetime = 1;
+		p.spikesEffect.AddComponent<AutoDestructParticleSystem2> ();
+		p.spikesEffect.AddComponent<SoundOnSpawn> ().clip = Scenes.Clip ("spikes");
+		p.hitRadius = 6;
+		p.explosionForce = 20;
+		p.upwardsForceMultiplier = 0.5f;
+		p.explodeAtZ = 29;
+		p.hitSound = Scenes.Clip ("porcupine");
+		return go;
+	}
+
+	/// The piranha leaps out of the water under the bridge and bites the runners it meets.
+	static GameObject Piranha () {
+		GameObject go = Body ("Piranha", 1);
+		go.rigidbody.mass = 5;
+		PiranhaScript p = go.AddComponent<PiranhaScript> ();
+		p.spinForce = new Vector3 (0, 0, 20);
+		p.bridgeImpulseForce = Vector3.up * 30;
+		go.AddComponent<InstantDeath> ().soundToPlayOnDeath = Scenes.Clip ("chomp");
+		Splasher splasher = go.AddComponent<Splasher> ();
+		splasher.largeSplash = true;
+		splasher.splashingSound = Scenes.Clip ("splash");
+		DestroyAfterTimeout timeout = go.AddComponent<DestroyAfterTimeout> ();
+		timeout.timeout = 3;
+		timeout.smokeParticle = effect;
+		return go;
+	}
+
+	/// The komodo drops from above the cannon and blows up the runners within its reach.
+	static GameObject Komodo () {
+		GameObject go = Body ("Komodo", 1);
+		KomodoScript k = go.AddComponent<KomodoScript> ();
+		k.explosionEffect = new GameObject ("KomodoBlast");
+		ParticleSystem blast = k.explosionEffect.AddComponent<ParticleSystem> ();
+		blast.loop = false;
+		blast.duration = blast.startLifetime = 1;
+		k.explosionEffect.AddComponent<AutoDestructParticleSystem3> ();
+		k.explosionEffect.AddComponent<SoundAtCameraOnSpawn> ().clip = Scenes.Clip ("komodo");
+		k.smokeEffect = effect;
+		k.hitRadius = 20;
+		k.explosionForce = 20;
+		k.upwardsForceMultiplier = 0.5f;
+		k.hitSound = Scenes.Clip ("komodo_hit");
 		return go;
 	}
 
@@ -392,16 +554,23 @@ public static class LevelScenes {
 		capsule.height = 0.8f;
 		capsule.center = new Vector3 (0, 0.4f, 0);
 		Animation anim = go.AddComponent<Animation> ();
-		foreach (string clip in new[] { "walk", "victory", "sleep", "dizzy", "throw_action" })
-			anim.AddClip (new AnimationClip { name = clip, length = clip == "walk" ? 1 : 0.5f, wrapMode = clip == "walk" ? WrapMode.Loop : WrapMode.Once }, clip);
+		// The first four clips loop.
+		string[] clips = { "walk", "idle", "action", "parachute_air", "victory", "sleep", "dizzy", "throw_action", "parachute_land" };
+		for (int i = 0; i < clips.Length; i++)
+			anim.AddClip (new AnimationClip { name = clips[i], length = i == 0 ? 1 : 0.5f, wrapMode = i < 4 ? WrapMode.Loop : WrapMode.Once }, clips[i]);
 		GameObject pelvis = Limb ("Bip01 Pelvis", go.transform, BodyPartEnum.BODY, new Vector3 (0, 1.2f, 0), new Vector3 (0.8f, 0.6f, 0.5f));
 		Limb ("Bip01_head01", pelvis.transform, BodyPartEnum.HEAD, new Vector3 (0, 1.8f, 0), Vector3.one * 0.5f);
-		EnemyScript e = go.AddComponent<EnemyScript> ();
-		e.speed = 5;
-		e.acceleration = 1;
-		e.anim_speed_factor = 0.3f;
-		e.disappearAfterVictoryTime = 2;
-		e.maxFlyingTime = 3;
+		// A kind that is an EnemyBase of its own (jetpack, balloons, scuba) replaces the walker.
+		System.Type main = kinds.Length > 0 && kinds[0].IsSubclassOf (typeof (EnemyBase)) ? kinds[0] : typeof (EnemyScript);
+		EnemyBase e = (EnemyBase)go.AddComponent (main);
+		EnemyScript walker = e as EnemyScript;
+		if (walker != null) {
+			walker.speed = 5;
+			walker.acceleration = 1;
+			walker.anim_speed_factor = 0.3f;
+			walker.disappearAfterVictoryTime = 2;
+			walker.maxFlyingTime = 3;
+		}
 		e.life = life;
 		e.resilience = 5;
 		e.hitTimeoutLength = 0.2f;
@@ -415,8 +584,103 @@ public static class LevelScenes {
 		e.screamVelocity = 15;
 		e.soundEmitter = go.AddComponent<AudioSource> ();
 		e.PropThemes = new EnemyBase.PropTheme[0];
-		foreach (System.Type kind in kinds) go.AddComponent (kind);
+		foreach (System.Type kind in kinds)
+			if (kind != main) go.AddComponent (kind);
 		return go;
+	}
+
+	/// A tough runner coming down on its parachute (a constant force holds the fall back) onto the
+	/// bridge.
+	static GameObject Parachuter () {
+		GameObject go = Runner ("ToughParachuteGuy", 2, typeof (ParachuteEnemy), typeof (ToughEnemy));
+		go.AddComponent<ConstantForce> ().force = Vector3.up * 8;
+		ParachuteEnemy p = go.GetComponent<ParachuteEnemy> ();
+		p.parachute = Scenes.Obj ("Parachute", go.transform);
+		p.parachute.transform.localPosition = Vector3.up * 4;
+		p.parachute.AddComponent<MeshRenderer> ();
+		go.AddComponent<FixedJoint> ().connectedBody = p.parachute.AddComponent<Rigidbody> ();
+		p.parachute.rigidbody.useGravity = false;
+		p.parachuteRopes = Scenes.Obj ("Ropes", go.transform);
+		return go;
+	}
+
+	/// A runner flying a jetpack path over the bridge; the jetpack on its back, with its flame and
+	/// its explosion, flies loose when it dies.
+	static GameObject Jetpacker () {
+		GameObject go = Runner ("JetpackEnemy", 1, typeof (JetpackEnemy));
+		go.rigidbody.useGravity = false;
+		go.AddComponent<Splasher> ().splashingSound = Scenes.Clip ("splash");
+		JetpackEnemy j = go.GetComponent<JetpackEnemy> ();
+		j.speed = 8;
+		j.JetpackOutOfControlSound = Scenes.Clip ("jetpack");
+		j.JetpackProp = Scenes.Obj ("Jetpack", go.transform);
+		j.JetpackProp.transform.localPosition = new Vector3 (0, 1.2f, -0.9f);
+		j.JetpackProp.AddComponent<MeshRenderer> ();
+		j.JetpackProp.AddComponent<BoxCollider> ().size = Vector3.one * 0.6f;
+		j.JetpackProp.collider.enabled = false;
+		j.JetpackProp.AddComponent<Rigidbody> ().isKinematic = true;
+		j.JetpackProp.AddComponent<AudioSource> ();
+		j.JetpackParticles = Scenes.Add<ParticleSystem> ("Flame", j.JetpackProp.transform);
+		j.ExplosionParticles = Scenes.Add<ParticleSystem> ("Explosion", j.JetpackProp.transform);
+		return go;
+	}
+
+	/// A tough runner floating beside the bridge on balloons that pull up once they let go.
+	static GameObject BalloonRider () {
+		GameObject go = Runner ("ToughBalloonsGuy", 2, typeof (BalloonsEnemy));
+		go.rigidbody.useGravity = false;
+		GameObject balloons = Scenes.Obj ("Balloons", go.transform);
+		balloons.transform.localPosition = Vector3.up * 3.5f;
+		balloons.AddComponent<MeshRenderer> ();
+		balloons.AddComponent<SphereCollider> ().radius = 0.8f;
+		balloons.AddComponent<Rigidbody> ().isKinematic = true;
+		balloons.AddComponent<ConstantForce> ().force = Vector3.up * 12;
+		balloons.AddComponent<Balloons> ();
+		go.GetComponent<BalloonsEnemy> ().balloons = balloons;
+		return go;
+	}
+
+	/// A diver patrolling the water beyond the bridge in a little ship: a hit on the ship sinks it.
+	static GameObject Scuba () {
+		GameObject go = Runner ("ScubaGuy", 1, typeof (ScubaEnemy));
+		go.rigidbody.useGravity = false;
+		GameObject ship = Scenes.Obj ("Ship", go.transform);
+		ship.transform.localPosition = Vector3.down * 0.5f;
+		ship.AddComponent<MeshRenderer> ();
+		ship.AddComponent<BoxCollider> ().size = new Vector3 (3, 0.8f, 1.5f);
+		ship.AddComponent<SinkableShip> ();
+		return go;
+	}
+
+	/// The young dragon of the medieval level, hovering over the river with a bomb in its claws;
+	/// its clips call DisplayTooltip, ThrowFireball and Disappear.
+	static void Whelp () {
+		WhelpEnemy w = Scenes.Add<WhelpEnemy> ("WhelpMedieval");
+		w.transform.position = new Vector3 (10, 14, 40);
+		w.MinDistance = 1;
+		w.StunDuration = 2;
+		w.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 1.5f;
+		w.gameObject.AddComponent<Rigidbody> ().isKinematic = true;
+		Animation anim = w.gameObject.AddComponent<Animation> ();
+		foreach (string clip in new[] { "idle", "stun", "attack" })
+			anim.AddClip (new AnimationClip { name = clip, length = 1, wrapMode = clip == "idle" ? WrapMode.Loop : WrapMode.Once }, clip);
+		anim.Play ("idle");
+		w.StunParticles = Scenes.Add<ParticleSystem> ("Stars", w.transform);
+		w.StunParticles.playOnAwake = false;
+		w.SmokeParticle = effect;
+		w.SoundEmitter = w.gameObject.AddComponent<AudioSource> ();
+		w.SpawnSounds = w.HitSounds = w.AttackSounds = w.DeathSounds = Scenes.Clips ("whelp", 2);
+		BombThrower thrower = w.gameObject.AddComponent<BombThrower> ();
+		thrower.attachPoint = Scenes.Obj ("Claws", w.transform).transform;
+		thrower.attachPoint.localPosition = Vector3.down * 2.5f;
+		thrower.SoundEmitter = w.SoundEmitter;
+		thrower.ThrowSound = Scenes.Clip ("throw");
+		thrower.bombPrefab = Engine.Asset (() => Body ("Bomb", 0.5f));
+		thrower.bombPrefab.rigidbody.isKinematic = true;
+		// The throw's arc is made for this mass: it comes down at the cannon.
+		thrower.bombPrefab.rigidbody.mass = 0.75f;
+		thrower.bombPrefab.AddComponent<AudioSource> ();
+		thrower.bombPrefab.AddComponent<EnemyBomb> ().ExplosionSound = Scenes.Clip ("explosion");
 	}
 
 	static GameObject Limb (string name, Transform parent, BodyPartEnum part, Vector3 position, Vector3 size) {
@@ -430,7 +694,8 @@ public static class LevelScenes {
 		return go;
 	}
 
-	/// A power-up's description: queued (uses), timed (duration) or instant.
+	/// A power-up's description: queued (uses), timed (duration) or instant. An extra life picked
+	/// up is instant (its icon flies to the lives); one bought in the store waits in the queue.
 	static GameObject Powerup<T> (string id, int uses = 0, float duration = 0) where T : PowerupBase {
 		var go = new GameObject ("Powerup " + id);
 		T p = go.AddComponent<T> ();

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -5,15 +7,23 @@ using Xunit;
 // The engine stand-in is one static world: tests run one at a time, each from a fresh start.
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-public abstract class GameTest {
+public abstract class GameTest : IDisposable {
+	readonly List<string> exceptions = new List<string> ();
+
 	protected GameTest () {
 		Engine.Reset ();
+		Engine.Logged += (type, message) => { if (type == LogType.Exception) exceptions.Add (message); };
 		UIToolkit.ReleaseTouches ();
 		// Statics live as long as the process: each test is a new start, on a freshly loaded page.
 		Static (typeof (StoreInfo), "instance", null);
 		Static (typeof (Kongregate), "isKongregate", false);
 		Static (typeof (Kongregate), "userId", 0u);
 		Static (typeof (GameLoader), "_loading", false);
+	}
+
+	// A script's exception is logged by the engine, which goes on: the test fails on it all the same.
+	public void Dispose () {
+		Assert.Empty (exceptions);
 	}
 
 	static void Static (System.Type type, string field, object value) {

@@ -78,7 +78,7 @@ public class KongregateTests : GameTest {
 	public void NewUserGetsAClearedRecordAndClearedPlayerPrefs () {
 		PlayerPrefs.SetInt ("BootCamp", 1); // someone else played on this device
 		string[] keys = { "coinBalance", "lastResortPowerupBalance", "unlockCannon_hotrod", "cannonUpgradeLevel_chrome",
-			"itemAcquiredanvil", "unlockLevel_pirates", "shownEnemyTip_FatEnemy", "achievementCompleted_WithALittleHelpOfMyTanks",
+			"itemAcquiredchicken", "unlockLevel_pirates", "shownEnemyTip_FatEnemy", "achievementCompleted_WithALittleHelpOfMyTanks",
 			"achievementReported_WithALittleHelpOfMyTanks", "gamesCompleted" };
 		foreach (string key in keys) PlayerPrefs.SetInt (key, 7);
 		Open ();
@@ -91,6 +91,7 @@ public class KongregateTests : GameTest {
 		Assert.Equal (0, r.Get<int> ("coins"));
 		Assert.Equal (0, r.Get<int> ("unlockCannon_hotrod"));
 		Assert.Equal (0, r.Get<int> ("achievementCompleted_WithALittleHelpOfMyTanks"));
+		Assert.Equal (1, r.Get<int> ("itemAcquiredpowerup_slot")); // free from the start
 	}
 
 	[Fact]

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,13 +8,14 @@ public class LevelTests : GameTest {
 	/// Plays from the loading screen into the level "default" as a player who has had the
 	/// tutorial and the tips: taps to continue, waits out the intro sweep and closes the missions
 	/// screen. Returns the level's GameControl just before the first wave starts.
-	public static GameControl LoadLevel () {
+	public static GameControl LoadLevel (string level = "default") {
 		Scenes.Register ();
 		PlayerPrefs.SetInt ("tutorialDisabled", 1);
 		PlayerPrefs.SetInt ("shownCannonTutorial_chrome", 1);
-		foreach (string runner in new[] { "NormalEnemy", "ToughGuy", "SleepyGuy", "SpyGuy", "TreasureGuy" })
+		foreach (string runner in new[] { "NormalEnemy", "ToughGuy", "SleepyGuy", "SpyGuy", "TreasureGuy", "ToughParachuteGuy",
+				"JetpackEnemy", "ToughBalloonsGuy", "ScubaGuy" })
 			PlayerPrefs.SetInt ("shownEnemyTip_" + runner, 1);
-		GameLoader.LoadSceneWithLoadingScreen ("default");
+		GameLoader.LoadSceneWithLoadingScreen (level);
 		Engine.Run (0.1f);
 		Click ();
 		Engine.Run (5);
@@ -35,10 +38,16 @@ public class LevelTests : GameTest {
 		Engine.Frame ();
 	}
 
-	/// Taps a button of the interface (touch frames are y down, the mouse is y up).
+	/// Taps a button of the interface nearest its centre where no other lies over it (the
+	/// placeholder art, all of one size, makes some overlap). Touch frames are y down, the mouse is
+	/// y up.
 	static void Tap (UITouchableSprite button) {
+		MethodInfo topmost = typeof (UIToolkit).GetMethod ("findTouchable", BindingFlags.NonPublic | BindingFlags.Static);
 		Rect r = button.touchFrame;
-		Engine.SetMousePosition (new Vector3 (r.x + r.width / 2, Screen.height - r.y - r.height / 2));
+		Vector2 at = Enumerable.Range (0, 81).OrderBy (i => (i % 9 - 4) * (i % 9 - 4) + (i / 9 - 4) * (i / 9 - 4))
+			.Select (i => new Vector2 (r.x + r.width * (i % 9 + 0.5f) / 9, r.y + r.height * (i / 9 + 0.5f) / 9))
+			.First (p => topmost.Invoke (null, new object[] { p }) == button);
+		Engine.SetMousePosition (new Vector3 (at.x, Screen.height - at.y));
 		Engine.SetMouseButton (0, true);
 		Engine.Frame ();
 		Engine.SetMouseButton (0, false);
@@ -50,12 +59,38 @@ public class LevelTests : GameTest {
 		Assert.True (done ());
 	}
 
+	/// Aims the cannon at a point, leading a target moving at the given velocity, and fires.
+	static void ShootAt (GameControl game, Vector3 at, Vector3 velocity = default (Vector3)) {
+		float t = Vector3.Distance (at, game.cannon.transform.position) / game.cannon.launch_force;
+		game.cannon.transform.LookAt (at + velocity * t + Vector3.up * 4.9f * t * t);
+		Press (KeyCode.Space);
+	}
+
+	/// The first wave: the given number of runners of one kind (an index of the level's runners).
+	static WaveController.WaveInfo FirstWave (GameControl game, int kind, int runners, float duration = 6) {
+		WaveController.WaveInfo wave = game.waveController.waves[0];
+		wave.enemies[0].gameObject = kind;
+		wave.numSpawnedEnemies = runners;
+		wave.waveDuration = duration;
+		return wave;
+	}
+
+	static T Field<T> (object o, string name) {
+		return (T)o.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue (o);
+	}
+
+	/// A screen's visible buttons showing the image, in the order it made them.
+	static UITouchableSprite[] Buttons (Component screen, string image) {
+		return screen.GetComponentsInChildren<UIToolkit> (true).SelectMany (t => Field<List<UITouchableSprite>> (t, "_touchables"))
+			.Where (b => b.visible && Field<string> (b.uvFrame, "filename") == image).OrderBy (b => Field<int> (b, "_order")).ToArray ();
+	}
+
 	static EnemyScript[] Runners () {
 		return Object.FindObjectsOfType<EnemyScript> ().Where (e => e.alive && !e.victory).ToArray ();
 	}
 
 	[Fact]
-	public void LoadingScreenWaitsForTheLevelThenTapReachesTheHud () {
+	public void LoadingScreenWaitsForTheLevelThenTapStartsTheSweepThatBringsUpTheHud () {
 		Scenes.Register ();
 		PlayerPrefs.SetInt ("tutorialDisabled", 1);
 		GameLoader.LoadSceneWithLoadingScreen ("default");
@@ -68,10 +103,19 @@ public class LevelTests : GameTest {
 		Click ();
 		Assert.False (GameLoader.IsLoading);
 		Assert.Null (GameObject.Find ("Loading UI"));
-		Engine.Run (1);
-		HudScript hud = GameControl.instance.hud;
-		Assert.True (hud.toolkit.enabled && hud.DimboToolkit.enabled && hud.Visible);
-		Assert.Equal (3, GameControl.instance.lives);
+		GameControl game = GameControl.instance;
+		Transform camera = game.mainCamera.transform;
+		Assert.True (game.hud.toolkit.enabled && game.hud.DimboToolkit.enabled && game.hud.Visible);
+		Assert.True (game.GetComponent<MusicControl> ().GameMusicAudioSource.isPlaying);
+		Assert.True (PauseControl.instance.gamePaused);
+		Assert.Equal (new Vector3 (0, 20, -30), camera.position);
+		Engine.Run (1.5f);
+		Assert.InRange (camera.position.y, 7, 19);
+		Engine.Run (1.5f);
+		Assert.Equal (new Vector3 (0, 6, -10), camera.position);
+		Assert.False (PauseControl.instance.gamePaused);
+		Assert.Null (Object.FindObjectOfType<CameraCutscene> ());
+		Assert.Equal (3, game.lives);
 	}
 
 	[Fact]
@@ -132,10 +176,7 @@ public class LevelTests : GameTest {
 		Engine.Run (1.5f);
 		EnemyScript runner = Runners ().Single ();
 		RunUntil (() => runner.transform.position.x < 15);
-		Vector3 head = runner.transform.position + Vector3.up * 1.8f;
-		float t = Vector3.Distance (head, game.cannon.transform.position) / game.cannon.launch_force;
-		game.cannon.transform.LookAt (head + runner.rigidbody.velocity * t + Vector3.up * 4.9f * t * t);
-		Press (KeyCode.Space);
+		ShootAt (game, runner.transform.position + Vector3.up * 1.8f, runner.rigidbody.velocity);
 		Engine.Run (1);
 		Assert.False (runner.alive);
 		Assert.Equal ("dead_enemy", runner.tag);
@@ -168,8 +209,10 @@ public class LevelTests : GameTest {
 		Assert.Empty (GameObject.FindGameObjectsWithTag ("alive_enemy"));
 	}
 
-	[Fact]
-	public void AtNoLivesWithoutALastResortTheGameIsOver () {
+	[Theory]
+	[InlineData (0, typeof (MainMenuScript))]
+	[InlineData (2, typeof (GameControl))]
+	public void AtNoLivesWithoutALastResortTheGameIsOverShowingTheMissionsOrLeadingOn (int button, System.Type next) {
 		GameControl game = LoadLevel ();
 		int coins = StoreInfo.Get ().coinBalance;
 		RunUntil (() => game.lives == 0);
@@ -177,10 +220,22 @@ public class LevelTests : GameTest {
 		GameOverScreen over = game.gameOverScreen;
 		Assert.True (over._shown && PauseControl.instance.gamePaused);
 		Assert.Equal (ScoreControl.instance.GetCurrentCoinBonus (), StoreInfo.Get ().coinBalance - coins);
+		Assert.True (game.GetComponent<MusicControl> ().IngameStoreMusicAudioSource.isPlaying);
+
+		// Main Menu, Missions and Play Again, as the screen made them.
+		UITouchableSprite[] buttons = Buttons (over, "but_gameover.png");
+		Tap (buttons[1]);
+		Engine.Run (0.5f);
+		Assert.True (over.MissionsScreen.gameObject.activeInHierarchy);
+		Press (KeyCode.Escape);
+		Assert.False (over.MissionsScreen.gameObject.activeInHierarchy);
+		Tap (buttons[button]);
+		RunUntil (() => GameLoader.IsLoading, 2);
+		RunUntil (() => Object.FindObjectOfType (next) != null, 10);
 	}
 
 	[Fact]
-	public void PPausesTheGameAndResumesIt () {
+	public void PPausesTheGameAndItsMusicAndResumesThem () {
 		GameControl game = LoadLevel ();
 		Engine.Run (1.5f);
 		EnemyScript runner = Runners ().Single ();
@@ -189,11 +244,14 @@ public class LevelTests : GameTest {
 		Engine.Run (1);
 		Assert.True (PauseControl.instance.gamePaused && game.hud.MissionsScreen.gameObject.activeInHierarchy);
 		Assert.Equal (at, runner.transform.position);
+		AudioSource music = game.GetComponent<MusicControl> ().GameMusicAudioSource;
+		Assert.False (music.isPlaying);
 
 		Press (KeyCode.P);
 		Engine.Run (1);
 		Assert.False (PauseControl.instance.gamePaused || game.hud.MissionsScreen.gameObject.activeInHierarchy);
 		Assert.NotEqual (at, runner.transform.position);
+		Assert.True (music.isPlaying);
 	}
 
 	[Fact]
@@ -211,11 +269,7 @@ public class LevelTests : GameTest {
 
 		EnemyScript sleeper = Runners ().Single ();
 		Engine.Run (1);
-		Vector3 head = sleeper.transform.position + Vector3.up * 1.8f;
-		float t = Vector3.Distance (head, game.cannon.transform.position) / game.cannon.launch_force;
-		head += sleeper.rigidbody.velocity * t;
-		game.cannon.transform.LookAt (head + Vector3.up * 4.9f * t * t);
-		Press (KeyCode.Space);
+		ShootAt (game, sleeper.transform.position + Vector3.up * 1.8f, sleeper.rigidbody.velocity);
 		Engine.Run (1);
 		Assert.False (sleeper.alive);
 		Assert.False (game.cannon.isSleepy);
@@ -249,5 +303,265 @@ public class LevelTests : GameTest {
 		Assert.StartsWith ("paintball_set/paintball_cannonball", ball.name);
 		Assert.NotEqual (Color.clear, ball.GetComponent<PaintballCannonballScript> ().Color);
 		Assert.InRange (ball.rigidbody.velocity.magnitude, 100, 121);
+	}
+
+	[Fact]
+	public void AParachuterHitInTheAirFallsAndOneThatLandsLetsGoOfItsChute () {
+		GameControl game = LoadLevel ();
+		FirstWave (game, 5, 2, 4);
+		RunUntil (() => Runners ().Length == 1);
+		EnemyScript first = Runners ()[0];
+		Engine.Run (0.5f);
+		Assert.InRange (first.transform.position.y, 15, 20);
+		ShootAt (game, first.transform.position + Vector3.up * 1.2f, first.rigidbody.velocity);
+		Engine.Run (1);
+		Assert.False (first.alive); // tough, but one hit in the air is enough
+
+		RunUntil (() => Runners ().Length == 1);
+		EnemyScript second = Runners ()[0];
+		GameObject chute = second.GetComponent<ParachuteEnemy> ().parachute;
+		RunUntil (() => chute.transform.parent == null);
+		Assert.Equal (0.1f, second.speedMultiplier);
+		Assert.NotNull (chute.GetComponent<Parachute> ());
+		Engine.Run (1);
+		Assert.Equal (1, second.speedMultiplier);
+		Assert.Equal (-0.25f, second.transform.position.y, 2);
+		Assert.InRange (second.rigidbody.velocity.x, -5.1f, -4);
+	}
+
+	[Fact]
+	public void AJetpackerShotDownLosesItsJetpackAndOneFlyingThePathOutTakesALife () {
+		GameControl game = LoadLevel ();
+		FirstWave (game, 6, 2, 4);
+		RunUntil (() => Runners ().Length == 1);
+		EnemyScript first = Runners ()[0];
+		RunUntil (() => first.transform.position.x < 15);
+		Assert.InRange (first.transform.position.y, 6, 7);
+		ShootAt (game, first.transform.position + Vector3.up * 1.2f, first.rigidbody.velocity);
+		Engine.Run (1);
+		Assert.False (first.alive);
+		GameObject jetpack = first.GetComponent<JetpackEnemy> ().JetpackProp;
+		Assert.Null (jetpack.transform.parent);
+		Assert.NotNull (jetpack.GetComponent<JetpackLoose> ());
+		Engine.Run (5);
+		Assert.True (jetpack == null);
+
+		EnemyScript second = Runners ().Single ();
+		RunUntil (() => second.victory);
+		Assert.Equal (2, game.lives);
+		Assert.InRange (second.transform.position.x, -38, -36);
+		Assert.InRange (second.transform.position.y, 3.5f, 4.5f);
+	}
+
+	[Fact]
+	public void ABalloonRiderFollowsTheFrontRunnerUntilAShotPopsItsBalloons () {
+		GameControl game = LoadLevel ();
+		WaveController.WaveInfo wave = FirstWave (game, 0, 2, 1);
+		wave.enemies = new[] { wave.enemies[0], new WaveController.EnemySpawnInfo { gameObject = 7 } };
+		wave.enemies[0].frequency = 0;
+		game.waveController.numIntroEnemies = 1;
+		RunUntil (() => Object.FindObjectOfType<BalloonsEnemy> () != null);
+		BalloonsEnemy rider = Object.FindObjectOfType<BalloonsEnemy> ();
+		EnemyScript runner = Runners ().Single ();
+		Engine.Run (5);
+		Assert.InRange (rider.transform.position.x - runner.transform.position.x, 0, 3);
+		Assert.Equal (25, rider.transform.position.z, 1);
+		Assert.InRange (rider.rigidbody.velocity.x, -6, -5);
+
+		ShootAt (game, rider.balloons.transform.position, rider.rigidbody.velocity);
+		Engine.Run (1);
+		Assert.False (rider.alive);
+		Assert.Null (rider.balloons.transform.parent);
+		float y = rider.balloons.transform.position.y;
+		Engine.Run (1);
+		Assert.True (rider.balloons.transform.position.y > y + 1);
+	}
+
+	[Fact]
+	public void ADiverPatrolsBeyondTheBridgeThrowingUntilAShotSinksItsShip () {
+		GameControl game = LoadLevel ();
+		FirstWave (game, 8, 1);
+		RunUntil (() => Object.FindObjectOfType<ScubaEnemy> () != null);
+		ScubaEnemy diver = Object.FindObjectOfType<ScubaEnemy> ();
+		EnemySpawnArea area = GameObject.Find ("WaterEnemySpawn").GetComponent<EnemySpawnArea> ();
+		bool threw = false;
+		float min = 99, max = -99;
+		for (float t = 0; t < 9; t += 1f / 60) {
+			Engine.Frame ();
+			threw |= diver.animation.IsPlaying ("throw_action");
+			min = Mathf.Min (min, diver.transform.position.x);
+			max = Mathf.Max (max, diver.transform.position.x);
+		}
+		Assert.True (threw);
+		Assert.True (diver.animation.IsPlaying ("idle"));
+		Assert.True (min > area.MinX () - 0.5f && max < area.MaxX () + 0.5f && max - min > 4);
+		Assert.Equal (-5.5f, diver.transform.position.y);
+
+		ShootAt (game, diver.GetComponentInChildren<SinkableShip> ().transform.position, diver.rigidbody.velocity);
+		Engine.Run (1.5f);
+		Assert.False (diver.alive);
+	}
+
+	[Fact]
+	public void AWhelpShowsItsTipOnceSwoopsWithABombAtTheCannonAndAHitStunsIt () {
+		GameControl game = LoadLevel ("medieval");
+		WhelpEnemy whelp = Object.FindObjectOfType<WhelpEnemy> ();
+		BulletTimeControl tips = game.GetComponent<BulletTimeControl> ();
+		// Its clips call DisplayTooltip, ThrowFireball and Disappear.
+		whelp.DisplayTooltip ();
+		Engine.Run (5);
+		Assert.True (PauseControl.instance.gamePaused && tips.DoingBulletTime);
+		Assert.Equal ("Dragon Whelp", Field<UIText> (tips, "_enemyName").text);
+		Press (KeyCode.Return);
+		Engine.Run (1);
+		whelp.DisplayTooltip ();
+		Assert.False (PauseControl.instance.gamePaused || tips.DoingBulletTime);
+
+		whelp.ThrowFireball ();
+		Engine.Run (1.2f);
+		GameObject bomb = GameObject.Find ("Bomb(Clone)");
+		Assert.False (bomb.rigidbody.isKinematic);
+		RunUntil (() => FullscreenColor.instance.renderer.enabled, 3);
+		Assert.InRange (Vector3.Distance (bomb.transform.position, game.cannon.transform.position), 0, 3);
+		ShootAt (game, whelp.transform.position);
+		Engine.Run (1);
+		Assert.True (whelp.animation.IsPlaying ("stun") && whelp.StunParticles.isPlaying);
+		Engine.Run (2);
+		Assert.True (whelp.animation.IsPlaying ("idle"));
+		whelp.Disappear ();
+		Engine.Frame ();
+		Assert.True (whelp == null);
+	}
+
+	[Fact]
+	public void TheFirstSightOfAKindShowsItsTipInBulletTimeUntilAKey () {
+		GameControl game = LoadLevel ();
+		PlayerPrefs.DeleteKey ("shownEnemyTip_NormalEnemy");
+		BulletTimeControl tips = game.GetComponent<BulletTimeControl> ();
+		RunUntil (() => tips.DoingBulletTime);
+		EnemyScript runner = Runners ().Single ();
+		Engine.Run (4);
+		Assert.True (PauseControl.instance.gamePaused && !game.hud.Visible);
+		Assert.Equal ("BulletTimeCamera", Camera.main.name);
+		Assert.InRange (Vector3.Distance (Camera.main.transform.position, runner.transform.position), 3, 7);
+		Assert.Equal ("Runner", Field<UIText> (tips, "_enemyName").text);
+		Assert.True (Field<UIText> (tips, "_enemyDescription").visible);
+		Assert.Equal (1, PlayerPrefs.GetInt ("shownEnemyTip_NormalEnemy"));
+
+		Press (KeyCode.Space);
+		Engine.Run (1);
+		Assert.False (PauseControl.instance.gamePaused || tips.DoingBulletTime);
+		Assert.Equal ("Main Camera", Camera.main.name);
+		Assert.True (game.hud.Visible);
+		Assert.Equal (0, game.Shots);
+	}
+
+	[Fact]
+	public void AfterAWaveTheNextIsAnnouncedAndEveryThirdTheStoreOpensToItsOwnMusic () {
+		GameControl game = LoadLevel ();
+		PlayerPrefs.SetInt ("cannonUsageCounter", 10);
+		Engine.Logged += (t, m) => System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "LOG " + t + " " + m + "\n");
+		MusicControl music = game.GetComponent<MusicControl> ();
+		foreach (WaveController.WaveInfo wave in game.waveController.waves.Take (3)) {
+			wave.numSpawnedEnemies = 1;
+			wave.enemies = game.waveController.waves[0].enemies;
+		}
+		for (int i = 1; i <= 3; i++) {
+			RunUntil (() => Runners ().Length == 1);
+			EnemyScript runner = Runners ()[0];
+			RunUntil (() => runner.transform.position.x < 25);
+			ShootAt (game, runner.transform.position + Vector3.up * 1.8f, runner.rigidbody.velocity);
+			RunUntil (() => !runner.alive, 2);
+			if (i < 3) {
+				RunUntil (() => game.wave == i + 1, 10);
+				Assert.False (PauseControl.instance.gamePaused || game.IngameStoreScreen.gameObject.activeSelf);
+			}
+		}
+		RunUntil (() => music.IngameStoreMusicAudioSource.isPlaying, 15);
+		Assert.True (PauseControl.instance.gamePaused && game.IngameStoreScreen.gameObject.activeSelf);
+		Assert.False (music.GameMusicAudioSource.isPlaying);
+		Assert.Equal ("Get ready for wave 4!", Field<UIText> (game.IngameStoreScreen, "text_wave_title").text);
+
+		System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "before " + typeof (JiggleButton).GetField ("globalPressed", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null) + " " + typeof (UIToolkit).GetField ("_allowedToolkits", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null) + " " + OfferScreen.AnyOfferActive + "\n");
+		Tap (Buttons (game.IngameStoreScreen, "play.png").Single ());
+		Engine.Run (1);
+		System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "after " + PauseControl.instance.gamePaused + " " + Field<bool> (game.IngameStoreScreen, "runDialog") + "\n");
+		RunUntil (() => !PauseControl.instance.gamePaused, 5);
+		Assert.True (music.GameMusicAudioSource.isPlaying && !music.IngameStoreMusicAudioSource.isPlaying);
+		RunUntil (() => game.wave == 4, 5);
+	}
+
+	[Fact]
+	public void APickupsIconFliesToItsSlotAndATimedOnesBlinksUntilItRunsOut () {
+		GameControl game = LoadLevel ();
+		UISprite icon = Field<UISprite> (game.hud, "pickupIcon"), timed = Field<UISprite> (game.hud, "timedPowerupIcon");
+		UISprite slot = Field<UISprite[]> (game.hud, "powerupSlots")[0];
+		game.PowerupCollected (game.GetPowerupById ("chicken"), game.cannon.gameObject);
+		Engine.Run (0.6f);
+		Assert.Equal (new Vector2 (512, 40), icon.position);
+		Engine.Run (0.8f);
+		Assert.True (icon.hidden);
+		Assert.Equal (new Vector2 (906, 32), icon.position);
+		Assert.False (slot.hidden);
+		Assert.Equal ("slot_icons/chicken.png", Field<string> (slot.uvFrame, "filename"));
+
+		game.PowerupCollected (game.GetPowerupById ("small_enemies"), game.cannon.gameObject);
+		Engine.Run (2);
+		Assert.False (timed.hidden);
+		Assert.Equal (new Vector2 (512, 723), timed.position);
+		Assert.Equal ("pickup_icons/small_enemies.png", Field<string> (timed.uvFrame, "filename"));
+		Assert.Equal (1, timed.color.a);
+		float least = 1;
+		for (float t = 0; t < 6; t += 1f / 60) {
+			Engine.Frame ();
+			least = Mathf.Min (least, timed.color.a);
+		}
+		Assert.True (least < 0.1f);
+		Engine.Run (5);
+		Assert.True (timed.hidden);
+	}
+
+	[Fact]
+	public void HittingTheRisenTankTargetFiresItsTankAcrossTheBridgeAndRaisesTheOther () {
+		GameControl game = LoadLevel ();
+		TankTrigger[] triggers = Object.FindObjectsOfType<TankTrigger> ().OrderByDescending (t => t.transform.position.y).ToArray ();
+		Assert.Equal (new[] { 8f, 3f }, triggers.Select (t => t.transform.position.y));
+		int score = ScoreControl.instance.score;
+		ShootAt (game, triggers[0].transform.position);
+		RunUntil (() => ScoreControl.instance.score > score, 2);
+		Assert.Equal (score + 10, ScoreControl.instance.score);
+		Engine.Run (1.1f);
+		TankBallScript ball = Object.FindObjectOfType<TankBallScript> ();
+		Vector3 v = ball.rigidbody.velocity;
+		Assert.InRange (v.x, 70.6f, 70.8f);
+		Assert.InRange (v.z, -70.8f, -70.6f);
+		Engine.Run (1.5f);
+		Assert.Equal (new[] { 3f, 8f }, triggers.Select (t => t.transform.position.y));
+	}
+
+	[Fact]
+	public void ANewPlayerIsTaughtToShootTheRunnersAndMaySkipTheRest () {
+		Scenes.Register ();
+		GameLoader.LoadSceneWithLoadingScreen ("default");
+		Engine.Run (0.1f);
+		Click ();
+		GameControl game = GameControl.instance;
+		Transform camera = game.mainCamera.transform;
+		Tutorial tutorial = Object.FindObjectOfType<Tutorial> ();
+		RunUntil (() => tutorial.CurrentStep == Tutorial.TutorialStep.DontLetAnyoneCrossIt, 10);
+		Assert.False (game.hud.Visible);
+		Assert.Equal (new Vector3 (0, 20, -30), camera.position);
+		RunUntil (() => tutorial.CurrentStep == Tutorial.TutorialStep.ClickHereToShoot, 20);
+		Assert.True (game.hud.Visible);
+		Assert.Equal (new Vector3 (0, 6, -10), camera.position);
+
+		Press (KeyCode.Space);
+		RunUntil (() => tutorial.CurrentStep == Tutorial.TutorialStep.ShootTheRunners, 5);
+		Assert.Equal (0.25f, Runners ().Single ().difficultyMultiplier);
+		Assert.Equal (0, game.wave);
+		Tap (Field<UIButton> (tutorial, "_skipButton"));
+		RunUntil (() => game.hud.MissionsScreen.gameObject.activeInHierarchy, 5);
+		Assert.False (TutorialControl.instance.IsInTutorial ());
+		Assert.Equal (1, PlayerPrefs.GetInt ("tutorialDisabled"));
 	}
 }

@@ -88,11 +88,11 @@ public class ChickenScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Rejects null, dead, already-claimed and victorious enemies so two birds never chase the same
-	/// target.
+	/// Rejects null, dead and victorious enemies and those another bird has claimed; the bird's own
+	/// claimed target stays valid.
 	/// </summary>
 	private bool checkValidTarget(EnemyBase enemy_script) {
-		if (enemy_script == null || !enemy_script.alive || (enemy_script.trackedByChicken == true)) {
+		if (enemy_script == null || !enemy_script.alive || (enemy_script.trackedByChicken == true && enemy_script.gameObject != target)) {
 			return false;
 		}
 

@@ -261,8 +261,11 @@ public class Kongregate:MonoBehaviour
         	}
 			foreach (var powerup in powerupInfo.items.Values)
 	        {
-	            user["itemAcquired" + powerup.id] = 0;
-				PlayerPrefs.SetInt("itemAcquired" + powerup.id, 0);
+	            // What the catalogue gives from the start stays acquired: the store's first entry
+	            // has no item before it to ask for.
+	            int acquired = powerup.status == BuyStatus.UNLOCKED ? 1 : 0;
+	            user["itemAcquired" + powerup.id] = acquired;
+				PlayerPrefs.SetInt("itemAcquired" + powerup.id, acquired);
 	        }
 			foreach (var level in levelInfo.items.Values)
 	        {

@@ -10,10 +10,10 @@ namespace UnityEngine {
 		[NonCopied] internal bool awoken, started;
 		[NonCopied] internal List<Coroutine> coroutines = new List<Coroutine> ();
 
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo> ();
 
 		internal static MethodInfo Method (Type type, string name) {
-			string key = type.FullName + ":" + name;
+			var key = (type, name);
 			MethodInfo m;
 			if (methods.TryGetValue (key, out m)) return m;
 			for (Type t = type; t != null && m == null && t != typeof (MonoBehaviour); t = t.BaseType)
@@ -32,8 +32,9 @@ namespace UnityEngine {
 				result = m.Invoke (this, args);
 			}
 			catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (e.InnerException).Throw ();
-				throw;
+				// As the engine does: the script's exception is logged and the frame goes on.
+				Engine.Log (LogType.Exception, e.InnerException);
+				return true;
 			}
 			if (result is IEnumerator) StartCoroutine ((IEnumerator)result);
 			return true;
@@ -144,7 +145,16 @@ namespace UnityEngine {
 			waitingFor = null;
 			while (!done) {
 				IEnumerator top = stack.Peek ();
-				if (!top.MoveNext ()) {
+				bool more;
+				try {
+					more = top.MoveNext ();
+				}
+				catch (Exception e) {
+					Engine.Log (LogType.Exception, e);
+					Stop ();
+					return;
+				}
+				if (!more) {
 					stack.Pop ();
 					if (stack.Count == 0) { Stop (); if (next != null && !next.done) next.Step (); return; }
 					continue;

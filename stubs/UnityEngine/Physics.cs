@@ -1,6 +1,6 @@
-// Plain stand-in for the Unity engine's physics: bodies move by their velocity and gravity,
-// rest on static colliders below them, and overlapping bounds send collision and trigger
-// messages. No bounce or friction; joints only keep their settings.
+// Plain stand-in for the Unity engine's physics: bodies move by their velocity, gravity and
+// constant forces, rest on static colliders below them, and overlapping bounds send collision and
+// trigger messages. No bounce or friction; joints only keep their settings.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,9 +182,12 @@ namespace UnityEngine {
 		internal static void Step (float dt) {
 			Collider[] all = Colliders ().ToArray ();
 			Collider[] solid = all.Where (c => !c.isTrigger && c.attachedRigidbody == null).ToArray ();
+			Bounds[] grounds = solid.Select (c => c.bounds).ToArray ();
 			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody> ()) {
 				if (body.isKinematic) continue;
 				if (body.useGravity) body.velocity += gravity * dt;
+				ConstantForce push = body.GetComponent<ConstantForce> ();
+				if (push != null && push.enabled) body.velocity += (push.force + body.transform.TransformDirection (push.relativeForce)) / body.mass * dt;
 				if (body.drag > 0) body.velocity *= Mathf.Clamp01 (1 - body.drag * dt);
 				body.position += body.velocity * dt;
 				if (!body.freezeRotation && body.angularVelocity != Vector3.zero)
@@ -192,8 +195,7 @@ namespace UnityEngine {
 				Collider own = body.GetComponent<Collider> ();
 				if (own == null || own.isTrigger || body.velocity.y > 0) continue;
 				Bounds b = own.bounds;
-				foreach (Collider ground in solid) {
-					Bounds g = ground.bounds;
+				foreach (Bounds g in grounds) {
 					if (!b.Intersects (g) || b.center.y < g.max.y) continue;
 					body.velocity = new Vector3 (body.velocity.x, 0, body.velocity.z);
 					body.position += Vector3.up * (g.max.y - b.min.y);
@@ -201,11 +203,15 @@ namespace UnityEngine {
 				}
 			}
 			var now = new HashSet<long> ();
+			// Pairs are looked for along x only where the boxes' x spans meet.
+			all = all.OrderBy (c => c.bounds.min.x).ToArray ();
+			Rigidbody[] bodies = all.Select (c => c.attachedRigidbody).ToArray ();
+			Bounds[] boxes = all.Select (c => c.bounds).ToArray ();
 			for (int i = 0; i < all.Length; i++)
-				for (int j = i + 1; j < all.Length; j++) {
+				for (int j = i + 1; j < all.Length && boxes[j].min.x <= boxes[i].max.x; j++) {
 					Collider a = all[i], c = all[j];
-					Rigidbody ra = a.attachedRigidbody, rc = c.attachedRigidbody;
-					if ((ra == null && rc == null) || ra == rc || !a || !c || !a.bounds.Intersects (c.bounds)) continue;
+					Rigidbody ra = bodies[i], rc = bodies[j];
+					if ((ReferenceEquals (ra, null) && ReferenceEquals (rc, null)) || ra == rc || !boxes[i].Intersects (boxes[j]) || !a || !c) continue;
 					long key = Key (a, c);
 					now.Add (key);
 					if (touching.Contains (key)) continue;

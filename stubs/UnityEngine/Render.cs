@@ -91,8 +91,9 @@ namespace UnityEngine {
 		public float startLifetime = 5, duration = 5, startSpeed = 5, startSize = 1, emissionRate = 10, playbackSpeed = 1;
 		public bool enableEmission = true, loop = true, playOnAwake = true;
 		public Color startColor = Color.white;
-		bool playing;
-		float playedAt;
+		// A copy plays from when it is made if it plays on awake, until Play or Stop says otherwise.
+		[NonCopied] bool? playing;
+		[NonCopied] float playedAt = Time.time;
 		Particle[] particles = new Particle[0];
 
 		public struct Particle {
@@ -101,11 +102,11 @@ namespace UnityEngine {
 			public Color32 color;
 		}
 
-		public bool isPlaying { get { return playing; } }
+		public bool isPlaying { get { return playing ?? playOnAwake; } }
 		public int particleCount { get { return particles.Length; } }
 
 		// Alive while it loops, or until its last particle's lifetime after the duration.
-		public bool IsAlive () { return playing && (loop || Time.time < playedAt + duration + startLifetime); }
+		public bool IsAlive () { return isPlaying && (loop || Time.time < playedAt + duration + startLifetime); }
 
 		public void Play () { playing = true; playedAt = Time.time; }
 		public void Play (bool withChildren) { Play (); }
@@ -241,10 +242,15 @@ namespace UnityEngine {
 			own = null;
 		}
 
-		bool Playing (AnimationState s) {
-			bool loops = (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || wrapMode == WrapMode.Loop) && s.clip.length > 0;
-			return s.enabled && (loops || Time.time < s.startedAt + s.clip.length / Mathf.Max (Mathf.Abs (s.speed), 0.0001f));
+		bool Loops (AnimationState s) {
+			return (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || wrapMode == WrapMode.Loop) && s.clip.length > 0;
 		}
+
+		bool Playing (AnimationState s) {
+			return s.enabled && Time.time >= s.startedAt && (Loops (s) || Time.time < End (s));
+		}
+
+		static float End (AnimationState s) { return s.startedAt + s.clip.length / Mathf.Max (Mathf.Abs (s.speed), 0.0001f); }
 
 		public bool isPlaying { get { return states.Any (Playing); } }
 		public bool IsPlaying (string name) { AnimationState s = this[name]; return s != null && Playing (s); }
@@ -265,9 +271,18 @@ namespace UnityEngine {
 		public void CrossFade (string name) { Play (name); }
 		public void CrossFade (string name, float fadeLength) { Play (name); }
 		public void CrossFade (string name, float fadeLength, PlayMode mode) { Play (name); }
-		public AnimationState CrossFadeQueued (string name) { Play (name); return this[name]; }
-		public AnimationState CrossFadeQueued (string name, float fadeLength) { Play (name); return this[name]; }
-		public AnimationState CrossFadeQueued (string name, float fadeLength, QueueMode queue) { Play (name); return this[name]; }
+		public AnimationState CrossFadeQueued (string name) { return CrossFadeQueued (name, 0.3f, QueueMode.CompleteOthers); }
+		public AnimationState CrossFadeQueued (string name, float fadeLength) { return CrossFadeQueued (name, fadeLength, QueueMode.CompleteOthers); }
+
+		// Starts once the other states playing now have ended (never, behind a looping one).
+		public AnimationState CrossFadeQueued (string name, float fadeLength, QueueMode queue) {
+			AnimationState s = this[name];
+			if (s == null || queue == QueueMode.PlayNow) { Play (name); return s; }
+			s.startedAt = states.Where (o => o != s && Playing (o)).Select (o => Loops (o) ? float.PositiveInfinity : End (o)).DefaultIfEmpty (Time.time).Max ();
+			s.enabled = true;
+			s.time = 0;
+			return s;
+		}
 		public void Blend (string name) { Blend (name, 1, 0.3f); }
 		public void Blend (string name, float weight, float fadeLength) { AnimationState s = this[name]; if (s != null && !s.enabled) { s.enabled = true; s.startedAt = Time.time; } }
 		public void Stop () { foreach (AnimationState s in states) s.enabled = false; }
