@@ -12,7 +12,7 @@ public static class TimeServerHost {
 	public static int Start () {
 		if (server != null) return port;
 		var info = new ProcessStartInfo (Environment.GetEnvironmentVariable ("DOTNET_HOST_PATH") ?? "dotnet") {
-			RedirectStandardOutput = true, UseShellExecute = false
+			RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
 		};
 		info.ArgumentList.Add (Path.Combine (AppContext.BaseDirectory, "TimeServer.dll"));
 		info.ArgumentList.Add ("0");

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable {
 		Static (typeof (Kongregate), "isKongregate", false);
 		Static (typeof (Kongregate), "userId", 0u);
 		Static (typeof (GameLoader), "_loading", false);
+		Static (typeof (OfferScreen), "_instanceCounter", 0u);
+		Static (typeof (JiggleButton), "globalPressed", false);
 	}
 
 	// A script's exception is logged by the engine, which goes on: the test fails on it all the same.

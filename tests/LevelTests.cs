@@ -39,8 +39,8 @@ public class LevelTests : GameTest {
 	}
 
 	/// Taps a button of the interface nearest its centre where no other lies over it (the
-	/// placeholder art, all of one size, makes some overlap). Touch frames are y down, the mouse is
-	/// y up.
+	/// placeholder art, all of one size, makes some overlap), long enough for a button's jiggle.
+	/// Touch frames are y down, the mouse is y up.
 	static void Tap (UITouchableSprite button) {
 		MethodInfo topmost = typeof (UIToolkit).GetMethod ("findTouchable", BindingFlags.NonPublic | BindingFlags.Static);
 		Rect r = button.touchFrame;
@@ -51,7 +51,7 @@ public class LevelTests : GameTest {
 		Engine.SetMouseButton (0, true);
 		Engine.Frame ();
 		Engine.SetMouseButton (0, false);
-		Engine.Frame ();
+		Engine.Run (0.3f);
 	}
 
 	static void RunUntil (System.Func<bool> done, float seconds = 40) {
@@ -230,8 +230,7 @@ public class LevelTests : GameTest {
 		Press (KeyCode.Escape);
 		Assert.False (over.MissionsScreen.gameObject.activeInHierarchy);
 		Tap (buttons[button]);
-		RunUntil (() => GameLoader.IsLoading, 2);
-		RunUntil (() => Object.FindObjectOfType (next) != null, 10);
+		RunUntil (() => game == null && Object.FindObjectOfType (next) != null, 10);
 	}
 
 	[Fact]
@@ -459,8 +458,8 @@ public class LevelTests : GameTest {
 	[Fact]
 	public void AfterAWaveTheNextIsAnnouncedAndEveryThirdTheStoreOpensToItsOwnMusic () {
 		GameControl game = LoadLevel ();
+		// Ten uses of the cannon make the store offer its upgrade (else it may offer a cannon).
 		PlayerPrefs.SetInt ("cannonUsageCounter", 10);
-		Engine.Logged += (t, m) => System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "LOG " + t + " " + m + "\n");
 		MusicControl music = game.GetComponent<MusicControl> ();
 		foreach (WaveController.WaveInfo wave in game.waveController.waves.Take (3)) {
 			wave.numSpawnedEnemies = 1;
@@ -482,10 +481,9 @@ public class LevelTests : GameTest {
 		Assert.False (music.GameMusicAudioSource.isPlaying);
 		Assert.Equal ("Get ready for wave 4!", Field<UIText> (game.IngameStoreScreen, "text_wave_title").text);
 
-		System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "before " + typeof (JiggleButton).GetField ("globalPressed", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null) + " " + typeof (UIToolkit).GetField ("_allowedToolkits", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null) + " " + OfferScreen.AnyOfferActive + "\n");
+		Engine.Run (0.5f);
+		Tap (Buttons (Object.FindObjectOfType<OfferScreen> (), "but_close.png").Single ());
 		Tap (Buttons (game.IngameStoreScreen, "play.png").Single ());
-		Engine.Run (1);
-		System.IO.File.AppendAllText ("/tmp/lt/diag.txt", "after " + PauseControl.instance.gamePaused + " " + Field<bool> (game.IngameStoreScreen, "runDialog") + "\n");
 		RunUntil (() => !PauseControl.instance.gamePaused, 5);
 		Assert.True (music.GameMusicAudioSource.isPlaying && !music.IngameStoreMusicAudioSource.isPlaying);
 		RunUntil (() => game.wave == 4, 5);

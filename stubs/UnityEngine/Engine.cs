@@ -14,7 +14,6 @@ namespace UnityEngine {
 		internal static List<KeyValuePair<float, Object>> timedDestroys = new List<KeyValuePair<float, Object>> ();
 		internal static bool buildingAsset;
 		static int loading;
-		static List<GameObject> loaded = new List<GameObject> ();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action> ();
 		static readonly List<string> sceneOrder = new List<string> ();
 		internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object> ();
@@ -60,8 +59,6 @@ namespace UnityEngine {
 			finally { loading--; }
 			if (loading == 0) Awaken (objects.Skip (from).ToList ());
 		}
-
-		public static int sceneCount { get { return sceneOrder.Count; } }
 
 		/// Destroys everything and forgets all state; for a fresh start.
 		public static void Reset () {

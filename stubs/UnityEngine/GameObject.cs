@@ -27,10 +27,6 @@ namespace UnityEngine {
 			components.Add (new Transform { gameObjectRaw = this });
 		}
 
-		public GameObject (string name, params Type[] types) : this (name) {
-			foreach (Type t in types) AddComponent (t);
-		}
-
 		public string tag {
 			get { return _tag; }
 			set { _tag = value; }
@@ -142,11 +138,6 @@ namespace UnityEngine {
 				Debug.LogError ("SendMessage " + method + " has no receiver!");
 		}
 
-		public void BroadcastMessage (string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			foreach (GameObject go in Engine.Hierarchy (this))
-				if (go.activeInHierarchy) go.SendMessage (method, value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public static GameObject Find (string name) {
 			if (name.Contains ("/")) {
 				string[] parts = name.Trim ('/').Split ('/');
@@ -156,8 +147,6 @@ namespace UnityEngine {
 			}
 			return Engine.objects.FirstOrDefault (go => go && go.name == name && go.activeInHierarchy);
 		}
-
-		public static GameObject FindWithTag (string tag) { return FindGameObjectWithTag (tag); }
 
 		public static GameObject FindGameObjectWithTag (string tag) {
 			return FindGameObjectsWithTag (tag).FirstOrDefault ();
@@ -182,20 +171,15 @@ namespace UnityEngine {
 		public ParticleSystem particleSystem { get { return gameObjectRaw.particleSystem; } }
 		public Animation animation { get { return gameObjectRaw.animation; } }
 		public AudioSource audio { get { return gameObjectRaw.audio; } }
-		public HingeJoint hingeJoint { get { return gameObjectRaw.hingeJoint; } }
 
 		public bool CompareTag (string t) { return gameObjectRaw.CompareTag (t); }
 		public T GetComponent<T> () { return gameObjectRaw.GetComponent<T> (); }
-		public Component GetComponent (Type type) { return gameObjectRaw.GetComponent (type); }
 		public Component GetComponent (string type) { return gameObjectRaw.GetComponent (type); }
-		public T[] GetComponents<T> () { return gameObjectRaw.GetComponents<T> (); }
 		public T GetComponentInChildren<T> () { return gameObjectRaw.GetComponentInChildren<T> (); }
 		public T[] GetComponentsInChildren<T> () { return gameObjectRaw.GetComponentsInChildren<T> (); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) { return gameObjectRaw.GetComponentsInChildren<T> (includeInactive); }
 		public void SendMessage (string method) { gameObjectRaw.SendMessage (method); }
-		public void SendMessage (string method, object value) { gameObjectRaw.SendMessage (method, value); }
 		public void SendMessage (string method, object value, SendMessageOptions options) { gameObjectRaw.SendMessage (method, value, options); }
-		public void BroadcastMessage (string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObjectRaw.BroadcastMessage (method, value, options); }
 	}
 
 	public class Behaviour : Component {

@@ -107,15 +107,6 @@ namespace UnityEngine {
 			return new Vector3 (a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		public static Vector3 MoveTowards (Vector3 current, Vector3 target, float maxDistanceDelta) {
-			Vector3 toVector = target - current;
-			float sqDist = toVector.sqrMagnitude;
-			if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta))
-				return target;
-			float dist = (float)System.Math.Sqrt (sqDist);
-			return current + toVector / dist * maxDistanceDelta;
-		}
-
 		public static Vector3 ClampMagnitude (Vector3 vector, float maxLength) {
 			float sqrMag = vector.sqrMagnitude;
 			if (sqrMag > maxLength * maxLength)
@@ -178,9 +169,6 @@ namespace UnityEngine {
 		public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
 		public static implicit operator Vector4 (Vector3 v) { return new Vector4 (v.x, v.y, v.z, 0f); }
-		public static implicit operator Vector3 (Vector4 v) { return new Vector3 (v.x, v.y, v.z); }
-		public static implicit operator Vector4 (Vector2 v) { return new Vector4 (v.x, v.y, 0f, 0f); }
-		public static implicit operator Vector2 (Vector4 v) { return new Vector2 (v.x, v.y); }
 	}
 
 	public struct Quaternion {

@@ -67,25 +67,6 @@ namespace UnityEngine {
 			foreach (Coroutine co in coroutines.ToArray ()) co.Stop ();
 		}
 
-		public void Invoke (string methodName, float time) { StartCoroutine (Delayed (methodName, time, -1), "Invoke:" + methodName); }
-
-		public void InvokeRepeating (string methodName, float time, float repeatRate) { StartCoroutine (Delayed (methodName, time, repeatRate), "Invoke:" + methodName); }
-
-		public void CancelInvoke () {
-			foreach (Coroutine co in coroutines.Where (c => c.name != null && c.name.StartsWith ("Invoke:")).ToArray ()) co.Stop ();
-		}
-
-		public void CancelInvoke (string methodName) { StopCoroutine ("Invoke:" + methodName); }
-
-		IEnumerator Delayed (string methodName, float time, float repeat) {
-			yield return new WaitForSeconds (time);
-			while (true) {
-				Call (methodName);
-				if (repeat < 0) yield break;
-				yield return new WaitForSeconds (repeat);
-			}
-		}
-
 		public static void print (object message) { Debug.Log (message); }
 	}
 
@@ -102,7 +83,6 @@ namespace UnityEngine {
 
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
 	}
 
 	// A running coroutine: a stack of nested iterators and what its top waits for.

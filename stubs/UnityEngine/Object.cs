@@ -185,9 +185,4 @@ namespace UnityEngine {
 
 	[AttributeUsage (AttributeTargets.Class)]
 	public class ExecuteInEditMode : Attribute {}
-
-	[AttributeUsage (AttributeTargets.Class)]
-	public class AddComponentMenu : Attribute {
-		public AddComponentMenu (string menu) {}
-	}
 }

@@ -7,8 +7,8 @@ using System.Linq;
 
 namespace UnityEngine {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum RigidbodyConstraints { None = 0, FreezeRotation = 112 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum RigidbodyConstraints { None = 0 }
+	public enum RigidbodyInterpolation { None }
 
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity, centerOfMass;
@@ -32,7 +32,6 @@ namespace UnityEngine {
 		}
 
 		public void AddForce (float x, float y, float z, ForceMode mode) { AddForce (new Vector3 (x, y, z), mode); }
-		public void AddRelativeForce (Vector3 force) { AddForce (transform.TransformDirection (force)); }
 		public void AddRelativeForce (Vector3 force, ForceMode mode) { AddForce (transform.TransformDirection (force), mode); }
 		public void AddRelativeForce (float x, float y, float z, ForceMode mode) { AddRelativeForce (new Vector3 (x, y, z), mode); }
 
@@ -49,9 +48,6 @@ namespace UnityEngine {
 		public void AddForceAtPosition (Vector3 force, Vector3 position) { AddForce (force); }
 		public void AddForceAtPosition (Vector3 force, Vector3 position, ForceMode mode) { AddForce (force, mode); }
 
-		public void AddExplosionForce (float force, Vector3 center, float radius) { AddExplosionForce (force, center, radius, 0, ForceMode.Force); }
-		public void AddExplosionForce (float force, Vector3 center, float radius, float upwards) { AddExplosionForce (force, center, radius, upwards, ForceMode.Force); }
-
 		// Falls off linearly with the distance to the centre; nothing beyond the radius.
 		public void AddExplosionForce (float force, Vector3 center, float radius, float upwards, ForceMode mode) {
 			Vector3 dir = position - (center - Vector3.up * upwards);
@@ -61,9 +57,7 @@ namespace UnityEngine {
 			AddForce (dir.normalized * force * scale, mode);
 		}
 
-		public void MovePosition (Vector3 p) { position = p; }
 		public void WakeUp () {}
-		public void Sleep () {}
 		public void MoveRotation (Quaternion r) { rotation = r; }
 
 		public RaycastHit[] SweepTestAll (Vector3 direction, float distance) {
@@ -82,7 +76,6 @@ namespace UnityEngine {
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
@@ -96,16 +89,12 @@ namespace UnityEngine {
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
-
-	public class PhysicMaterial : Object {}
 
 	public class Collider : Component {
 		bool _enabled = true;
 		public bool isTrigger;
-		public PhysicMaterial material;
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 
@@ -164,7 +153,6 @@ namespace UnityEngine {
 
 	public class MeshCollider : Collider {
 		public Mesh sharedMesh;
-		public bool convex;
 		internal override Vector3 localCenter { get { return sharedMesh == null ? Vector3.zero : sharedMesh.bounds.center; } }
 		internal override Vector3 localSize { get { return sharedMesh == null ? Vector3.one : sharedMesh.bounds.size; } }
 	}
@@ -278,40 +266,25 @@ namespace UnityEngine {
 			return hits.OrderBy (h => h.distance);
 		}
 
-		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1) {
-			hit = Cast (origin, Vector3.zero, direction, distance, layerMask).FirstOrDefault ();
-			return hit.collider != null;
-		}
-
-		public static bool Raycast (Ray ray, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1) {
-			return Raycast (ray.origin, ray.direction, out hit, distance, layerMask);
-		}
-
 		public static bool SphereCast (Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1) {
 			hit = Cast (origin, Vector3.one * radius, direction, distance, layerMask).FirstOrDefault ();
 			return hit.collider != null;
-		}
-
-		public static bool SphereCast (Ray ray, float radius, out RaycastHit hit, float distance = Mathf.Infinity, int layerMask = -1) {
-			return SphereCast (ray.origin, radius, ray.direction, out hit, distance, layerMask);
 		}
 	}
 
 	public struct Ray {
 		public Vector3 origin, direction;
 		public Ray (Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-		public Vector3 GetPoint (float d) { return origin + direction * d; }
 	}
 
 	// Joints keep their settings only.
 	public class Joint : Component {
 		public Rigidbody connectedBody;
-		public Vector3 anchor, axis = Vector3.right, connectedAnchor;
-		public float breakForce = Mathf.Infinity, breakTorque = Mathf.Infinity;
+		public Vector3 anchor, axis = Vector3.right;
 	}
 
-	public struct JointLimits { public float min, max, minBounce, maxBounce; }
-	public struct SoftJointLimit { public float limit, spring, damper, bounciness; }
+	public struct JointLimits { public float min, max; }
+	public struct SoftJointLimit { public float limit, damper; }
 	public enum ConfigurableJointMotion { Locked, Limited, Free }
 
 	public class HingeJoint : Joint {
@@ -322,7 +295,7 @@ namespace UnityEngine {
 	public class FixedJoint : Joint {}
 
 	public class SpringJoint : Joint {
-		public float spring, damper, minDistance, maxDistance;
+		public float spring, damper;
 	}
 
 	public class CharacterJoint : Joint {}

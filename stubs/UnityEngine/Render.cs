@@ -1,5 +1,5 @@
 // Plain stand-in for the Unity engine: what the scripts only set — rendering, particles,
-// sound, lights — is stored and does nothing else. Cameras project for real; animations and
+// sound — is stored and does nothing else. Cameras project for real; animations and
 // sounds last their clip's length.
 using System;
 using System.Collections;
@@ -8,26 +8,17 @@ using System.Linq;
 
 namespace UnityEngine {
 	public class Texture : Object {
-		public int width = 64, height = 64;
 	}
 
-	public class Texture2D : Texture {}
 	public class Cubemap : Texture {}
-
-	public class Shader : Object {
-		public static Shader Find (string name) { return new Shader { name = name }; }
-	}
 
 	public class Material : Object {
 		public Color color = Color.white;
 		public Texture mainTexture;
 		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-		public Shader shader;
 		readonly Dictionary<string, object> properties = new Dictionary<string, object> ();
 
 		public Material () {}
-		public Material (Material source) { color = source.color; mainTexture = source.mainTexture; shader = source.shader; name = source.name; }
-		public Material (Shader shader) { this.shader = shader; }
 
 		public void SetTexture (string property, Texture t) { properties[property] = t; }
 		public void SetColor (string property, Color c) { properties[property] = c; }
@@ -41,8 +32,6 @@ namespace UnityEngine {
 		public Vector3[] vertices = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public Color[] colors = new Color[0];
-		public Vector3[] normals = new Vector3[0];
 		public Bounds bounds;
 
 		public void Clear () { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
@@ -53,12 +42,10 @@ namespace UnityEngine {
 			foreach (Vector3 v in vertices) b.Encapsulate (v);
 			bounds = b;
 		}
-
-		public void RecalculateNormals () {}
 	}
 
 	public class MeshFilter : Component {
-		public Mesh mesh = new Mesh (), sharedMesh;
+		public Mesh mesh = new Mesh ();
 	}
 
 	public class Renderer : Component {
@@ -68,7 +55,6 @@ namespace UnityEngine {
 		public Material material { get { return _materials[0]; } set { _materials = new[] { value }; } }
 		public Material sharedMaterial { get { return _materials[0]; } set { _materials = new[] { value }; } }
 		public Material[] materials { get { return _materials; } set { _materials = value; } }
-		public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
 		[NonCopied] internal bool visible;
 	}
 
@@ -84,11 +70,10 @@ namespace UnityEngine {
 	}
 
 	public class TrailRenderer : Renderer {
-		public float time, startWidth, endWidth;
 	}
 
 	public class ParticleSystem : Component {
-		public float startLifetime = 5, duration = 5, startSpeed = 5, startSize = 1, emissionRate = 10, playbackSpeed = 1;
+		public float startLifetime = 5, duration = 5, startSize = 1, emissionRate = 10;
 		public bool enableEmission = true, loop = true, playOnAwake = true;
 		public Color startColor = Color.white;
 		// A copy plays from when it is made if it plays on awake, until Play or Stop says otherwise.
@@ -129,39 +114,28 @@ namespace UnityEngine {
 	}
 
 	public class ParticleEmitter : Component {
-		public bool emit = true, enabled = true;
-		public Vector3 worldVelocity, localVelocity;
-		public float minSize, maxSize, minEnergy, maxEnergy, minEmission, maxEmission;
+		public bool emit = true;
+		public Vector3 worldVelocity;
 		public int particleCount { get { return 0; } }
 		public void Emit () {}
-		public void Emit (int count) {}
 		public void ClearParticles () {}
 	}
 
 	public class ParticleAnimator : Component {
-		public bool autodestruct;
 		public float sizeGrow;
 		public Color[] colorAnimation;
-	}
-
-	public class ParticleRenderer : Renderer {}
-
-	public class Light : Component {
-		public Color color = Color.white;
-		public float intensity = 1, range = 10;
-		public bool enabled = true;
 	}
 
 	public class AudioClip : Object {
 		public float length;
 	}
 
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic, Linear }
 
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, minDistance = 1, maxDistance = 500;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
+		public float volume = 1, pitch = 1;
+		public bool loop, ignoreListenerVolume;
 		public AudioRolloffMode rolloffMode;
 		float startedAt = float.NegativeInfinity;
 
@@ -175,7 +149,6 @@ namespace UnityEngine {
 		public void PlayOneShot (AudioClip clip, float volumeScale) {}
 
 		public static void PlayClipAtPoint (AudioClip clip, Vector3 position) {}
-		public static void PlayClipAtPoint (AudioClip clip, Vector3 position, float volume) {}
 	}
 
 	public enum AudioReverbPreset { Off, Drugged }
@@ -186,11 +159,9 @@ namespace UnityEngine {
 
 	public class AudioListener : Behaviour {
 		public static float volume = 1;
-		public static bool pause;
 	}
 
-	public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
-	public enum PlayMode { StopSameLayer, StopAll }
+	public enum WrapMode { Default, Once, Loop, PingPong }
 	public enum QueueMode { CompleteOthers, PlayNow }
 
 	public class AnimationClip : Object {
@@ -201,10 +172,9 @@ namespace UnityEngine {
 	public class AnimationState {
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1, weight;
+		public float speed = 1;
 		public WrapMode wrapMode;
 		public bool enabled;
-		public int layer;
 		public float length { get { return clip.length; } }
 		internal float startedAt = float.NegativeInfinity;
 		float setTime, setAt;
@@ -224,7 +194,6 @@ namespace UnityEngine {
 	// Clips last their length (0 for placeholder clips, so they end at once).
 	public class Animation : Behaviour, IEnumerable {
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		readonly List<AnimationState> clips = new List<AnimationState> ();
 		[NonCopied] List<AnimationState> own;
@@ -267,10 +236,8 @@ namespace UnityEngine {
 			return true;
 		}
 
-		public bool Play (string name, PlayMode mode) { return Play (name); }
 		public void CrossFade (string name) { Play (name); }
 		public void CrossFade (string name, float fadeLength) { Play (name); }
-		public void CrossFade (string name, float fadeLength, PlayMode mode) { Play (name); }
 		public AnimationState CrossFadeQueued (string name) { return CrossFadeQueued (name, 0.3f, QueueMode.CompleteOthers); }
 		public AnimationState CrossFadeQueued (string name, float fadeLength) { return CrossFadeQueued (name, fadeLength, QueueMode.CompleteOthers); }
 
@@ -283,26 +250,17 @@ namespace UnityEngine {
 			s.time = 0;
 			return s;
 		}
-		public void Blend (string name) { Blend (name, 1, 0.3f); }
 		public void Blend (string name, float weight, float fadeLength) { AnimationState s = this[name]; if (s != null && !s.enabled) { s.enabled = true; s.startedAt = Time.time; } }
 		public void Stop () { foreach (AnimationState s in states) s.enabled = false; }
-		public void Stop (string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
 		public void Rewind () { foreach (AnimationState s in states) s.startedAt = Time.time; }
-		public void Rewind (string name) { AnimationState s = this[name]; if (s != null) s.startedAt = Time.time; }
-		public void Sample () {}
+
 		public IEnumerator GetEnumerator () { return states.GetEnumerator (); }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
-
 	// Projects through a perspective camera of its field of view onto the Screen's size.
 	public class Camera : Behaviour {
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth, orthographicSize = 5;
+		public float fieldOfView = 60, orthographicSize = 5;
 		public bool orthographic;
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags;
-		public int cullingMask = -1;
-		public Rect rect = new Rect (0, 0, 1, 1);
 
 		public static Camera main {
 			get { return Object.FindObjectsOfType<Camera> ().FirstOrDefault (c => c.enabled && c.CompareTag ("MainCamera")); }
@@ -321,35 +279,12 @@ namespace UnityEngine {
 			float hx = hy * aspect;
 			return new Vector3 ((v.x / hx + 1) * 0.5f * Screen.width, (v.y / hy + 1) * 0.5f * Screen.height, v.z);
 		}
-
-		public Vector3 ScreenToWorldPoint (Vector3 s) {
-			float hy = orthographic ? orthographicSize : s.z * Tan;
-			float hx = hy * aspect;
-			var v = new Vector3 ((s.x / Screen.width * 2 - 1) * hx, (s.y / Screen.height * 2 - 1) * hy, s.z);
-			return transform.position + transform.rotation * v;
-		}
-
-		public Vector3 WorldToViewportPoint (Vector3 p) {
-			Vector3 s = WorldToScreenPoint (p);
-			return new Vector3 (s.x / Screen.width, s.y / Screen.height, s.z);
-		}
-
-		public Vector3 ViewportToWorldPoint (Vector3 v) { return ScreenToWorldPoint (new Vector3 (v.x * Screen.width, v.y * Screen.height, v.z)); }
-
-		public Ray ScreenPointToRay (Vector3 s) {
-			Vector3 far = ScreenToWorldPoint (new Vector3 (s.x, s.y, 1));
-			return new Ray (orthographic ? far - transform.forward : transform.position, orthographic ? transform.forward : far - transform.position);
-		}
 	}
-
-	public class GUIText : Behaviour { public string text; }
 
 	public static class Gizmos {
 		public static Color color;
 		public static void DrawLine (Vector3 from, Vector3 to) {}
 		public static void DrawWireSphere (Vector3 center, float radius) {}
-		public static void DrawSphere (Vector3 center, float radius) {}
-		public static void DrawWireCube (Vector3 center, Vector3 size) {}
 	}
 
 	public static class GUI {
@@ -360,13 +295,6 @@ namespace UnityEngine {
 
 	public static class QualitySettings {
 		static int level;
-		public static int GetQualityLevel () { return level; }
-		public static void SetQualityLevel (int index) { level = index; }
 		public static void SetQualityLevel (int index, bool applyExpensiveChanges) { level = index; }
-	}
-
-	public static class RenderSettings {
-		public static bool fog;
-		public static Color ambientLight, fogColor;
 	}
 }

@@ -49,9 +49,6 @@ namespace UnityEngine {
 	public struct Touch {
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
-		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -87,7 +84,6 @@ namespace UnityEngine {
 
 		public static bool GetKey (KeyCode key) { return held.Contains (key); }
 		public static bool GetKeyDown (KeyCode key) { return held.Contains (key) && !was.Contains (key); }
-		public static bool GetKeyUp (KeyCode key) { return !held.Contains (key) && was.Contains (key); }
 		public static bool GetMouseButton (int b) { return buttons[b]; }
 		public static bool GetMouseButtonDown (int b) { return buttons[b] && !buttonsWere[b]; }
 		public static bool GetMouseButtonUp (int b) { return !buttons[b] && buttonsWere[b]; }
@@ -102,7 +98,6 @@ namespace UnityEngine {
 		}
 
 		public static int touchCount { get { return frameTouches.Length; } }
-		public static Touch[] touches { get { return (Touch[])frameTouches.Clone (); } }
 		public static Touch GetTouch (int i) { return frameTouches[i]; }
 	}
 
@@ -119,9 +114,7 @@ namespace UnityEngine {
 		public static int loadedLevel { get; internal set; }
 
 		public static void LoadLevel (string name) { Engine.LoadLevel (name, false, null); }
-		public static void LoadLevel (int index) { LoadLevel (Engine.SceneName (index)); }
 		public static void LoadLevelAdditive (string name) { Engine.LoadLevel (name, true, null); }
-		public static void LoadLevelAdditive (int index) { LoadLevelAdditive (Engine.SceneName (index)); }
 
 		public static AsyncOperation LoadLevelAdditiveAsync (string name) {
 			var op = new AsyncOperation ();
@@ -138,15 +131,13 @@ namespace UnityEngine {
 		public static void ExternalEval (string script) { Engine.externalCalls.Add (script); }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug {
 		public static bool isDebugBuild = true;
 		public static void Log (object message) { Engine.Log (LogType.Log, message); }
 		public static void LogWarning (object message) { Engine.Log (LogType.Warning, message); }
 		public static void LogError (object message) { Engine.Log (LogType.Error, message); }
-		public static void DrawLine (Vector3 start, Vector3 end) {}
-		public static void DrawLine (Vector3 start, Vector3 end, Color color) {}
 		public static void DrawLine (Vector3 start, Vector3 end, Color color, float duration) {}
 		public static void Break () {}
 	}
@@ -186,12 +177,9 @@ namespace UnityEngine {
 
 		public static int GetInt (string key) { return GetInt (key, 0); }
 		public static int GetInt (string key, int defaultValue) { object v; return values.TryGetValue (key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat (string key) { return GetFloat (key, 0); }
-		public static float GetFloat (string key, float defaultValue) { object v; return values.TryGetValue (key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString (string key) { return GetString (key, ""); }
 		public static string GetString (string key, string defaultValue) { object v; return values.TryGetValue (key, out v) && v is string ? (string)v : defaultValue; }
 		public static void SetInt (string key, int value) { values[key] = value; }
-		public static void SetFloat (string key, float value) { values[key] = value; }
 		public static void SetString (string key, string value) { values[key] = value; }
 		public static bool HasKey (string key) { return values.ContainsKey (key); }
 		public static void DeleteKey (string key) { values.Remove (key); }

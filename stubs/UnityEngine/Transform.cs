@@ -68,7 +68,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation (value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint (Vector3 p) { return position + rotation * Vector3.Scale (lossyScale, p); }
@@ -81,13 +80,6 @@ namespace UnityEngine {
 
 		public Vector3 TransformDirection (Vector3 d) { return rotation * d; }
 		public Vector3 TransformDirection (float x, float y, float z) { return rotation * new Vector3 (x, y, z); }
-		public Vector3 InverseTransformDirection (Vector3 d) { return Quaternion.Inverse (rotation) * d; }
-
-		public void Translate (Vector3 t) { Translate (t, Space.Self); }
-
-		public void Translate (Vector3 t, Space space) { position += space == Space.Self ? TransformDirection (t) : t; }
-
-		public void Translate (float x, float y, float z) { Translate (new Vector3 (x, y, z)); }
 
 		public void Rotate (Vector3 euler) { Rotate (euler, Space.Self); }
 
@@ -97,16 +89,12 @@ namespace UnityEngine {
 			else rotation = q * rotation;
 		}
 
-		public void Rotate (float x, float y, float z) { Rotate (new Vector3 (x, y, z)); }
-
 		public void Rotate (Vector3 axis, float angle) { Rotate (axis, angle, Space.Self); }
 
 		public void Rotate (Vector3 axis, float angle, Space space) {
 			if (space == Space.Self) localRotationRaw = localRotationRaw * Quaternion.AngleAxis (angle, axis);
 			else rotation = Quaternion.AngleAxis (angle, axis) * rotation;
 		}
-
-		public void LookAt (Transform target) { LookAt (target.position); }
 
 		public void LookAt (Vector3 point) { LookAt (point, Vector3.up); }
 
@@ -128,15 +116,8 @@ namespace UnityEngine {
 			return t;
 		}
 
-		public Transform FindChild (string name) { return Find (name); }
-
 		public void DetachChildren () {
 			foreach (Transform c in children.ToArray ()) c.parent = null;
-		}
-
-		public bool IsChildOf (Transform p) {
-			for (Transform t = this; t != null; t = t.parentRaw) if (t == p) return true;
-			return false;
 		}
 
 		public IEnumerator GetEnumerator () { return children.ToArray ().GetEnumerator (); }
