@@ -15,7 +15,7 @@ public class MenuTests : GameTest {
 	static readonly Vector2 Back = new Vector2 (102, 77), CreditsButton = new Vector2 (512, 691),
 		TutorialButton = new Vector2 (666, 538), MessageClose = new Vector2 (400, 304);
 	static readonly Vector2 LevelsBack = new Vector2 (55, 43), LevelsMissions = new Vector2 (54, 730),
-		LevelsDailies = new Vector2 (512, 730), DialogClose = new Vector2 (702, 254);
+		LevelsDailies = new Vector2 (512, 730), DialogClose = new Vector2 (702, 254), LevelsPlay = new Vector2 (970, 730);
 
 	/// Presses and releases the mouse at a UI position, long enough for a button's jiggle.
 	static void Tap (Vector2 at) {
@@ -101,6 +101,15 @@ public class MenuTests : GameTest {
 
 		Tap (PlayButton);
 		Assert.Equal ("LevelSelect", group.EnabledTag);
+
+		// The level's Play goes through the loading screen; a tap there reaches the level's HUD.
+		Tap (LevelsPlay);
+		WaitFor (() => Object.FindObjectOfType<GameControl> () != null);
+		Assert.Equal ("Loading", Application.loadedLevelName);
+		Tap (new Vector2 (512, 384));
+		WaitFor (() => GameControl.instance.hud.Visible);
+		Assert.False (GameLoader.IsLoading);
+		Assert.True (GameControl.instance.hud.Visible);
 	}
 
 	[Fact]

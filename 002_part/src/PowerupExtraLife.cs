@@ -7,7 +7,7 @@ public class PowerupExtraLife : PowerupBase {
 	}
 	
 	/// <summary>
-	/// Picking it up grants a life at once; one bought into the queue grants its life when shot.
+	/// Picking up the crate grants a life at once; shooting it grants another.
 	/// </summary>
 	public override void onAcquire() {
 		AudioSource.PlayClipAtPoint(pickupSound, Vector3.zero);
