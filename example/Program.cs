@@ -28,7 +28,13 @@ static class Program {
 		Console.WriteLine ("page: the game asks " + (call == null ? "nothing" : "for the user"));
 		Engine.SendMessageFromPage ("Kongregate", "OnKongregateAPILoaded", "1001|player|token");
 		Run (2);
-		Console.WriteLine ("menu: coins " + StoreInfo.Get ().coinBalance + ", mission level " + MissionsControl.Instance.Level);
+		MissionsControl missions = MissionsControl.Instance;
+		// The menu asked the time server for the day: give its answer real time to come.
+		for (int i = 0; i < 300 && missions.TimeLeft <= TimeSpan.Zero; i++) {
+			System.Threading.Thread.Sleep (10);
+			Run (1f / 30);
+		}
+		Console.WriteLine ("menu: coins " + StoreInfo.Get ().coinBalance + ", mission level " + missions.Level + ", daily mission " + (missions.HasDailyMissionAvailable ? "available" : "not available") + ", next day in " + missions.TimeLeft.ToString (@"hh\:mm\:ss"));
 
 		Tap ("but_play.png");
 		Console.WriteLine ("menu: level select shows " + StoreInfo.Get ().levelInfo.items.Count + " levels");
