@@ -50,8 +50,26 @@ public class UIAnimation
 
 	private IEnumerator run()
 	{
-		float start = Time.realtimeSinceStartup;
 		_apply(_ease(0f));
+		yield return pass(t => _ease(t));
+		if (_stopped)
+			yield break;
+		_apply(1f);
+
+		if (autoreverse)
+		{
+			yield return pass(t => _ease(1f - t));
+			if (_stopped)
+				yield break;
+			_apply(0f);
+		}
+		running = false;
+	}
+
+	// Applies the curve each frame over the duration, until it is over or stopped.
+	private IEnumerator pass(Func<float, float> at)
+	{
+		float start = Time.realtimeSinceStartup;
 		while (true)
 		{
 			yield return null;
@@ -59,27 +77,9 @@ public class UIAnimation
 				yield break;
 			float t = (Time.realtimeSinceStartup - start) / _duration;
 			if (t >= 1f)
-				break;
-			_apply(_ease(t));
+				yield break;
+			_apply(at(t));
 		}
-		_apply(1f);
-
-		if (autoreverse)
-		{
-			start = Time.realtimeSinceStartup;
-			while (true)
-			{
-				yield return null;
-				if (_stopped)
-					yield break;
-				float t = (Time.realtimeSinceStartup - start) / _duration;
-				if (t >= 1f)
-					break;
-				_apply(_ease(1f - t));
-			}
-			_apply(0f);
-		}
-		running = false;
 	}
 
 	/// <summary>Stops where it is; running becomes false.</summary>
