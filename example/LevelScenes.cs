@@ -12,9 +12,9 @@ public static class LevelScenes {
 
 	public static void Register () {
 		Engine.RegisterScene ("Loading", BuildLoading);
-		Engine.RegisterScene ("default", BuildLevel);
-		Engine.RegisterScene ("pirates", BuildLevel);
-		Engine.RegisterScene ("medieval", () => { BuildLevel (); Whelp (); });
+		Engine.RegisterScene ("default", () => BuildLevel ("default"));
+		Engine.RegisterScene ("pirates", () => BuildLevel ("pirates"));
+		Engine.RegisterScene ("medieval", () => { BuildLevel ("medieval"); Whelp (); });
 		effect = Engine.Asset (() => Effect ("Effect"));
 		sparkles = Engine.Asset (() => new GameObject ("Sparkles"));
 		sparkles.AddComponent<ParticleEmitter> ();
@@ -66,7 +66,8 @@ public static class LevelScenes {
 
 	// ---- the level scene ----
 
-	static void BuildLevel () {
+	/// A level's scene; its scenery (the deck and the water) stands under a root named after its theme.
+	static void BuildLevel (string theme) {
 		GameObject ui = Scenes.UIRoot ();
 		ui.AddComponent<AudioSource> ();
 		ui.AddComponent<PauseControl> ();
@@ -145,12 +146,13 @@ public static class LevelScenes {
 		bridge.planksMesh = Engine.Asset (() => new GameObject ("planks"));
 		bridge.rope_width = 0.1f;
 		bridge.rope_distance = 2;
-		GameObject deck = Scenes.Obj ("BridgeDeck");
+		Transform scenery = Scenes.Obj (theme).transform;
+		GameObject deck = Scenes.Obj ("BridgeDeck", scenery);
 		deck.layer = GroundLayer;
 		BoxCollider deckBox = deck.AddComponent<BoxCollider> ();
 		deckBox.center = new Vector3 (0, -0.5f, 30);
 		deckBox.size = new Vector3 (90, 0.5f, 4);
-		GameObject water = Scenes.Obj ("Water");
+		GameObject water = Scenes.Obj ("Water", scenery);
 		water.tag = "water";
 		water.transform.position = new Vector3 (0, -6, 30);
 		BoxCollider waterBox = water.AddComponent<BoxCollider> ();

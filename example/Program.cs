@@ -44,7 +44,7 @@ static class Program {
 		Click (0);
 		Wait (() => GameControl.instance != null && GameControl.instance.hud.Visible, 15);
 		GameControl game = GameControl.instance;
-		Console.WriteLine ("level: HUD up, lives " + game.lives);
+		Console.WriteLine ("level: " + StoreInfo.Get ().equippedLevel + ", HUD up, lives " + game.lives);
 
 		// Answer what the level shows (the missions screen closes with Escape, any key dismisses
 		// the cannon's intro, the store between waves goes on with Play), aim at the nearest

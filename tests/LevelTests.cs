@@ -10,17 +10,21 @@ public class LevelTests : GameTest {
 	/// screen. Returns the level's GameControl just before the first wave starts.
 	public static GameControl LoadLevel (string level = "default") {
 		Scenes.Register ();
-		PlayerPrefs.SetInt ("tutorialDisabled", 1);
-		PlayerPrefs.SetInt ("shownCannonTutorial_chrome", 1);
-		foreach (string runner in new[] { "NormalEnemy", "ToughGuy", "SleepyGuy", "SpyGuy", "TreasureGuy", "ToughParachuteGuy",
-				"JetpackEnemy", "ToughBalloonsGuy", "ScubaGuy" })
-			PlayerPrefs.SetInt ("shownEnemyTip_" + runner, 1);
+		SkipTutorialAndTips ();
 		GameLoader.LoadSceneWithLoadingScreen (level);
 		Engine.Run (0.1f);
 		Click ();
 		Engine.Run (5);
 		Press (KeyCode.Escape);
 		return GameControl.instance;
+	}
+
+	internal static void SkipTutorialAndTips () {
+		PlayerPrefs.SetInt ("tutorialDisabled", 1);
+		PlayerPrefs.SetInt ("shownCannonTutorial_chrome", 1);
+		foreach (string runner in new[] { "NormalEnemy", "ToughGuy", "SleepyGuy", "SpyGuy", "TreasureGuy", "ToughParachuteGuy",
+				"JetpackEnemy", "ToughBalloonsGuy", "ScubaGuy" })
+			PlayerPrefs.SetInt ("shownEnemyTip_" + runner, 1);
 	}
 
 	public static void Press (KeyCode key) {
@@ -41,7 +45,7 @@ public class LevelTests : GameTest {
 	/// Taps a button of the interface nearest its centre where no other lies over it (the
 	/// placeholder art, all of one size, makes some overlap), long enough for a button's jiggle.
 	/// Touch frames are y down, the mouse is y up.
-	static void Tap (UITouchableSprite button) {
+	internal static void Tap (UITouchableSprite button) {
 		MethodInfo topmost = typeof (UIToolkit).GetMethod ("findTouchable", BindingFlags.NonPublic | BindingFlags.Static);
 		Rect r = button.touchFrame;
 		Vector2 at = Enumerable.Range (0, 81).OrderBy (i => (i % 9 - 4) * (i % 9 - 4) + (i / 9 - 4) * (i / 9 - 4))
@@ -54,7 +58,7 @@ public class LevelTests : GameTest {
 		Engine.Run (0.3f);
 	}
 
-	static void RunUntil (System.Func<bool> done, float seconds = 40) {
+	internal static void RunUntil (System.Func<bool> done, float seconds = 40) {
 		for (float t = 0; t < seconds && !done (); t += 1f / 60) Engine.Frame ();
 		Assert.True (done ());
 	}
@@ -80,7 +84,7 @@ public class LevelTests : GameTest {
 	}
 
 	/// A screen's visible buttons showing the image, in the order it made them.
-	static UITouchableSprite[] Buttons (Component screen, string image) {
+	internal static UITouchableSprite[] Buttons (Component screen, string image) {
 		return screen.GetComponentsInChildren<UIToolkit> (true).SelectMany (t => Field<List<UITouchableSprite>> (t, "_touchables"))
 			.Where (b => b.visible && Field<string> (b.uvFrame, "filename") == image).OrderBy (b => Field<int> (b, "_order")).ToArray ();
 	}

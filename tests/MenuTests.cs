@@ -38,6 +38,17 @@ public class MenuTests : GameTest {
 		Engine.Run (0.3f);
 	}
 
+	/// Drags the level scroll by most of a page: to the next level (-1) or back (1).
+	static void Swipe (int page) {
+		Engine.SetMouseButton (0, true);
+		for (int step = 0; step <= 4; step++) {
+			Engine.SetMousePosition (new Vector3 (512 + page * 12 * step, 384));
+			Engine.Frame ();
+		}
+		Engine.SetMouseButton (0, false);
+		Engine.Run (0.5f);
+	}
+
 	static T Field<T> (object o, string name) {
 		return (T)o.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue (o);
 	}
@@ -220,6 +231,33 @@ public class MenuTests : GameTest {
 
 		Tap (LevelsBack);
 		Assert.Equal ("MainMenu", group.EnabledTag);
+	}
+
+	[Fact]
+	public void PlayLoadsTheLevelOnTheChosenPageWhichPlayAgainReloadsButNotALockedOne () {
+		PlayerPrefs.SetInt ("unlockLevel_pirates", 1);
+		LevelTests.SkipTutorialAndTips ();
+		Boot ();
+		Tap (PlayButton);
+		Swipe (-1);
+		Swipe (-1);
+		Tap (LevelsPlay); // medieval, locked
+		Engine.Run (1);
+		Assert.Equal ("MainMenu", Application.loadedLevelName);
+
+		Swipe (1);
+		Tap (LevelsPlay);
+		WaitFor (() => GameObject.Find ("pirates") != null);
+		Assert.Equal ("Loading", Application.loadedLevelName);
+		Tap (new Vector2 (512, 384));
+		Engine.Run (5);
+		LevelTests.Press (KeyCode.Escape); // the missions screen the level opens with
+		GameControl game = GameControl.instance;
+		LevelTests.RunUntil (() => game.gameOverScreen._shown, 60);
+		LevelTests.Tap (LevelTests.Buttons (game.gameOverScreen, "but_gameover.png")[2]);
+		WaitFor (() => game == null && GameObject.Find ("pirates") != null);
+		Assert.Equal ("Loading", Application.loadedLevelName);
+		Assert.Null (GameObject.Find ("default"));
 	}
 
 	[Fact]

@@ -152,6 +152,7 @@ public class LevelSelectScreen : MonoBehaviour
     
     private void askGameMode(ITouchable sender)
     {
+        currentSelectedLevelEntry = Mathf.RoundToInt(-levelScroll.ScrollPosition / levelScroll.PageSize);
         // Play does nothing while the selected level is locked.
         if (levelEntries[currentSelectedLevelEntry].item.status != BuyStatus.LOCKED)
             StartCoroutine(launchGameCoroutine());
@@ -159,10 +160,11 @@ public class LevelSelectScreen : MonoBehaviour
     
     private IEnumerator launchGameCoroutine()
     {
-        // Waits 0.25 s before stopping the menu music and loading the game scene.
+        // Waits 0.25 s before stopping the menu music and loading the chosen level's scene.
         yield return new WaitForSeconds(0.25f);
         MenuMusicControl.StopMusic();
-        GameLoader.LoadSceneWithLoadingScreen("default");
+        StoreInfo.Get().equippedLevel = levelEntries[currentSelectedLevelEntry].item.id;
+        GameLoader.LoadSceneWithLoadingScreen(StoreInfo.Get().equippedLevel);
     }
     
     void OnBecameVisible() {
