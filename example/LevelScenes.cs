@@ -8,7 +8,7 @@ public static class LevelScenes {
 	const int GroundLayer = 13;
 
 	static GameObject[] runners, powerups, cratePowerups;
-	static GameObject effect, sparkles, pickup, crate, anvil, cloud;
+	static GameObject effect, sparkles, pickup, crate, anvil, cloud, bomb;
 
 	public static void Register () {
 		Engine.RegisterScene ("Loading", BuildLoading);
@@ -29,11 +29,14 @@ public static class LevelScenes {
 		cloud = Engine.Asset (() => new GameObject ("Cloud"));
 		cloud.AddComponent<MeshRenderer> ();
 		cloud.AddComponent<Cloud> ();
+		bomb = Engine.Asset (Bomb);
 		runners = Engine.Asset (() => new[] {
 			Runner ("NormalEnemy", 1), Runner ("ToughGuy", 2, typeof (ToughEnemy)),
 			Runner ("SleepyGuy", 1, typeof (SleepyEnemy)), Runner ("SpyGuy", 1, typeof (SpyEnemy)),
 			Runner ("TreasureGuy", 1, typeof (TreasureEnemy)), Parachuter (), Jetpacker (), BalloonRider (), Scuba () });
 		runners[2].GetComponent<SleepyEnemy> ().zzzPrefab = effect;
+		Throws (runners[3]);
+		Throws (runners[8]);
 		runners[4].GetComponent<TreasureEnemy> ().coinObject = Engine.Asset (() => Body ("Coin", 0.3f));
 		powerups = Engine.Asset (() => new[] {
 			Powerup<PowerupMoney> ("money"), Powerup<PowerupChicken> ("chicken", 1), Powerup<PowerupBoxingGlove> ("punch", 1),
@@ -172,7 +175,7 @@ public static class LevelScenes {
 		waves.transform.position = new Vector3 (38, 3, 30);
 		waves.transform.rotation = Quaternion.Euler (0, -90, 0);
 		waves.enemyPrefabs = runners;
-		waves.waves = new[] { Wave (3, 6, 0), Wave (5, 10, 0, 1), Wave (6, 12, 0, 1, 2), Wave (8, 14, 0, 1, 2, 3, 4, 5, 6) };
+		waves.waves = new[] { Wave (3, 6, 0), Wave (5, 10, 0, 1, 3), Wave (6, 12, 0, 1, 2, 8), Wave (8, 14, 0, 1, 2, 3, 4, 5, 6, 7, 8) };
 		waves.bridge = bridge;
 		waves.targetWaypoint = target;
 		waves.numIntroEnemies = 2;
@@ -664,25 +667,51 @@ public static class LevelScenes {
 		w.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 1.5f;
 		w.gameObject.AddComponent<Rigidbody> ().isKinematic = true;
 		Animation anim = w.gameObject.AddComponent<Animation> ();
-		foreach (string clip in new[] { "idle", "stun", "attack" })
-			anim.AddClip (new AnimationClip { name = clip, length = 1, wrapMode = clip == "idle" ? WrapMode.Loop : WrapMode.Once }, clip);
+		foreach (string clip in new[] { "idle", "stun", "attack", "stay" })
+			anim.AddClip (new AnimationClip { name = clip, length = clip == "idle" ? 12 : clip == "stay" ? 60 : 1, wrapMode = clip == "idle" ? WrapMode.Loop : WrapMode.Once }, clip);
+		// Its hovering clip swoops 9 s in; its stay, on a layer of its own, shows its tip once it is
+		// in sight past the level's intro and ends in its leaving.
+		anim["idle"].clip.AddEvent (new AnimationEvent { functionName = "ThrowFireball", time = 9 });
+		anim["stay"].clip.AddEvent (new AnimationEvent { functionName = "DisplayTooltip", time = 6 });
+		anim["stay"].clip.AddEvent (new AnimationEvent { functionName = "Disappear", time = 60 });
+		anim["stay"].layer = 1;
+		anim.Play ("stay");
 		anim.Play ("idle");
 		w.StunParticles = Scenes.Add<ParticleSystem> ("Stars", w.transform);
 		w.StunParticles.playOnAwake = false;
 		w.SmokeParticle = effect;
 		w.SoundEmitter = w.gameObject.AddComponent<AudioSource> ();
 		w.SpawnSounds = w.HitSounds = w.AttackSounds = w.DeathSounds = Scenes.Clips ("whelp", 2);
-		BombThrower thrower = w.gameObject.AddComponent<BombThrower> ();
-		thrower.attachPoint = Scenes.Obj ("Claws", w.transform).transform;
-		thrower.attachPoint.localPosition = Vector3.down * 2.5f;
-		thrower.SoundEmitter = w.SoundEmitter;
+		Thrower (w.gameObject, w.SoundEmitter, Vector3.down * 2.5f);
+	}
+
+	/// A spy's or a diver's throw_action clip takes a bomb in its hand, then throws it.
+	static void Throws (GameObject runner) {
+		Thrower (runner, runner.GetComponent<AudioSource> (), Vector3.up * 2.7f);
+		AnimationClip clip = runner.animation["throw_action"].clip;
+		clip.AddEvent (new AnimationEvent { functionName = "actionCreateBomb", time = 0.1f });
+		clip.AddEvent (new AnimationEvent { functionName = "actionReleaseBomb", time = 0.35f });
+	}
+
+	static BombThrower Thrower (GameObject go, AudioSource emitter, Vector3 hand) {
+		BombThrower thrower = go.AddComponent<BombThrower> ();
+		thrower.attachPoint = Scenes.Obj ("Hand", go.transform).transform;
+		thrower.attachPoint.localPosition = hand;
+		thrower.SoundEmitter = emitter;
 		thrower.ThrowSound = Scenes.Clip ("throw");
-		thrower.bombPrefab = Engine.Asset (() => Body ("Bomb", 0.5f));
-		thrower.bombPrefab.rigidbody.isKinematic = true;
-		// The throw's arc is made for this mass: it comes down at the cannon.
-		thrower.bombPrefab.rigidbody.mass = 0.75f;
-		thrower.bombPrefab.AddComponent<AudioSource> ();
-		thrower.bombPrefab.AddComponent<EnemyBomb> ().ExplosionSound = Scenes.Clip ("explosion");
+		thrower.bombPrefab = bomb;
+		return thrower;
+	}
+
+	/// The bomb the spies, the divers and the whelp throw. The throw's arc is made for its mass:
+	/// it comes down at the cannon.
+	static GameObject Bomb () {
+		GameObject go = Body ("Bomb", 0.5f);
+		go.rigidbody.isKinematic = true;
+		go.rigidbody.mass = 0.75f;
+		go.AddComponent<AudioSource> ();
+		go.AddComponent<EnemyBomb> ().ExplosionSound = Scenes.Clip ("explosion");
+		return go;
 	}
 
 	static GameObject Limb (string name, Transform parent, BodyPartEnum part, Vector3 position, Vector3 size) {

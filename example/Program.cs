@@ -51,6 +51,7 @@ static class Program {
 		// runner with the mouse and fire with the left button or Space, now and then fire a
 		// power-up with the right button; from the fourth wave on, let the runners through.
 		Press (KeyCode.Escape);
+		var thrown = new HashSet<EnemyBomb> ();
 		for (int step = 0; step < 6000 && !game.gameOverScreen._shown; step++) {
 			bool playing = game.wave < 4;
 			if (game.hud.MissionsScreen.gameObject.activeInHierarchy) Press (KeyCode.Escape);
@@ -67,6 +68,9 @@ static class Program {
 				Console.WriteLine ("level: firing a power-up from the queue");
 				Click (1);
 			}
+			foreach (EnemyBomb bomb in Object.FindObjectsOfType<EnemyBomb> ())
+				if (bomb.transform.parent != null && thrown.Add (bomb))
+					Console.WriteLine ("level: " + bomb.transform.parent.parent.name + " throws a bomb at the cannon");
 			if (step == 300 && TutorialControl.instance.IsInTutorial ()) {
 				Console.WriteLine ("level: skipping the rest of the tutorial");
 				Tap ("skip.png");

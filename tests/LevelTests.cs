@@ -389,13 +389,14 @@ public class LevelTests : GameTest {
 		EnemySpawnArea area = GameObject.Find ("WaterEnemySpawn").GetComponent<EnemySpawnArea> ();
 		bool threw = false;
 		float min = 99, max = -99;
-		for (float t = 0; t < 9; t += 1f / 60) {
+		for (float t = 0; t < 16; t += 1f / 60) {
 			Engine.Frame ();
 			threw |= diver.animation.IsPlaying ("throw_action");
 			min = Mathf.Min (min, diver.transform.position.x);
 			max = Mathf.Max (max, diver.transform.position.x);
 		}
 		Assert.True (threw);
+		Assert.Equal (2, Object.FindObjectsOfType<EnemyBomb> ().Length);
 		Assert.True (diver.animation.IsPlaying ("idle"));
 		Assert.True (min > area.MinX () - 0.5f && max < area.MaxX () + 0.5f && max - min > 4);
 		Assert.Equal (-5.5f, diver.transform.position.y);
@@ -406,34 +407,41 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
-	public void AWhelpShowsItsTipOnceSwoopsWithABombAtTheCannonAndAHitStunsIt () {
+	public void AWhelpsClipsShowItsTipOnceSwoopItWithABombAtTheCannonAgainEachLoopAndTakeItAway () {
 		GameControl game = LoadLevel ("medieval");
 		WhelpEnemy whelp = Object.FindObjectOfType<WhelpEnemy> ();
 		BulletTimeControl tips = game.GetComponent<BulletTimeControl> ();
-		// Its clips call DisplayTooltip, ThrowFireball and Disappear.
-		whelp.DisplayTooltip ();
-		Engine.Run (5);
-		Assert.True (PauseControl.instance.gamePaused && tips.DoingBulletTime);
+		RunUntil (() => tips.DoingBulletTime && Field<UIText> (tips, "_enemyDescription") != null && Field<UIText> (tips, "_enemyDescription").visible, 15);
+		Assert.True (PauseControl.instance.gamePaused);
 		Assert.Equal ("Dragon Whelp", Field<UIText> (tips, "_enemyName").text);
 		Press (KeyCode.Return);
-		Engine.Run (1);
-		whelp.DisplayTooltip ();
-		Assert.False (PauseControl.instance.gamePaused || tips.DoingBulletTime);
 
-		whelp.ThrowFireball ();
-		Engine.Run (1.2f);
-		GameObject bomb = GameObject.Find ("Bomb(Clone)");
-		Assert.False (bomb.rigidbody.isKinematic);
+		RunUntil (() => Object.FindObjectOfType<EnemyBomb> () != null && !Object.FindObjectOfType<EnemyBomb> ().rigidbody.isKinematic);
+		EnemyBomb bomb = Object.FindObjectOfType<EnemyBomb> ();
 		RunUntil (() => FullscreenColor.instance.renderer.enabled, 3);
 		Assert.InRange (Vector3.Distance (bomb.transform.position, game.cannon.transform.position), 0, 3);
+		Assert.Single (Object.FindObjectsOfType<EnemyBomb> ());
 		ShootAt (game, whelp.transform.position);
 		Engine.Run (1);
 		Assert.True (whelp.animation.IsPlaying ("stun") && whelp.StunParticles.isPlaying);
 		Engine.Run (2);
 		Assert.True (whelp.animation.IsPlaying ("idle"));
-		whelp.Disappear ();
-		Engine.Frame ();
-		Assert.True (whelp == null);
+
+		RunUntil (() => Object.FindObjectsOfType<EnemyBomb> ().Any (b => b != bomb), 20);
+		RunUntil (() => whelp == null, 60);
+		Assert.False (tips.DoingBulletTime);
+	}
+
+	[Fact]
+	public void ASpyCrossingItsThrowLineStopsToThrowABombAtTheCannon () {
+		GameControl game = LoadLevel ();
+		FirstWave (game, 3, 1);
+		RunUntil (() => Object.FindObjectOfType<EnemyBomb> () != null);
+		SpyEnemy spy = Object.FindObjectOfType<SpyEnemy> ();
+		Assert.True (spy.animation.IsPlaying ("throw_action"));
+		RunUntil (() => FullscreenColor.instance.renderer.enabled, 4);
+		Assert.InRange (Vector3.Distance (Object.FindObjectOfType<EnemyBomb> ().transform.position, game.cannon.transform.position), 0, 3);
+		Assert.Single (Object.FindObjectsOfType<EnemyBomb> ());
 	}
 
 	[Fact]

@@ -120,6 +120,7 @@ namespace UnityEngine {
 			}
 			ForEach (b => b.Call ("Update"));
 			ResumeCoroutines (null);
+			foreach (Animation a in Object.FindObjectsOfType<Animation> ()) if (a.enabled) a.SendEvents ();
 			ForEach (b => b.Call ("LateUpdate"));
 			ForEach (b => b.Call ("OnGUI"));
 			Render ();

@@ -164,34 +164,58 @@ namespace UnityEngine {
 	public enum WrapMode { Default, Once, Loop, PingPong }
 	public enum QueueMode { CompleteOthers, PlayNow }
 
+	public class AnimationEvent {
+		public string functionName;
+		public float time;
+	}
+
 	public class AnimationClip : Object {
 		public float length;
 		public WrapMode wrapMode;
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent> ();
+
+		public void AddEvent (AnimationEvent e) { events.Add (e); }
 	}
 
 	public class AnimationState {
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1;
 		public WrapMode wrapMode;
 		public bool enabled;
+		public int layer;
 		public float length { get { return clip.length; } }
 		internal float startedAt = float.NegativeInfinity;
-		float setTime, setAt;
+		// The play position up to which the clip's events were sent.
+		internal float sentTo;
+		float setTime, setAt, setSpeed = 1;
 
-		// The play position moves on at the state's speed while the state is enabled.
+		// The play position moves on at the state's speed once the state is enabled and started.
 		public float time {
-			get { return enabled ? setTime + (Time.time - setAt) * speed : setTime; }
+			get { return enabled ? setTime + Mathf.Max (0, Time.time - Mathf.Max (setAt, startedAt)) * setSpeed : setTime; }
 			set { setTime = value; setAt = Time.time; }
+		}
+
+		// A new speed counts on from the position reached.
+		public float speed {
+			get { return setSpeed; }
+			set { time = time; setSpeed = value; }
 		}
 
 		public float normalizedTime {
 			get { return length > 0 ? time / length : 0; }
 			set { time = value * length; }
 		}
+
+		internal void Start (float at) {
+			enabled = true;
+			startedAt = at;
+			time = 0;
+			sentTo = float.NegativeInfinity;
+		}
 	}
 
-	// Clips last their length (0 for placeholder clips, so they end at once).
+	// Clips last their length (0 for placeholder clips, so they end at once). Playing a state
+	// stops the others of its layer.
 	public class Animation : Behaviour, IEnumerable {
 		public AnimationClip clip;
 		public WrapMode wrapMode;
@@ -216,10 +240,12 @@ namespace UnityEngine {
 		}
 
 		bool Playing (AnimationState s) {
-			return s.enabled && Time.time >= s.startedAt && (Loops (s) || Time.time < End (s));
+			return s.enabled && Time.time >= s.startedAt && (Loops (s) || (s.speed < 0 ? s.time > 0 : s.time < s.clip.length));
 		}
 
-		static float End (AnimationState s) { return s.startedAt + s.clip.length / Mathf.Max (Mathf.Abs (s.speed), 0.0001f); }
+		static float End (AnimationState s) {
+			return Mathf.Max (Time.time, s.startedAt) + (s.speed < 0 ? s.time : s.clip.length - s.time) / Mathf.Max (Mathf.Abs (s.speed), 0.0001f);
+		}
 
 		public bool isPlaying { get { return states.Any (Playing); } }
 		public bool IsPlaying (string name) { AnimationState s = this[name]; return s != null && Playing (s); }
@@ -229,10 +255,8 @@ namespace UnityEngine {
 		public bool Play (string name) {
 			AnimationState s = this[name];
 			if (s == null) return false;
-			foreach (AnimationState o in states) o.enabled = false;
-			s.enabled = true;
-			s.startedAt = Time.time;
-			s.time = 0;
+			foreach (AnimationState o in states) if (o.layer == s.layer) o.enabled = false;
+			s.Start (Time.time);
 			return true;
 		}
 
@@ -245,14 +269,32 @@ namespace UnityEngine {
 		public AnimationState CrossFadeQueued (string name, float fadeLength, QueueMode queue) {
 			AnimationState s = this[name];
 			if (s == null || queue == QueueMode.PlayNow) { Play (name); return s; }
-			s.startedAt = states.Where (o => o != s && Playing (o)).Select (o => Loops (o) ? float.PositiveInfinity : End (o)).DefaultIfEmpty (Time.time).Max ();
-			s.enabled = true;
-			s.time = 0;
+			s.Start (states.Where (o => o != s && Playing (o)).Select (o => Loops (o) ? float.PositiveInfinity : End (o)).DefaultIfEmpty (Time.time).Max ());
 			return s;
 		}
-		public void Blend (string name, float weight, float fadeLength) { AnimationState s = this[name]; if (s != null && !s.enabled) { s.enabled = true; s.startedAt = Time.time; } }
+		public void Blend (string name, float weight, float fadeLength) { AnimationState s = this[name]; if (s != null && !s.enabled) s.Start (Time.time); }
 		public void Stop () { foreach (AnimationState s in states) s.enabled = false; }
-		public void Rewind () { foreach (AnimationState s in states) s.startedAt = Time.time; }
+		public void Rewind () { foreach (AnimationState s in states) if (s.enabled) s.Start (Mathf.Max (Time.time, s.startedAt)); }
+
+		// Sends, as SendMessage does, the events of each started state's clip that its play
+		// position passed since the last frame, in order; a looping clip's again on each loop.
+		internal void SendEvents () {
+			foreach (AnimationState s in states.ToArray ()) {
+				if (!s.enabled || Time.time < s.startedAt || s.clip.events.Count == 0) continue;
+				bool loops = Loops (s);
+				float length = s.clip.length, to = loops ? s.time : Mathf.Clamp (s.time, 0, length);
+				float lo = Mathf.Min (s.sentTo, to), hi = Mathf.Max (s.sentTo, to);
+				s.sentTo = to;
+				var due = new List<KeyValuePair<float, string>> ();
+				for (float loop = loops ? (float)Math.Floor (Mathf.Max (lo, 0) / length) * length : 0; loop <= hi; loop += loops ? length : float.PositiveInfinity)
+					foreach (AnimationEvent e in s.clip.events)
+						if (lo < loop + e.time && loop + e.time <= hi) due.Add (new KeyValuePair<float, string> (loop + e.time, e.functionName));
+				foreach (var e in due.OrderBy (d => d.Key)) {
+					if (!this) return;
+					gameObject.SendMessage (e.Value);
+				}
+			}
+		}
 
 		public IEnumerator GetEnumerator () { return states.GetEnumerator (); }
 	}
