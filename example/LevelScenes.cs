@@ -1,6 +1,7 @@
 // The level side of the host's part: the loading scene, the level scene and the prefabs the level
 // loads by name or references. The runners walk along -x over the bridge at z = 30 toward the
 // target; the cannon stands at the origin and faces +z.
+using System.Linq;
 using UnityEngine;
 
 public static class LevelScenes {
@@ -223,7 +224,8 @@ public static class LevelScenes {
 		control.UpgradeCannonScreen = screens.upgradeCannon;
 		control.powerupList = powerups;
 		control.cratePowerupList = cratePowerups;
-		control.cheatPowerups = new GameObject[0];
+		// Number keys 1 to 9 and 0 give these: the pickups' kinds, then the crates' first.
+		control.cheatPowerups = powerups.Concat (cratePowerups).Take (10).ToArray ();
 		control.dailyTokenPowerup = Engine.Asset (() => Powerup<PowerupDailyToken> ("dailyToken"));
 		control.OneHitFrenzyTrail = control.OneHitPowerupPickup = control.gravityEffects = effect;
 		control.OneHitPickupSpawn = GameObject.Find ("OneHitPickupSpawn").transform;
@@ -284,6 +286,7 @@ public static class LevelScenes {
 		Animation anim = tank.gameObject.AddComponent<Animation> ();
 		anim.clip = new AnimationClip { name = "fire", length = 1.5f };
 		anim.AddClip (anim.clip, "fire");
+		tank.gameObject.AddComponent<PauseAnimations> ();
 		tank.CannonballPrefab = (GameObject)Resources.Load ("default_set/chrome_cannonball");
 		tank.SmokePrefab = effect;
 		tank.ParticleSystem = tank.gameObject.AddComponent<ParticleSystem> ();
@@ -559,6 +562,7 @@ public static class LevelScenes {
 		capsule.height = 0.8f;
 		capsule.center = new Vector3 (0, 0.4f, 0);
 		Animation anim = go.AddComponent<Animation> ();
+		go.AddComponent<PauseAnimations> ();
 		// The first four clips loop.
 		string[] clips = { "walk", "idle", "action", "parachute_air", "victory", "sleep", "dizzy", "throw_action", "parachute_land" };
 		for (int i = 0; i < clips.Length; i++)
@@ -667,6 +671,7 @@ public static class LevelScenes {
 		w.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 1.5f;
 		w.gameObject.AddComponent<Rigidbody> ().isKinematic = true;
 		Animation anim = w.gameObject.AddComponent<Animation> ();
+		w.gameObject.AddComponent<PauseAnimations> ();
 		foreach (string clip in new[] { "idle", "stun", "attack", "stay" })
 			anim.AddClip (new AnimationClip { name = clip, length = clip == "idle" ? 12 : clip == "stay" ? 60 : 1, wrapMode = clip == "idle" ? WrapMode.Loop : WrapMode.Once }, clip);
 		// Its hovering clip swoops 9 s in; its stay, on a layer of its own, shows its tip once it is

@@ -71,6 +71,10 @@ static class Program {
 			foreach (EnemyBomb bomb in Object.FindObjectsOfType<EnemyBomb> ())
 				if (bomb.transform.parent != null && thrown.Add (bomb))
 					Console.WriteLine ("level: " + bomb.transform.parent.parent.name + " throws a bomb at the cannon");
+			if (step == 450) {
+				Press (KeyCode.Alpha5);
+				Console.WriteLine ("level: number key 5, small enemies " + (game.smallEnemies ? "on" : "off"));
+			}
 			if (step == 300 && TutorialControl.instance.IsInTutorial ()) {
 				Console.WriteLine ("level: skipping the rest of the tutorial");
 				Tap ("skip.png");

@@ -238,15 +238,20 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
-	public void PPausesTheGameAndItsMusicAndResumesThem () {
+	public void PPausesTheGameItsMusicAndTheClipsAndResumesThem () {
 		GameControl game = LoadLevel ();
+		FirstWave (game, 5, 1);
 		Engine.Run (1.5f);
 		EnemyScript runner = Runners ().Single ();
+		AnimationState walk = runner.animation["parachute_air"];
+		float speed = walk.speed;
 		Press (KeyCode.P);
 		Vector3 at = runner.transform.position;
+		float clip = walk.time;
 		Engine.Run (1);
 		Assert.True (PauseControl.instance.gamePaused && game.hud.MissionsScreen.gameObject.activeInHierarchy);
 		Assert.Equal (at, runner.transform.position);
+		Assert.Equal (clip, walk.time);
 		AudioSource music = game.GetComponent<MusicControl> ().GameMusicAudioSource;
 		Assert.False (music.isPlaying);
 
@@ -254,6 +259,7 @@ public class LevelTests : GameTest {
 		Engine.Run (1);
 		Assert.False (PauseControl.instance.gamePaused || game.hud.MissionsScreen.gameObject.activeInHierarchy);
 		Assert.NotEqual (at, runner.transform.position);
+		Assert.True (walk.speed > 0 && walk.time > clip);
 		Assert.True (music.isPlaying);
 	}
 
@@ -271,7 +277,10 @@ public class LevelTests : GameTest {
 		Assert.InRange (logs, 1, 3);
 
 		EnemyScript sleeper = Runners ().Single ();
+		Vector3 at = sleeper.transform.position;
 		Engine.Run (1);
+		Assert.InRange (at.x - sleeper.transform.position.x, 0, 2);
+		Assert.Equal (0, sleeper.rigidbody.velocity.magnitude, 2);
 		ShootAt (game, sleeper.transform.position + Vector3.up * 1.8f, sleeper.rigidbody.velocity);
 		Engine.Run (1);
 		Assert.False (sleeper.alive);
@@ -366,10 +375,10 @@ public class LevelTests : GameTest {
 		RunUntil (() => Object.FindObjectOfType<BalloonsEnemy> () != null);
 		BalloonsEnemy rider = Object.FindObjectOfType<BalloonsEnemy> ();
 		EnemyScript runner = Runners ().Single ();
-		Engine.Run (5);
+		Engine.Run (7);
 		Assert.InRange (rider.transform.position.x - runner.transform.position.x, 0, 3);
 		Assert.Equal (25, rider.transform.position.z, 1);
-		Assert.InRange (rider.rigidbody.velocity.x, -6, -5);
+		Assert.InRange (rider.rigidbody.velocity.x, -5, -3);
 
 		ShootAt (game, rider.balloons.transform.position, rider.rigidbody.velocity);
 		Engine.Run (1);
@@ -409,6 +418,7 @@ public class LevelTests : GameTest {
 	[Fact]
 	public void AWhelpsClipsShowItsTipOnceSwoopItWithABombAtTheCannonAgainEachLoopAndTakeItAway () {
 		GameControl game = LoadLevel ("medieval");
+		FirstWave (game, 7, 1, 90); // a balloon rider, with no runner to follow, takes no life
 		WhelpEnemy whelp = Object.FindObjectOfType<WhelpEnemy> ();
 		BulletTimeControl tips = game.GetComponent<BulletTimeControl> ();
 		RunUntil (() => tips.DoingBulletTime && Field<UIText> (tips, "_enemyDescription") != null && Field<UIText> (tips, "_enemyDescription").visible, 15);

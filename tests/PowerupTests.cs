@@ -205,11 +205,11 @@ public class PowerupTests : GameTest {
 	}
 
 	[Fact]
-	public void SmallEnemiesShrinkTheRunnersForTheirDuration () {
+	public void NumberKeyFiveGivesSmallEnemiesThatShrinkTheRunnersForTheirDuration () {
 		GameControl game = LevelTests.LoadLevel ();
 		Engine.Run (1.5f);
 		EnemyScript first = Runners ().Single ();
-		Collect (game, "small_enemies");
+		LevelTests.Press (KeyCode.Alpha5);
 		Assert.Equal (0.65f, first.transform.localScale.x, 3);
 		RunUntil (() => Runners ().Length == 2);
 		Assert.All (Runners (), r => Assert.Equal (0.65f, r.transform.localScale.x, 3));
@@ -218,9 +218,9 @@ public class PowerupTests : GameTest {
 	}
 
 	[Fact]
-	public void WackyControlsTurnTheAimTheOtherWayForTheirDuration () {
+	public void NumberKeySixGivesWackyControlsThatTurnTheAimTheOtherWayForTheirDuration () {
 		GameControl game = LevelTests.LoadLevel ();
-		Collect (game, "wacky_controls");
+		LevelTests.Press (KeyCode.Alpha6);
 		Engine.SetAxis ("Mouse X", 1);
 		Engine.Run (0.2f);
 		Assert.InRange (game.cannon.transform.eulerAngles.y, 300, 355);

@@ -159,6 +159,7 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public static Vector3 gravity = new Vector3 (0, -9.81f, 0);
+		const float Friction = 0.6f;
 		static readonly HashSet<long> touching = new HashSet<long> ();
 
 		static IEnumerable<Collider> Colliders () {
@@ -185,7 +186,10 @@ namespace UnityEngine {
 				Bounds b = own.bounds;
 				foreach (Bounds g in grounds) {
 					if (!b.Intersects (g) || b.center.y < g.max.y) continue;
-					body.velocity = new Vector3 (body.velocity.x, 0, body.velocity.z);
+					// Sliding friction (Unity's default 0.6) under the body's weight slows it along the ground.
+					Vector3 slide = new Vector3 (body.velocity.x, 0, body.velocity.z);
+					float slowed = body.useGravity ? Mathf.Max (0, slide.magnitude - Friction * -gravity.y * dt) : slide.magnitude;
+					body.velocity = slide.normalized * slowed;
 					body.position += Vector3.up * (g.max.y - b.min.y);
 					break;
 				}
