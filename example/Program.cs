@@ -56,9 +56,14 @@ static class Program {
 			bool playing = game.wave < 4;
 			if (game.hud.MissionsScreen.gameObject.activeInHierarchy) Press (KeyCode.Escape);
 			else if (game.NotEnoughCoinsScreen.gameObject.activeInHierarchy) Tap ("close_upgrade.png");
+			else if (OfferScreen.AnyOfferActive) {
+				Console.WriteLine ("level: the store shows a " + Object.FindObjectOfType<OfferScreen> ().Offer.Category + " offer; closing it");
+				Tap ("but_close.png");
+			}
 			else if (game.IngameStoreScreen.gameObject.activeInHierarchy) Tap ("play.png");
 			else if (PauseControl.instance.gamePaused && !TutorialControl.instance.IsInTutorial ()) Press (KeyCode.Return);
-			bool onTarget = Aim (game.cannon) && playing;
+			// Divers never come through: they are shot all the same.
+			bool onTarget = Aim (game.cannon) && (playing || target is ScubaEnemy);
 			if (onTarget) {
 				if (step % 2 == 0) Click (0); else Press (KeyCode.Space);
 			}
@@ -92,11 +97,12 @@ static class Program {
 		return 0;
 	}
 
-	/// Moves the mouse toward the nearest pickup, crate or runner's head, leading it by the ball's
+	/// Moves the mouse toward the nearest pickup, crate, diver or runner's head, leading it by the ball's
 	/// flight; true when the cannon points there.
 	static bool Aim (CannonScript cannon) {
 		Vector3 from = cannon.transform.position;
 		Component runner = Object.FindObjectsOfType<EnemyScript> ().Where (e => e.alive && !e.victory).Cast<Component> ()
+			.Concat (Object.FindObjectsOfType<ScubaEnemy> ().Where (e => e.alive))
 			.Concat (Object.FindObjectsOfType<PowerupScript> ()).Concat (Object.FindObjectsOfType<Crate> ())
 			.OrderBy (e => Vector3.Distance (e.transform.position, from)).FirstOrDefault ();
 		if (runner == null) {

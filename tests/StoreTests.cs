@@ -242,6 +242,36 @@ public class StoreTests : GameTest {
 	}
 
 	[Fact]
+	public void TheStoresCannonOfferPicksACannonNotBoughtUnderTheCeilingUntilAllAreBought () {
+		// Under the ceiling (1200 at mission level 1) only the hot rod (900) is.
+		Open (5000);
+		MethodInfo doOffer = typeof (IngameStoreScreen).GetMethod ("DoOffer", BindingFlags.NonPublic | BindingFlags.Instance);
+		for (int i = 0; i < 100 && !OfferScreen.AnyOfferActive; i++) doOffer.Invoke (store, null);
+		OfferScreen screen = UnityEngine.Object.FindObjectOfType<OfferScreen> ();
+		ItemInfo hotrod = Info.cannonInfo.items["hotrod"];
+		Assert.Same (hotrod, screen.Offer.Item);
+		Engine.Frame ();
+		Tap (Find (screen, "but_price.png"));
+		Assert.Equal (BuyStatus.UNLOCKED, hotrod.status);
+		Assert.Equal (5000 - 900, Coins);
+
+		Engine.Run (1);
+		for (int i = 0; i < 100; i++) doOffer.Invoke (store, null);
+		Assert.False (OfferScreen.AnyOfferActive);
+	}
+
+	[Fact]
+	public void APowerupOfferBoughtInALevelShowsInTheHudsSlots () {
+		GameControl game = LevelTests.LoadLevel ();
+		PlayerPrefs.SetInt ("coinBalance", 100);
+		Buy (Offer.Create ().SetCategory (Offer.ProductCategory.POWERUP).SetItem (Info.powerupInfo.items["anvil"]).SetBasePrice (50), "Anvil Shower");
+		Assert.Equal ("anvil", game.powerupQueue[0].id);
+		UISprite slot = ((UISprite[])F (game.hud, "powerupSlots"))[0];
+		Assert.False (slot.hidden);
+		Assert.Equal ("slot_icons/anvil.png", F (slot.uvFrame, "filename"));
+	}
+
+	[Fact]
 	public void AnOfferBeyondTheBalanceOpensTheNotEnoughCoinsDialog () {
 		Menu (100);
 		OfferScreen offer = Buy (Offer.Create ().SetCategory (Offer.ProductCategory.LAST_RESORT).SetBasePrice (300), "Last Resort offer");

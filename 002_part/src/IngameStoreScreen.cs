@@ -2388,8 +2388,8 @@ public class IngameStoreScreen : MonoBehaviour
 
             foreach (var item in StoreInfo.Get().cannonInfo.items)
             {
-                // Cannon offers only pick VOID cannons at or below the level-based price ceiling.
-                if (item.Value.status == BuyStatus.VOID && item.Value.price <= minPrice)
+                // Cannon offers only pick cannons not bought yet (LOCKED) at or below the level-based price ceiling.
+                if (item.Value.status == BuyStatus.LOCKED && item.Value.price <= minPrice)
                     cannonsPricesRange.Add(item.Value);
             }
             if (cannonsPricesRange.Count >= 1)

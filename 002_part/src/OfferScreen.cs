@@ -497,6 +497,7 @@ public partial class OfferScreen : MonoBehaviour
                     {
                         var newPowerup = (GameObject)Instantiate(GameControl.instance.GetPowerupById(Offer.Item.id));
                         GameControl.instance.powerupQueue[iqueue] = newPowerup.GetComponent<PowerupBase>();
+                        GameControl.instance.hud.UpdatePowerups(GameControl.instance.powerupQueue);
                     }
                     return;
                 }
