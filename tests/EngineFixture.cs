@@ -28,6 +28,15 @@ public abstract class GameTest : IDisposable {
 		Assert.Empty (exceptions);
 	}
 
+	/// The store opens now and then with the offer of a cannon not bought yet: the player closes it.
+	protected static void CloseOffers () {
+		foreach (OfferScreen offer in UnityEngine.Object.FindObjectsOfType<OfferScreen> ()) {
+			UnityEngine.Object.Destroy (offer.gameObject);
+			UIToolkit.ReleaseTouches ();
+		}
+		Engine.Frame ();
+	}
+
 	static void Static (System.Type type, string field, object value) {
 		type.GetField (field, BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, value);
 	}

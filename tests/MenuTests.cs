@@ -264,6 +264,7 @@ public class MenuTests : GameTest {
 	public void StoreOpensFromTheMenuAndGoesBack () {
 		UIBundleGroup group = Boot ();
 		Tap (StoreButton);
+		CloseOffers ();
 		Assert.Equal ("IngameStore", group.EnabledTag);
 		Assert.True (Shown (Find<IngameStoreScreen> ()));
 

@@ -47,6 +47,7 @@ public class StoreTests : GameTest {
 	void Open (int coins) {
 		Menu (coins);
 		Tap (Find (UnityEngine.Object.FindObjectOfType<MainMenuScript> (), "but_store.png"));
+		CloseOffers ();
 		store = IngameStoreScreen.instance;
 	}
 
@@ -161,6 +162,7 @@ public class StoreTests : GameTest {
 
 		Tap (Find (store, "back.png"));
 		Tap (Find (UnityEngine.Object.FindObjectOfType<MainMenuScript> (), "but_store.png"));
+		CloseOffers ();
 		Assert.Equal ("75", Text (Powerup (3), "priceTag"));
 	}
 
