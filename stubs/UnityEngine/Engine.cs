@@ -82,7 +82,6 @@ namespace UnityEngine {
 			Screen.height = 768;
 			Input.Reset ();
 			Application.loadedLevelName = null;
-			Application.loadedLevel = -1;
 			fixedAccumulator = 0;
 			Logged = null;
 		}
@@ -250,7 +249,6 @@ namespace UnityEngine {
 					foreach (GameObject go in objects.ToArray ())
 						if (go && go.transform.parentRaw == null && !go.dontDestroyOnLoad) DestroyNow (go);
 					Application.loadedLevelName = name;
-					Application.loadedLevel = sceneOrder.IndexOf (name);
 				}
 				if (!scenes.ContainsKey (name)) {
 					Debug.LogError ("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");

@@ -69,7 +69,7 @@ namespace UnityEngine {
 	}
 
 	public class ConstantForce : Behaviour {
-		public Vector3 force, relativeForce;
+		public Vector3 force;
 	}
 
 	public struct RaycastHit {
@@ -81,7 +81,6 @@ namespace UnityEngine {
 
 	public struct ContactPoint {
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision {
@@ -176,7 +175,7 @@ namespace UnityEngine {
 				if (body.isKinematic) continue;
 				if (body.useGravity) body.velocity += gravity * dt;
 				ConstantForce push = body.GetComponent<ConstantForce> ();
-				if (push != null && push.enabled) body.velocity += (push.force + body.transform.TransformDirection (push.relativeForce)) / body.mass * dt;
+				if (push != null && push.enabled) body.velocity += push.force / body.mass * dt;
 				if (body.drag > 0) body.velocity *= Mathf.Clamp01 (1 - body.drag * dt);
 				body.position += body.velocity * dt;
 				if (!body.freezeRotation && body.angularVelocity != Vector3.zero)
@@ -243,7 +242,7 @@ namespace UnityEngine {
 		static Collision Contact (Collider other, Collider self, Vector3 relativeVelocity) {
 			Bounds o = other.bounds, s = self.bounds;
 			Vector3 point = o.ClosestPoint (s.center);
-			var contact = new ContactPoint { point = point, normal = (s.center - point).normalized, thisCollider = self, otherCollider = other };
+			var contact = new ContactPoint { point = point, normal = (s.center - point).normalized };
 			return new Collision { collider = other, relativeVelocity = relativeVelocity, contacts = new[] { contact } };
 		}
 

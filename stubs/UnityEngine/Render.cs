@@ -282,13 +282,12 @@ namespace UnityEngine {
 			foreach (AnimationState s in states.ToArray ()) {
 				if (!s.enabled || Time.time < s.startedAt || s.clip.events.Count == 0) continue;
 				bool loops = Loops (s);
-				float length = s.clip.length, to = loops ? s.time : Mathf.Clamp (s.time, 0, length);
-				float lo = Mathf.Min (s.sentTo, to), hi = Mathf.Max (s.sentTo, to);
+				float length = s.clip.length, from = s.sentTo, to = loops ? s.time : Mathf.Clamp (s.time, 0, length);
 				s.sentTo = to;
 				var due = new List<KeyValuePair<float, string>> ();
-				for (float loop = loops ? (float)Math.Floor (Mathf.Max (lo, 0) / length) * length : 0; loop <= hi; loop += loops ? length : float.PositiveInfinity)
+				for (float loop = loops ? (float)Math.Floor (Mathf.Max (from, 0) / length) * length : 0; loop <= to; loop += loops ? length : float.PositiveInfinity)
 					foreach (AnimationEvent e in s.clip.events)
-						if (lo < loop + e.time && loop + e.time <= hi) due.Add (new KeyValuePair<float, string> (loop + e.time, e.functionName));
+						if (from < loop + e.time && loop + e.time <= to) due.Add (new KeyValuePair<float, string> (loop + e.time, e.functionName));
 				foreach (var e in due.OrderBy (d => d.Key)) {
 					if (!this) return;
 					gameObject.SendMessage (e.Value);
@@ -301,15 +300,14 @@ namespace UnityEngine {
 
 	// Projects through a perspective camera of its field of view onto the Screen's size.
 	public class Camera : Behaviour {
-		public float fieldOfView = 60, orthographicSize = 5;
-		public bool orthographic;
+		public float fieldOfView = 60;
 
 		public static Camera main {
 			get { return Object.FindObjectsOfType<Camera> ().FirstOrDefault (c => c.enabled && c.CompareTag ("MainCamera")); }
 		}
 
-		public static Camera current { get; private set; }
-		public static void SetupCurrent (Camera c) { current = c; }
+		// The camera that renders is not simulated.
+		public static void SetupCurrent (Camera c) {}
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -317,7 +315,7 @@ namespace UnityEngine {
 
 		public Vector3 WorldToScreenPoint (Vector3 p) {
 			Vector3 v = Quaternion.Inverse (transform.rotation) * (p - transform.position);
-			float hy = orthographic ? orthographicSize : v.z * Tan;
+			float hy = v.z * Tan;
 			float hx = hy * aspect;
 			return new Vector3 ((v.x / hx + 1) * 0.5f * Screen.width, (v.y / hy + 1) * 0.5f * Screen.height, v.z);
 		}

@@ -111,7 +111,6 @@ namespace UnityEngine {
 	public static class Application {
 		public static int targetFrameRate = -1;
 		public static string loadedLevelName { get; internal set; }
-		public static int loadedLevel { get; internal set; }
 
 		public static void LoadLevel (string name) { Engine.LoadLevel (name, false, null); }
 		public static void LoadLevelAdditive (string name) { Engine.LoadLevel (name, true, null); }
