@@ -36,7 +36,7 @@ public class MissionTests : GameTest {
 	static TimeSpan UntilMidnight { get { return DateTime.UtcNow.Date.AddDays (1) - DateTime.UtcNow; } }
 
 	/// Runs frames until the time request has its answer (or fails).
-	static void AwaitAnswer (MissionsControl m) {
+	internal static void AwaitAnswer (MissionsControl m) {
 		for (int i = 0; i < 500 && Field<bool> (m, "_updatingTime"); i++) {
 			Thread.Sleep (10);
 			Engine.Frame ();

@@ -232,7 +232,7 @@ public class PowerupTests : GameTest {
 	[Fact]
 	public void ADailyTokenCountsTowardTheDailyMission () {
 		GameControl game = LevelTests.LoadLevel ();
-		RunUntil (() => MissionsControl.Instance.HasDailyMissionAvailable, 5);
+		MissionTests.AwaitAnswer (MissionsControl.Instance);
 		Assert.True (game.PowerupCollected (game.dailyTokenPowerup, game.cannon.gameObject));
 		Assert.Equal (1, MissionsControl.Instance.DailyTokens);
 	}
