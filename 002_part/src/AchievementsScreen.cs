@@ -299,8 +299,9 @@ public class AchievementsScreen : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Drives the list from an IMGUI scrollbar plus the mouse wheel every GUI event. The scrollbar
-	/// works in negated scroll positions, and one wheel unit moves 200 pixels.
+	/// Drives the list from an IMGUI scrollbar every GUI event, plus the mouse wheel once a frame, on
+	/// the repaint. The scrollbar works in negated scroll positions, and one wheel unit moves 200
+	/// pixels.
 	/// </summary>
 	private void OnGUI()
 	{
@@ -310,7 +311,7 @@ public class AchievementsScreen : MonoBehaviour {
 			// OnGUI alive until then.
 			vScrollbarValue = GUI.VerticalScrollbar(new Rect(Screen.width - valorX, 170, 100, Screen.height - 250), -_achievementsScroll.ScrollPosition, 100.0F, 0.0F, _achievementsScroll.ContentSize.y);
 			int scroll = (int) (vScrollbarValue*-1);
-			int rollPosition = (int)(Input.GetAxis("Mouse ScrollWheel")*200);
+			int rollPosition = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel")*200) : 0;
 			scroll+=rollPosition;
 		    _achievementsScroll.scrollTo(scroll);
 		}

@@ -71,10 +71,11 @@ public class BombThrower : MonoBehaviour {
 	}
 	
 	private IEnumerator DestroyCrt () {
+		// The dropped bomb is destroyed after 3 s, not a newer one created meanwhile.
+		GameObject bomb = instancedBomb;
 		yield return StartCoroutine (Clk.WaitSeconds (3));
-		// Destroys whichever bomb is held after 3 s, which is a newer one if another was created
-		// meanwhile.
-		Destroy (instancedBomb);
-		instancedBomb = null;
+		Destroy (bomb);
+		if (instancedBomb == bomb)
+			instancedBomb = null;
 	}
 }

@@ -20,12 +20,13 @@ public class BoundingRectangle : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Computed once at Start; moving the corners afterwards does not update Rect.
+	/// Computed once at Start, from the bottom edge up; moving the corners afterwards does not
+	/// update Rect.
 	/// </summary>
 	public void Start()
 	{
 		_rect.x = TopLeft.position.x;
-		_rect.y = TopLeft.position.y;
+		_rect.y = BottomLeft.position.y;
 		// Sizes are absolute, so corner order cannot give a negative size. BottomRight is only
 		// used for drawing.
 		_rect.width = Mathf.Abs(TopRight.position.x - TopLeft.position.x);

@@ -56,6 +56,10 @@ public class BulletTimeControl : MonoBehaviour {
 	/// Do the actual bullet time effect
 	/// </summary>
 	public void DoBulletTime (GameObject enemy, float initialDelay = 0, bool pauseInsteadOfSlow = false, string enemyKey = null, Vector3 additionalCameraOffset = new Vector3()) {
+		// A second call while one is running is dropped before it overwrites the fields the running
+		// one reads.
+		if (DoingBulletTime)
+			return;
 		_enemy = enemy;
 		_originalPosition = enemy.transform.position + Vector3.up;
 		_initialDelay = initialDelay;
@@ -69,8 +73,6 @@ public class BulletTimeControl : MonoBehaviour {
 	/// Do the actual bullet time effect
 	/// </summary>
     public IEnumerator BulletTime () {
-        // A second call while one is running is dropped, though DoBulletTime has already
-        // overwritten the enemy, delay and key fields the running one reads.
         if (DoingBulletTime) {
             yield break;
         }

@@ -51,7 +51,7 @@ public class CameraCutscene : MonoBehaviour {
 		// While the tutorial holds the cutscene, the start is pushed forward each frame so the
 		// sweep does not begin.
 		if (!TutorialControl.instance.CanRunCutsceneCamera ()) {
-			startTime = Time.time + preAnimDelay;
+			startTime = Time.time;
 		}
 
 		float elapsed = Time.time - startTime - preAnimDelay;

@@ -191,8 +191,8 @@ public class CannonballScript : MonoBehaviour {
 			PaintballCannonballScript paintball = GetComponent<PaintballCannonballScript>();
 			if (paintball != null) {
 				newSmoke.GetComponent<ParticleSystem>().startColor = paintball.Color;
-				newSmoke.AddComponent<DestroyAfterTimeout>().timeout = 1.5f;
 			}
+			newSmoke.AddComponent<DestroyAfterTimeout>().timeout = 1.5f;
 		}
 		// The trail stays a child of the ball, so it goes inactive with it. The calls below act on
 		// the trail only where it is still active.

@@ -208,6 +208,10 @@ public class ChickenScript : MonoBehaviour {
 	/// Crosshair is not a child of the bird, so it must be destroyed explicitly.
 	/// </summary>
 	private void OnDestroy () {
+		// A claim left by a bird that never exploded on its target is given back.
+		if (target != null) {
+			target.GetComponent<EnemyBase>().trackedByChicken = false;
+		}
 		Destroy (crosshair);
 		crosshair = null;
 	}

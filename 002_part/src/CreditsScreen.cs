@@ -178,7 +178,8 @@ public class CreditsScreen : MonoBehaviour {
 			// The cast to int happens before the negation here, so the fraction is truncated
 			// first.
 			int scroll = (int) vScrollbarValue*-1;
-			int rollPosition = (int)(Input.GetAxis("Mouse ScrollWheel")*200);
+			// The wheel is applied on the repaint, once a frame, not on each GUI event.
+			int rollPosition = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel")*200) : 0;
 			scroll+=rollPosition;
 			_creditsScroll.scrollTo(scroll);
 		}

@@ -783,9 +783,9 @@ public class EnemyBase : MonoBehaviour
 				life--;
 			}
 			SendMessage("MsgEnemyHurt", this, SendMessageOptions.DontRequireReceiver);
-			// life is tested for exactly 0. If life was already 0 or less before a plain hit, the
-			// decrement goes negative and this enemy never dies from hits.
-			if (life == 0)
+			// A flaming ball sets life to 0 before the plain decrement takes it below, so any life of
+			// 0 or less kills.
+			if (life <= 0)
 			{
 				_cannonballThatKilledThisEnemy = component;
 				TutorialControl.instance.OnEnemyKilled();

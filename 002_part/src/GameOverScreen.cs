@@ -602,8 +602,7 @@ public class GameOverScreen : MonoBehaviour
 			}
 			
 			// Hides and disables all of the overlay's toolkits before touches are released.
-			// RewardsPowerupsToolkit and RewardsThemeToolkit are not part of this line.
-			this.RewardsNotifierCannonsToolkit.renderer.enabled = this.RewardsNotifierCannonsToolkit.enabled = this.RewardsNotifierDimboToolkit.renderer.enabled = this.RewardsNotifierDimboToolkit.enabled = this.RewardsNotifierToolkit.renderer.enabled = RewardsNotifierToolkit.enabled = false;
+			this.RewardsPowerupsToolkit.renderer.enabled = this.RewardsPowerupsToolkit.enabled = this.RewardsThemeToolkit.renderer.enabled = this.RewardsThemeToolkit.enabled = this.RewardsNotifierCannonsToolkit.renderer.enabled = this.RewardsNotifierCannonsToolkit.enabled = this.RewardsNotifierDimboToolkit.renderer.enabled = this.RewardsNotifierDimboToolkit.enabled = this.RewardsNotifierToolkit.renderer.enabled = RewardsNotifierToolkit.enabled = false;
 			UIToolkit.ReleaseTouches();
 		}
 		

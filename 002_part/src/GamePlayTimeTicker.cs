@@ -15,7 +15,8 @@ public class GamePlayTimeTicker : MonoBehaviour
     void Awake()
     {
         _lastCheckTime = Time.time;
-        _initialTime = PlayerPrefs.GetInt("GamePlayTime");
+        // The saved total already holds the time played since startup in this session.
+        _initialTime = PlayerPrefs.GetInt("GamePlayTime") - Time.realtimeSinceStartup;
     }
 
     // Update is called once per frame

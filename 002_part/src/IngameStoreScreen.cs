@@ -90,6 +90,7 @@ public class IngameStoreScreen : MonoBehaviour
     private UISprite cannonSelectionGlow;
 
     private int currentSelectedCannonEntry = -1;
+    private int glowingCannonEntry = -1;
 
     private HashSet<UIObject> cannonsTabHide = new HashSet<UIObject>();
     private HashSet<UIObject> powerupsTabHide = new HashSet<UIObject>();
@@ -2287,7 +2288,9 @@ public class IngameStoreScreen : MonoBehaviour
         
         powerupScroll.clipToBounds(true);
         
-        StartCoroutine(glowCard());
+        // The pulse of an earlier show is stopped, so only one runs.
+        StopCoroutine("glowCard");
+        StartCoroutine("glowCard");
         if (GameControl.instance != null)
         {
             text_wave_title.text = Localization.Get("INGAME_STORE_GET_READY").Replace(
@@ -2575,10 +2578,14 @@ public class IngameStoreScreen : MonoBehaviour
 
     private void Update()
     {
-        // Runs every frame and starts a new colour animation on the selected card each time;
-        // balance labels are also rewritten every frame, so values changed elsewhere show without
-        // an explicit refresh.
-        setGlowVisibility(currentSelectedCannonEntry, true);
+        // Starts the colour animation on the selected card once each time the selection changes;
+        // balance labels are rewritten every frame, so values changed elsewhere show without an
+        // explicit refresh.
+        if (glowingCannonEntry != currentSelectedCannonEntry)
+        {
+            glowingCannonEntry = currentSelectedCannonEntry;
+            setGlowVisibility(currentSelectedCannonEntry, true);
+        }
         updateLastResortBalance();
         updateCoinBalance();
     }

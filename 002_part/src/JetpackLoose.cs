@@ -76,7 +76,7 @@ public class JetpackLoose : MonoBehaviour
 		Destroy(gameObject.GetComponent<MeshRenderer>());
 		GetComponentInChildren<ParticleSystem>().enableEmission = false;
 		yield return new WaitForSeconds(2.1f);
-		Destroy(ExplosionParticles);
+		Destroy(ExplosionParticles.gameObject);
 		Destroy(gameObject);
 	}
 }

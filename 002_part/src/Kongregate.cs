@@ -18,6 +18,9 @@ public class Kongregate:MonoBehaviour
     private static uint userId = 0;
 
 	bool podeSalvar;
+	// Done once the record query has answered; false where it failed for another reason than
+	// there being no record (the network), so this device's progress is neither reset nor saved.
+	System.Threading.Tasks.Task<bool> userLoaded;
     public Kongregate()
     {
 		
@@ -115,8 +118,13 @@ public class Kongregate:MonoBehaviour
 		var query = ParseObject.GetQuery("BootCamp")
 			.WhereEqualTo("userId",userId);
 
-		query.FirstAsync ().ContinueWith (t => {
+		userLoaded = query.FirstAsync ().ContinueWith (t => {
+			if (t.IsFaulted) {
+				ParseException e = t.Exception.InnerException as ParseException;
+				return e != null && e.Code == ParseException.ErrorCode.ObjectNotFound;
+			}
 			user = t.Result;
+			return true;
 		});
 		
 		StartCoroutine(waitLoad());
@@ -125,8 +133,11 @@ public class Kongregate:MonoBehaviour
 	
 	IEnumerator waitLoad(){	
 		
-		
-		yield return new WaitForSeconds(1f);
+		// The server's answer is waited for, however long it takes.
+		while (!userLoaded.IsCompleted)
+			yield return null;
+		if (!userLoaded.Result)
+			yield break;
 		if (user!=null){
 			opcao=1;
 		}

@@ -148,6 +148,7 @@ public class MessageScreen : MonoBehaviour
 			this.init();
 				
 		this.toolkit.gameObject.SetActive(true);										
+		DimboToolkit.gameObject.SetActive(true);
 		// Touches are blocked outside this toolkit while the dialog is up, and released only after
 		// the close button ends the wait loop.
 		UIToolkit.BlockTouches (toolkit);
@@ -161,6 +162,7 @@ public class MessageScreen : MonoBehaviour
 			yield return 0;
 	
 		this.toolkit.gameObject.SetActive(false);							
+		DimboToolkit.gameObject.SetActive(false);
 		UIToolkit.ReleaseTouches ();
 	}
 }

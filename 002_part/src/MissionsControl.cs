@@ -993,7 +993,8 @@ public class MissionsControl : MonoBehaviour {
 		// alternative coin amount. This mutates the shared reward entry in MissionList, so later
 		// reads of that mission see Coins with no modifier.
 		if (reward.Type == MissionReward.RewardType.RunnersWikiUnlock && PlayerPrefs.GetInt("unlockRunnersWiki", 0) == 1 ||
-			reward.Type == MissionReward.RewardType.CannonUnlock && PlayerPrefs.GetInt("unlockCannon_" + reward.Modifier, 0) == 1) {
+			reward.Type == MissionReward.RewardType.CannonUnlock && PlayerPrefs.GetInt("unlockCannon_" + reward.Modifier, 0) == 1 ||
+			reward.Type == MissionReward.RewardType.ThemeUnlock && PlayerPrefs.GetInt("unlockLevel_" + reward.Modifier, 0) == 1) {
 				reward.Type = MissionReward.RewardType.Coins;
 				reward.Modifier = string.Empty;
 		}

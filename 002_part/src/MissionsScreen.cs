@@ -125,8 +125,6 @@ public class MissionsScreen : MonoBehaviour
             accountText.updateText();
             accountText.pixelsFromCenter(5, 0);
 
-            // The message text is not in the destroy list in hideConfirmationMessage, so it stays
-            // after the prompt closes.
             UIText confirmationMessageText = font4.addTextInstance(message, 0, 0);
             confirmationMessageText.lineWrapWidth = 370f;
             confirmationMessageText.alignMode = UIText.AlignMode.center;
@@ -146,6 +144,7 @@ public class MissionsScreen : MonoBehaviour
                 cancelText.destroy();
                 okButton.destroy();
                 accountText.destroy();
+                confirmationMessageText.destroy();
 
                 ConfirmationToolkit.renderer.enabled = ConfirmationDimboToolkit.renderer.enabled = false;
             };

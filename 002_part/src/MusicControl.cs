@@ -44,8 +44,8 @@ public class MusicControl : MonoBehaviour
     }
     public void StopIngameStoreMusic()
     {
-        if( GameOptions.Get().MusicEnabled )
-            IngameStoreMusicAudioSource.Stop();
+        // Stopped even with music off: it may have been switched off while the store music played.
+        IngameStoreMusicAudioSource.Stop();
     }
 
     public static void UpdateAudioPreferences()

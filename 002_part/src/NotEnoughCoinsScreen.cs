@@ -112,6 +112,7 @@ public class NotEnoughCoinsScreen : MonoBehaviour
             init();
         }
         toolkit.gameObject.SetActive( true );
+        DimboToolkit.gameObject.SetActive( true );
         // The caller passes the shortfall rather than the full price, so this value is shown as it
         // is.
         int missingCoins = coinsRequired;
@@ -133,6 +134,7 @@ public class NotEnoughCoinsScreen : MonoBehaviour
             yield return null;
         }
         toolkit.gameObject.SetActive( false );
+        DimboToolkit.gameObject.SetActive( false );
         UnityEngine.Debug.Log( "Closing not enough coins screen" );
     }
 
@@ -174,8 +176,8 @@ public class NotEnoughCoinsScreen : MonoBehaviour
         _dots.updateText();
 
         // The dots coroutine starts while _dots is visible and keeps running until
-        // HideMessageScreen hides it.
-        StartCoroutine( AnimateDots() );
+        // HideMessageScreen stops it.
+        StartCoroutine( "AnimateDots" );
 
         _message.text = message;
         _message.updateText();
@@ -186,7 +188,7 @@ public class NotEnoughCoinsScreen : MonoBehaviour
         _dots.parent = _message.textSprites[_message.textSprites.Count - 1];
         _dots.pixelsFromBottomRight( 0, -4, UIyAnchor.Bottom, UIxAnchor.Left );
 
-        JiggleButton closeButton = JiggleButton.create(MessageToolkit, "but_close.png");
+        JiggleButton closeButton = _backButton = JiggleButton.create(MessageToolkit, "but_close.png");
         closeButton.parent = _loadingBg;
         closeButton.pixelsFromTopLeft(-10, -10);
         closeButton.onActivate += (but) => {
@@ -200,14 +202,18 @@ public class NotEnoughCoinsScreen : MonoBehaviour
 
     public void HideMessageScreen()
     {
-        // Sprites are hidden before they are destroyed; hiding _dots is also what stops
-        // AnimateDots.
+        // AnimateDots is stopped before the dots are destroyed; sprites are hidden before they are
+        // destroyed.
+        StopCoroutine( "AnimateDots" );
         _overlayLoading.visible = false;
         _overlayLoading.destroy();
         _loadingBg.visible = false;
         _dots.visible = false;
+        _message.visible = false;
         _loadingBg.destroy();
         _dots.destroy();
+        _message.destroy();
+        _backButton.destroy();
         UIToolkit.ReleaseTouches();
     }
     

@@ -11,12 +11,14 @@ public class ObjectPool
 	public GameObject[] pool;
 	public GameObject[] upgradedPool;
 	private int[] poolAge;
+	private int[] upgradedPoolAge;
 	private int generation = 0;
 	public void Initialize (int size, GameObject prefab, GameObject upgradedPrefab = null)
     {
 		pool = new GameObject[size];
         upgradedPool = new GameObject[size];
         poolAge = new int[size];
+        upgradedPoolAge = new int[size];
         if (upgradedPrefab != null)
         {
             upgradedPool = new GameObject[size];
@@ -51,8 +53,10 @@ public class ObjectPool
             {
                 upgradedPrefab = prefab;
             }
+            Object.Destroy(upgradedPool[i]);
             upgradedPool[i] = Object.Instantiate(upgradedPrefab) as GameObject;
             upgradedPool[i].SetActive(false);
+            upgradedPoolAge[i] = 0;
         }
     }
 
@@ -62,6 +66,8 @@ public class ObjectPool
 	/// </summary>
 	public GameObject GetInstanceFromPool(bool upgraded = false)
     {
+		// Each pool keeps its own ages, so the oldest handout is looked up in the pool asked for.
+		int[] poolAge = upgraded ? upgradedPoolAge : this.poolAge;
 		int oldest = poolAge[0];
 		int index = 0;
 		// The age search only covers slots before the first free one, since the loop stops there.

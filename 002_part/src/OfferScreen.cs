@@ -341,12 +341,12 @@ public partial class OfferScreen : MonoBehaviour
         UISprite relatedStar = null;
         UIAnimation lastBackgroundStarAnim = null;
 
-        // Three stars are drawn; star i is lit when the upgrade level is at least i, so level 0
-        // already lights the first star.
+        // Three stars are drawn; star i is lit when the upgrade level is above i, so level 0
+        // lights none and the first star glows as the next level.
         for (int i = 0; i < 3; i++)
         {
             // Create background star (always drawn)
-            UISprite star = ButtonToolkit.addSprite(StoreInfo.Get().GetCannonUpgradeLevel(Offer.Item.id) >= i ? "star_upgrade.png" : "star_off_upgrade.png", 0, 0);
+            UISprite star = ButtonToolkit.addSprite(StoreInfo.Get().GetCannonUpgradeLevel(Offer.Item.id) > i ? "star_upgrade.png" : "star_off_upgrade.png", 0, 0);
             star.pixelsFromCenter(55, -14 + (i * 14));
 
             // Check if this star can glow (it is bought but not applied yet)

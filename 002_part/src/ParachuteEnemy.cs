@@ -22,6 +22,9 @@ public class ParachuteEnemy : MonoBehaviour
 	IEnumerator MsgEnemyLanded(EnemyScript enemy)	
 	{
 		var anim = animation;
+		// Set as soon as the landing starts, so a hit during the landing clip is a normal hit and
+		// does not start the landing again.
+		landed = true;
 		
 		Destroy(GetComponent<FixedJoint>());
 		Destroy(GetComponent<ConstantForce>());
@@ -44,7 +47,6 @@ public class ParachuteEnemy : MonoBehaviour
 
 		do yield return StartCoroutine( Clk.WaitFrame() );
 		while (anim.IsPlaying("parachute_land"));
-		landed = true;
 		enemy.speedMultiplier = 1f;
 	}
 	

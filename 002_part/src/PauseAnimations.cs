@@ -16,6 +16,8 @@ public class PauseAnimations : MonoBehaviour
 
 		n = 0;
 		foreach (AnimationState animState in anim) {
+			if ( animState == null )
+				continue;
 			animationSpeeds[n++] = animState.speed;
 			animState.speed = 0;
 		}

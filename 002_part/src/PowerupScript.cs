@@ -49,7 +49,7 @@ public class PowerupScript: MonoBehaviour {
 			rigidbody.AddForce(Vector3.up * Time.deltaTime * dy, ForceMode.Acceleration);
 		} else {
 			var dv = 10f - rigidbody.velocity.y;
-			if (diff < 0f) dv = -dv;
+			if (diff < 0f) dv = -10f - rigidbody.velocity.y;
 			
 			rigidbody.AddForce(Vector3.up * Time.deltaTime * dv * 300f, ForceMode.Acceleration);
 		}

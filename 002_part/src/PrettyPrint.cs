@@ -63,7 +63,7 @@ public class PrettyPrint : Object
     }
 
     /// <summary>
-    /// Scalars inside a list are never appended; only nested dictionaries and lists produce output.
+    /// Nested dictionaries and lists are written as blocks, scalars one a line.
     /// </summary>
     public static void addListToString(StringBuilder builder, List<object>  list)
     {
@@ -80,6 +80,10 @@ public class PrettyPrint : Object
                 builder.Append("   [ ");
                 addListToString(builder, (List<object>)o);
                 builder.Append("     ],\n");
+            }
+            else
+            {
+                builder.AppendFormat("    {0},\n", o);
             }
         }
     }

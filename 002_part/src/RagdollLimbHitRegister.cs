@@ -15,7 +15,8 @@ public class RagdollLimbHitRegister : MonoBehaviour {
 		while (foundEnemy == null && endTransform != null)
 		{
 			endTransform = endTransform.parent;
-			foundEnemy = endTransform.GetComponent<EnemyBase>();
+			if (endTransform != null)
+				foundEnemy = endTransform.GetComponent<EnemyBase>();
 		}
 		if (endTransform == null)
 		{

@@ -422,9 +422,10 @@ public class RunnerWikiScreen : MonoBehaviour
 		vScrollbarValue = GUI.VerticalScrollbar(new Rect(Screen.width-valorX, 210f, 100f, Screen.height - 250), -_runnersScroll.ScrollPosition, 100, 10, _runnersScroll.ContentSize.y);
 
 	    // The scrollbar works on the negated scroll position, so its value is negated back; the
-	    // wheel adds 200 units per axis step, e.g. an axis of 0.1 scrolls 20.
+	    // wheel adds 200 units per axis step, e.g. an axis of 0.1 scrolls 20, once a frame, on the
+	    // repaint.
 	    int Idx = (int)vScrollbarValue * -1;
-	    int mouseScroll = (int)(Input.GetAxis("Mouse ScrollWheel") * 200f);
+	    int mouseScroll = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel") * 200f) : 0;
 
         Idx = Idx + mouseScroll;
 

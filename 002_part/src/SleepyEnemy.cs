@@ -129,6 +129,7 @@ public class SleepyEnemy : MonoBehaviour
 		detachZzz();
 		if (sleeping)
 		{
+			sleeping = false;
 			cannon.isSleepy = false;
 			GameControl.instance.cannon.NumControlSlowers--;
 		}

@@ -7,7 +7,13 @@ using System.Threading.Tasks;
 
 namespace Parse {
 	public class ParseException : Exception {
-		public ParseException (string message) : base (message) {}
+		public enum ErrorCode { ObjectNotFound = 101 }
+
+		public ParseException (ErrorCode code, string message) : base (message) {
+			Code = code;
+		}
+
+		public ErrorCode Code { get; private set; }
 	}
 
 	public class ParseObject {
@@ -111,7 +117,7 @@ namespace Parse {
 		// No match faults the task, as the SDK does.
 		public Task<T> FirstAsync () {
 			T found = ParseObject.FindFirst<T> (className, conditions);
-			if (found == null) return Task.FromException<T> (new ParseException ("No results matched the query."));
+			if (found == null) return Task.FromException<T> (new ParseException (ParseException.ErrorCode.ObjectNotFound, "No results matched the query."));
 			return Task.FromResult (found);
 		}
 	}

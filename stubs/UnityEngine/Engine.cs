@@ -121,6 +121,7 @@ namespace UnityEngine {
 			ResumeCoroutines (null);
 			foreach (Animation a in Object.FindObjectsOfType<Animation> ()) if (a.enabled) a.SendEvents ();
 			ForEach (b => b.Call ("LateUpdate"));
+			Event.current = new Event { type = EventType.Repaint };
 			ForEach (b => b.Call ("OnGUI"));
 			Render ();
 			ResumeCoroutines (typeof (WaitForEndOfFrame));

@@ -327,6 +327,14 @@ namespace UnityEngine {
 		public static void DrawWireSphere (Vector3 center, float radius) {}
 	}
 
+	// The GUI event OnGUI runs for: the engine calls OnGUI once a frame, for the repaint.
+	public enum EventType { Repaint }
+
+	public class Event {
+		public static Event current { get; internal set; }
+		public EventType type;
+	}
+
 	public static class GUI {
 		public static float VerticalScrollbar (Rect position, float value, float size, float top, float bottom) { return value; }
 		public static float HorizontalScrollbar (Rect position, float value, float size, float left, float right) { return value; }
