@@ -2288,9 +2288,10 @@ public class IngameStoreScreen : MonoBehaviour
         
         powerupScroll.clipToBounds(true);
         
-        // The pulse of an earlier show is stopped, so only one runs.
+        // The pulse of an earlier show is stopped, so only one runs; the selected card flashes again.
         StopCoroutine("glowCard");
         StartCoroutine("glowCard");
+        glowingCannonEntry = -1;
         if (GameControl.instance != null)
         {
             text_wave_title.text = Localization.Get("INGAME_STORE_GET_READY").Replace(
