@@ -185,5 +185,11 @@ public class HelperTests : GameTest {
 		Assert.Equal (103, PlayerPrefs.GetInt ("GamePlayTime"));
 		Engine.Run (3);
 		Assert.Equal (106, GamePlayTimeTicker.CachedTime);
+
+		// A new scene's ticker goes on from the saved total: the time since startup is in it already.
+		Object.Destroy (GameObject.Find ("ticker"));
+		Engine.Build (() => new GameObject ("ticker").AddComponent<GamePlayTimeTicker> ());
+		Engine.Run (4);
+		Assert.Equal (109, GamePlayTimeTicker.CachedTime);
 	}
 }

@@ -238,6 +238,20 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
+	public void ClosingTheGameOversMissionRewardsHidesTheirIconsToo () {
+		PlayerPrefs.SetInt ("CurrentMissionIndex", 4); // pays coins and the pirates theme
+		GameControl game = LoadLevel ();
+		foreach (MissionsControl.ObjectiveDefinition o in MissionsControl.Instance.CurrentMission.Objectives) o.ForceCompletion ();
+		RunUntil (() => game.lives == 0);
+		GameOverScreen over = game.gameOverScreen;
+		RunUntil (() => Buttons (over, "but_close.png").Length == 1, 10);
+		Tap (Buttons (over, "but_close.png").Single ());
+		Assert.True (over._shown);
+		Assert.False (over.RewardsThemeToolkit.enabled || over.RewardsThemeToolkit.renderer.enabled);
+		Assert.False (over.RewardsPowerupsToolkit.enabled || over.RewardsPowerupsToolkit.renderer.enabled);
+	}
+
+	[Fact]
 	public void PPausesTheGameItsMusicAndTheClipsAndResumesThem () {
 		GameControl game = LoadLevel ();
 		FirstWave (game, 5, 1);
@@ -287,6 +301,8 @@ public class LevelTests : GameTest {
 		Assert.False (game.cannon.isSleepy);
 		Assert.Equal (0, game.cannon.NumControlSlowers);
 		Assert.Equal (4, game.cannon.sensibilidade);
+		Engine.Run (10); // past its wake time (the kill's close-up slows time a while): a dead sleeper does not wake
+		Assert.Equal (0, game.cannon.NumControlSlowers);
 	}
 
 	[Fact]
@@ -335,7 +351,16 @@ public class LevelTests : GameTest {
 		RunUntil (() => chute.transform.parent == null);
 		Assert.Equal (0.1f, second.speedMultiplier);
 		Assert.NotNull (chute.GetComponent<Parachute> ());
-		Engine.Run (1);
+		// A hit while it lands takes one life of two and does not land it again.
+		Press (KeyCode.Space);
+		GameObject ball = GameObject.FindGameObjectWithTag ("cannonball");
+		ball.transform.position = second.transform.position + Vector3.up * 2.6f;
+		ball.rigidbody.velocity = Vector3.down * 20;
+		Engine.Run (0.3f);
+		Assert.True (second.alive);
+		Assert.Equal (1, second.life);
+		Assert.Single (chute.GetComponents<Parachute> ());
+		Engine.Run (4); // dizzy for three seconds, then on its way
 		Assert.Equal (1, second.speedMultiplier);
 		Assert.Equal (-0.25f, second.transform.position.y, 2);
 		Assert.InRange (second.rigidbody.velocity.x, -5.1f, -4);
@@ -478,6 +503,22 @@ public class LevelTests : GameTest {
 	}
 
 	[Fact]
+	public void ATipAskedForDuringTheLastKillsSlowMotionLeavesItToRestoreThePhysicsStep () {
+		GameControl game = LoadLevel ();
+		BulletTimeControl tips = game.GetComponent<BulletTimeControl> ();
+		float step = Time.fixedDeltaTime;
+		RunUntil (() => Runners ().Length == 1);
+		GameObject runner = Runners ()[0].gameObject;
+		tips.DoBulletTime (runner); // the last kill's slow motion
+		Engine.Frame ();
+		tips.DoBulletTime (runner, 0, true, "NORMALENEMY"); // a tip, paused
+		Engine.Run (15); // long enough even for a tip's texts, which slow motion stretches fivefold
+		Press (KeyCode.Space);
+		RunUntil (() => !tips.DoingBulletTime, 5);
+		Assert.Equal (step, Time.fixedDeltaTime);
+	}
+
+	[Fact]
 	public void AfterAWaveTheNextIsAnnouncedAndEveryThirdTheStoreOpensToItsOwnMusic () {
 		GameControl game = LoadLevel ();
 		// Ten uses of the cannon make the store offer its upgrade (else it may offer a cannon).
@@ -505,7 +546,12 @@ public class LevelTests : GameTest {
 
 		Engine.Run (0.5f);
 		Tap (Buttons (Object.FindObjectOfType<OfferScreen> (), "but_close.png").Single ());
+		// Music switched off while the store's plays: leaving the store silences it; on again, the
+		// game's comes back.
+		GameOptions.Get ().MusicEnabled = false;
 		Tap (Buttons (game.IngameStoreScreen, "play.png").Single ());
+		Assert.False (music.IngameStoreMusicAudioSource.isPlaying);
+		GameOptions.Get ().MusicEnabled = true;
 		RunUntil (() => !PauseControl.instance.gamePaused, 5);
 		Assert.True (music.GameMusicAudioSource.isPlaying && !music.IngameStoreMusicAudioSource.isPlaying);
 		RunUntil (() => game.wave == 4, 5);

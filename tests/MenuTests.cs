@@ -160,6 +160,7 @@ public class MenuTests : GameTest {
 		Assert.Equal ("Options", group.EnabledTag);
 		Tap (MessageClose);
 		Assert.False (Shown (message));
+		Assert.False (message.DimboToolkit.gameObject.activeSelf); // the text toolkit goes with the dialog
 		Tap (Back);
 		Assert.Equal ("MainMenu", group.EnabledTag);
 	}

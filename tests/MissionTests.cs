@@ -210,6 +210,14 @@ public class MissionTests : GameTest {
 		Assert.Equal (BuyStatus.UNLOCKED, store.levelInfo.items["pirates"].status);
 		Assert.Equal (6, m.Level);
 		Assert.Same (MissionsControl.MissionList[5], m.CurrentMission);
+
+		// A theme already owned is paid as its coins, as owned cannons are.
+		PlayerPrefs.SetInt ("unlockLevel_medieval", 1);
+		PlayerPrefs.SetInt ("CurrentMissionIndex", 9); // its reward: the medieval theme or 1000 coins
+		UnityEngine.Object.DestroyImmediate (m.gameObject);
+		int coins = store.coinBalance;
+		foreach (MissionsControl.ObjectiveDefinition o in MissionsControl.Instance.CurrentMission.Objectives) o.ForceCompletion ();
+		Assert.Equal (coins + 1000, store.coinBalance);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -86,6 +87,23 @@ public class PowerupTests : GameTest {
 		RunUntil (() => !first.alive, 4);
 		Assert.Equal (1, game.Kills);
 		Assert.Null (Object.FindObjectOfType<ChickenScript> ());
+	}
+
+	[Fact]
+	public void AChickenThatFallsAwayGivesItsRunnerBackToTheNextChicken () {
+		GameControl game = LevelTests.LoadLevel ();
+		Collect (game, "chicken");
+		EnemyScript runner = RunnerAt (30);
+		LevelTests.Press (KeyCode.Return);
+		ChickenScript chicken = Object.FindObjectOfType<ChickenScript> ();
+		RunUntil (() => runner.trackedByChicken, 2);
+		chicken.transform.position += Vector3.down * 40;
+		Engine.Frame ();
+		Assert.True (chicken == null);
+		Assert.False (runner.trackedByChicken);
+		Collect (game, "chicken");
+		LevelTests.Press (KeyCode.Return);
+		RunUntil (() => !runner.alive, 4);
 	}
 
 	[Fact]
@@ -179,12 +197,17 @@ public class PowerupTests : GameTest {
 	[Fact]
 	public void OneHitFrenzySetsTheBallsAflameUnderTheRageOverlayForItsDuration () {
 		GameControl game = LevelTests.LoadLevel ();
+		game.waveController.waves[0].enemies[0].gameObject = 1; // tough runners, two hits each
 		Collect (game, "one_hit_frenzy");
 		Engine.Run (2.5f);
 		Assert.True (game.OneHitFrenzy && game.OneHitOverlay.renderer.enabled);
+		EnemyScript runner = RunnerAt (20);
+		Aim (game, runner.transform.position + Vector3.up, runner.rigidbody.velocity);
 		LevelTests.Press (KeyCode.Space);
 		Assert.True (GameObject.FindGameObjectWithTag ("cannonball").GetComponent<CannonballScript> ().flaming);
-		Engine.Run (8);
+		Engine.Run (1);
+		Assert.False (runner.alive); // at one hit
+		Engine.Run (7);
 		Assert.False (game.OneHitFrenzy);
 		Engine.Run (4);
 		Assert.False (game.OneHitOverlay.renderer.enabled);
@@ -281,7 +304,13 @@ public class PowerupTests : GameTest {
 		RunUntil (() => crate.transform.position.y < 1);
 		Engine.Run (3);
 		Assert.InRange (crate.transform.position.y, -0.5f, 1);
-		Assert.InRange (Object.FindObjectOfType<PowerupScript> ().rigidbody.angularVelocity.y, 2.9f, 3);
+		PowerupScript pickup = Object.FindObjectOfType<PowerupScript> ();
+		Assert.InRange (pickup.rigidbody.angularVelocity.y, 2.9f, 3);
+		// One high above its height, falling, is held to its descent speed rather than sped up.
+		pickup.transform.position += Vector3.up * 20;
+		pickup.rigidbody.velocity = Vector3.down * 10;
+		Engine.Run (0.5f);
+		Assert.InRange (pickup.rigidbody.velocity.y, -12, 0);
 	}
 
 	[Fact]
@@ -300,6 +329,13 @@ public class PowerupTests : GameTest {
 		Assert.Empty (Object.FindObjectsOfType<AutoDestructParticleSystem> ());
 		Engine.Run (8);
 		Assert.Empty (Object.FindObjectsOfType<ChickenScript> ());
+		// Another cannon's cannonballs replace the old ones in the pool, the upgraded ones too.
+		ObjectPool pool = (ObjectPool)typeof (CannonScript).GetField ("cannonballPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (game.cannon);
+		GameObject[] upgraded = (GameObject[])pool.upgradedPool.Clone ();
+		StoreInfo.Get ().EquipCannon ("paintball");
+		game.cannon.ReinitCannon ();
+		Engine.Frame ();
+		Assert.All (upgraded, ball => Assert.True (ball == null));
 	}
 
 	[Fact]

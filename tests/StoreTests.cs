@@ -164,6 +164,8 @@ public class StoreTests : GameTest {
 		Tap (Find (UnityEngine.Object.FindObjectOfType<MainMenuScript> (), "but_store.png"));
 		CloseOffers ();
 		Assert.Equal ("75", Text (Powerup (3), "priceTag"));
+		Engine.Run (0.2f); // the equipped card flashes again on each show, not held at its start every frame
+		Assert.InRange (((UISprite)F (Cannon (0), "background")).color.a, 0.5f, 1f);
 	}
 
 	[Fact]
@@ -195,8 +197,24 @@ public class StoreTests : GameTest {
 		Assert.Contains ("800", Text (dialog, "_coinMessage"));
 		Tap (Find (dialog, "but_price.png"));
 		Assert.False (dialog.toolkit.gameObject.activeSelf);
+		Assert.False (dialog.DimboToolkit.gameObject.activeSelf); // its title, amount and OK texts go too
 		Assert.Equal (100, Coins);
 		Assert.Equal (BuyStatus.LOCKED, Info.cannonInfo.items["hotrod"].status);
+	}
+
+	[Fact]
+	public void HidingTheMessageOverlayTakesAwayItsTextDotsAndCloseButton () {
+		Menu (0);
+		NotEnoughCoinsScreen dialog = GameObject.Find ("UI").GetComponentsInChildren<NotEnoughCoinsScreen> (true).Single ();
+		dialog.gameObject.SetActive (true); // the overlay's toolkits are children of the dialog's
+		dialog.ShowMessageScreen ("Connecting");
+		Engine.Run (1);
+		dialog.HideMessageScreen ();
+		string dots = Text (dialog, "_dots");
+		Engine.Run (2);
+		Assert.False (((UIText)F (dialog, "_message")).visible);
+		Assert.Equal (dots, Text (dialog, "_dots"));
+		Assert.DoesNotContain ((List<UITouchableSprite>)F (dialog.MessageToolkit, "_touchables"), b => (string)F (b.uvFrame, "filename") == "but_close.png");
 	}
 
 	[Fact]
