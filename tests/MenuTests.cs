@@ -179,6 +179,7 @@ public class MenuTests : GameTest {
 		Tap (Back);
 		Assert.True (Shown (options));
 		Assert.False (Shown (credits));
+		Assert.False (credits.DimboToolkit.gameObject.activeSelf); // the lines go with the credits
 	}
 
 	[Fact]
@@ -229,6 +230,7 @@ public class MenuTests : GameTest {
 		Assert.True (Shown (Find<DailiesScreen> ()));
 		Tap (DialogClose);
 		Assert.False (Shown (Find<DailiesScreen> ()));
+		Assert.False (Find<DailiesScreen> ().DimboToolkit.gameObject.activeSelf);
 
 		Tap (LevelsBack);
 		Assert.Equal ("MainMenu", group.EnabledTag);

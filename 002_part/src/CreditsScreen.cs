@@ -30,6 +30,7 @@ public class CreditsScreen : MonoBehaviour {
 		}
 		
 		toolkit.gameObject.SetActive(true);
+		DimboToolkit.gameObject.SetActive(true);
 		UIToolkit toolkit1 = optionsScreen.GetComponent<OptionsScreen>().toolkit;
 		toolkit1.gameObject.SetActive(false);
 		_creditsScroll.scrollTo(2);
@@ -76,6 +77,7 @@ public class CreditsScreen : MonoBehaviour {
 		back.onActivate += (JiggleButton sender) => {
 			optionsScreen.GetComponent<OptionsScreen>().toolkit.gameObject.SetActive(true);
 			toolkit.gameObject.SetActive(false);
+			DimboToolkit.gameObject.SetActive(false);
 		};
 		back.activationSound = BackButtonSound;
 		// Used by OnGUI to mirror the back button's horizontal inset for the scrollbar.

@@ -154,6 +154,7 @@ public class DailiesScreen : MonoBehaviour {
 		UpdateDailyPrizes();
 		
 		toolkit.gameObject.SetActive(true);
+		DimboToolkit.gameObject.SetActive(true);
 		_background.pixelsFromCenter(0, 0);
 
         runDialog = true;
@@ -162,6 +163,7 @@ public class DailiesScreen : MonoBehaviour {
         }
 		
 		toolkit.gameObject.SetActive(false);
+		DimboToolkit.gameObject.SetActive(false);
 		UIToolkit.ReleaseTouches();
     }
 	

@@ -369,9 +369,10 @@ public class IngameStoreScreen : MonoBehaviour
                     valorPUy + 70, 100, 280), (-powerupScroll.ScrollPosition ), 10.0f, 0.0f, 800f);
 					// The scrollbar works in positive units while the layouts scroll toward
 					// negative positions, so the value is negated both going in and coming out;
-					// the wheel adds 200 per unit of axis and keys add 10.
+					// the wheel adds 200 per unit of axis, once a frame on the repaint, and keys add
+					// 10.
 					var scrollPosV = (int)vScrollbarValue * -1;
-					var scrollDeltaV = (int)(Input.GetAxis("Mouse ScrollWheel") * 200f);
+					var scrollDeltaV = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel") * 200f) : 0;
 					scrollPosV += scrollDeltaV;
 					var controleV = (int)(Input.GetAxis("Vertical") * 10);
 					scrollPosV += controleV;
@@ -383,7 +384,7 @@ public class IngameStoreScreen : MonoBehaviour
                     valorY - 4, 100, 450), (-powerupScroll.ScrollPosition ), 20.0f, 0.0f, 520f);
 					
 					var scrollPosV = (int)vScrollbarValue * -1;
-					var scrollDeltaV = (int)(Input.GetAxis("Mouse ScrollWheel") * 200f);
+					var scrollDeltaV = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel") * 200f) : 0;
 					scrollPosV += scrollDeltaV;
 					var controleV = (int)(Input.GetAxis("Vertical") * 10);
 					scrollPosV += controleV;
@@ -399,7 +400,7 @@ public class IngameStoreScreen : MonoBehaviour
                     300, 100), (-cannonScroll.ScrollPosition ), 150.0f, 0.0f, 8300f);
 
 					var scrollPosH = (int)hScrollbarValue * -1;
-					var scrollDeltaH = (int)(Input.GetAxis("Mouse ScrollWheel") * 200f);
+					var scrollDeltaH = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel") * 200f) : 0;
 					scrollPosH += scrollDeltaH;
 					var controleH = (int)(Input.GetAxis("Horizontal") * 10);
 					// Horizontal keys are subtracted so right-arrow moves the content left and
@@ -412,7 +413,7 @@ public class IngameStoreScreen : MonoBehaviour
 					hScrollbarValue = GUI.HorizontalScrollbar(new Rect (Screen.width/4,
                     Screen.height - 48, 600, 100), (-cannonScroll.ScrollPosition ), 150.0f, 0.0f, 7800f);
 					var scrollPosH = (int)hScrollbarValue * -1;
-					var scrollDeltaH = (int)(Input.GetAxis("Mouse ScrollWheel") * 200f);
+					var scrollDeltaH = Event.current.type == EventType.Repaint ? (int)(Input.GetAxis("Mouse ScrollWheel") * 200f) : 0;
 					scrollPosH += scrollDeltaH;
 					var controleH = (int)(Input.GetAxis("Horizontal") * 10);
 					scrollPosH -= controleH;
