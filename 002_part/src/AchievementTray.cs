@@ -28,15 +28,15 @@ public class AchievementTray : MonoBehaviour
 		icon.parent = background;
 		icon.pixelsFromLeft(10);
 
-		UIFont font = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
-		achievementMessageText = font.addTextInstance(string.Empty, 0, 0);
+		UIFont redFont = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
+		achievementMessageText = redFont.addTextInstance(string.Empty, 0, 0);
 		achievementMessageText.textScale = 0.5f;
 		achievementMessageText.kerningScale = 0.8f;
 		achievementMessageText.parent = background;
 		achievementMessageText.position = new Vector2(56 * pixelDensityMultiplier, 39 * pixelDensityMultiplier);
 
-		UIFont font2 = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
-		achievementHeadline = font2.addTextInstance(string.Empty, 0, 0);
+		UIFont whiteFont = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
+		achievementHeadline = whiteFont.addTextInstance(string.Empty, 0, 0);
 		achievementHeadline.parent = background;
 		achievementHeadline.position = new Vector2(56 * pixelDensityMultiplier, 10 * pixelDensityMultiplier);
 		

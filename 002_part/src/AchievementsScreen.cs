@@ -199,7 +199,7 @@ public class AchievementsScreen : MonoBehaviour {
 		// the end.
 		_achievementsScroll.beginUpdates();
 
-		UIFont dimbo_red2 = new UIFont(DimboToolkit, "dimbo_red","dimbo_red.png");
+		UIFont rowTitleFont = new UIFont(DimboToolkit, "dimbo_red","dimbo_red.png");
 		UIFont dimbo_white = new UIFont(DimboToolkit, "dimbo_white","dimbo_white.png");
 		int i = 0;
 		int completedAchievements = 0;
@@ -217,7 +217,7 @@ public class AchievementsScreen : MonoBehaviour {
 			
 			_lockIcons[pair.Key] = lockIcon;
 			
-			UIText title_text = dimbo_red2.addTextInstance(pair.Value.Name, 0, 0);
+			UIText title_text = rowTitleFont.addTextInstance(pair.Value.Name, 0, 0);
 			title_text.textScale = .5f;
 			title_text.kerningScale = .75f;
 			title_text.updateText();

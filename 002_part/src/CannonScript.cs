@@ -547,15 +547,15 @@ public class CannonScript : MonoBehaviour {
 			instance.rigidbody.AddRelativeForce(new Vector3(0, 1, -1) * 50, ForceMode.VelocityChange);
 
 			// Create Sibling Chickens
-			GameObject copy0 = (GameObject)Object.Instantiate(instance);
-			copy0.GetComponent<ChickenScript>().Squad = true;
-			copy0.transform.position += new Vector3(-10, 0, 0);
-			copy0.rigidbody.AddRelativeForce(new Vector3(0, 1, -1) * 50, ForceMode.VelocityChange);
+			GameObject leftChicken = (GameObject)Object.Instantiate(instance);
+			leftChicken.GetComponent<ChickenScript>().Squad = true;
+			leftChicken.transform.position += new Vector3(-10, 0, 0);
+			leftChicken.rigidbody.AddRelativeForce(new Vector3(0, 1, -1) * 50, ForceMode.VelocityChange);
 
-			GameObject copy1 = (GameObject)Object.Instantiate(instance);
-			copy1.GetComponent<ChickenScript>().Squad = true;
-			copy1.transform.position += new Vector3(10, 0, 0);
-			copy1.rigidbody.AddRelativeForce(new Vector3(0, 1, -1) * 50, ForceMode.VelocityChange);
+			GameObject rightChicken = (GameObject)Object.Instantiate(instance);
+			rightChicken.GetComponent<ChickenScript>().Squad = true;
+			rightChicken.transform.position += new Vector3(10, 0, 0);
+			rightChicken.rigidbody.AddRelativeForce(new Vector3(0, 1, -1) * 50, ForceMode.VelocityChange);
 		} else if (instance.GetComponent<KomodoScript>() != null) {
 			// Reset the Instance, then Spawn Komodo in a nice position!
 			instance.rigidbody.velocity = Vector3.zero;			

@@ -31,8 +31,8 @@ public class CreditsScreen : MonoBehaviour {
 		
 		toolkit.gameObject.SetActive(true);
 		DimboToolkit.gameObject.SetActive(true);
-		UIToolkit toolkit1 = optionsScreen.GetComponent<OptionsScreen>().toolkit;
-		toolkit1.gameObject.SetActive(false);
+		UIToolkit optionsToolkit = optionsScreen.GetComponent<OptionsScreen>().toolkit;
+		optionsToolkit.gameObject.SetActive(false);
 		_creditsScroll.scrollTo(2);
 	}
 	
@@ -55,9 +55,9 @@ public class CreditsScreen : MonoBehaviour {
 	
 	private void AddLine(string line)
 	{
-		UIText name = _lineFont.addTextInstance(line, 0, 0, 1, 1, Color.white, UIText.AlignMode.Center);
-		name.updateText();
-		_creditsScroll.addChild(name);
+		UIText lineText = _lineFont.addTextInstance(line, 0, 0, 1, 1, Color.white, UIText.AlignMode.Center);
+		lineText.updateText();
+		_creditsScroll.addChild(lineText);
 	}
 	
 	/// <summary>

@@ -14,8 +14,8 @@ public class DialogQuad : MonoBehaviour {
 		int resMulti = UIRelative.pixelDensityMultiplier();
 		float pixW = originalImageSize.x * resMulti;
 		float pixH = originalImageSize.y * resMulti;
-		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>() as MeshFilter;
-		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>() as MeshRenderer;
+		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
 		meshRenderer.renderer.sharedMaterial = material;
 		Mesh mesh = meshFilter.mesh;
 		float screenWidth = Screen.width;

@@ -133,56 +133,54 @@ public class EnemyBase : MonoBehaviour
 	{
 		anim = GetComponentInChildren<Animation>();
 		_activePropTheme = null;
-		bool flag = false;
+		bool themeRolled = false;
 		// A theme is picked by walking the cumulative Chance of themes 1..n against one roll.
 		// Theme 0 is the fallback and its own Chance is never read. Example: a roll of 0.7 with
 		// chances 0.5 and 0.3 skips the first (0.7 > 0.5, leaving 0.2) and picks the second.
 		if (PropThemes.Length > 0)
 		{
 			_activePropTheme = PropThemes[0];
-			float num = UnityEngine.Random.Range(0f, 1f);
+			float roll = UnityEngine.Random.Range(0f, 1f);
 			for (int i = 1; i < PropThemes.Length; i++)
 			{
-				if (num <= PropThemes[i].Chance)
+				if (roll <= PropThemes[i].Chance)
 				{
 					_activePropTheme = PropThemes[i];
-					flag = true;
+					themeRolled = true;
 					break;
 				}
-				num -= PropThemes[i].Chance;
+				roll -= PropThemes[i].Chance;
 			}
 		}
-		PropTheme[] propThemes = PropThemes;
-		foreach (PropTheme propTheme in propThemes)
+		foreach (PropTheme propTheme in PropThemes)
 		{
-			bool flag2 = propTheme == _activePropTheme;
-			List<PropList> list = new List<PropList>(propTheme.Slots);
+			bool isActiveTheme = propTheme == _activePropTheme;
+			List<PropList> keptSlots = new List<PropList>(propTheme.Slots);
 			// With no theme rolled, theme 0 shows a random number of its slots, from 0 to all. A
 			// roll equal to the slot count keeps every slot.
-			if (!flag)
+			if (!themeRolled)
 			{
-				int num2 = UnityEngine.Random.Range(0, propTheme.Slots.Length + 1);
-				if (num2 < propTheme.Slots.Length)
+				int keptSlotCount = UnityEngine.Random.Range(0, propTheme.Slots.Length + 1);
+				if (keptSlotCount < propTheme.Slots.Length)
 				{
-					while (list.Count > num2)
+					while (keptSlots.Count > keptSlotCount)
 					{
-						list.RemoveAt(UnityEngine.Random.Range(0, list.Count));
+						keptSlots.RemoveAt(UnityEngine.Random.Range(0, keptSlots.Count));
 					}
 				}
 			}
-			PropList[] slots = propTheme.Slots;
-			foreach (PropList propList in slots)
+			foreach (PropList propList in propTheme.Slots)
 			{
-				int num3 = UnityEngine.Random.Range(0, propList.Props.Length);
+				int shownPropIndex = UnityEngine.Random.Range(0, propList.Props.Length);
 				for (int k = 0; k < propList.Props.Length; k++)
 				{
-					GameObject gameObject = propList.Props[k];
+					GameObject prop = propList.Props[k];
 					// Only one prop per slot is shown, and only in the active theme. Props start
 					// with collider off and kinematic so they ride with the animated body until
 					// the ragdoll frees them.
-					gameObject.SetActive(flag2 && num3 == k && (flag || list.Contains(propList)));
-					gameObject.collider.enabled = false;
-					gameObject.rigidbody.isKinematic = true;
+					prop.SetActive(isActiveTheme && shownPropIndex == k && (themeRolled || keptSlots.Contains(propList)));
+					prop.collider.enabled = false;
+					prop.rigidbody.isKinematic = true;
 				}
 			}
 		}
@@ -190,16 +188,13 @@ public class EnemyBase : MonoBehaviour
 
 	public void DisableAllProps()
 	{
-		PropTheme[] propThemes = PropThemes;
-		foreach (PropTheme propTheme in propThemes)
+		foreach (PropTheme propTheme in PropThemes)
 		{
-			PropList[] slots = propTheme.Slots;
-			foreach (PropList propList in slots)
+			foreach (PropList propList in propTheme.Slots)
 			{
-				GameObject[] props = propList.Props;
-				foreach (GameObject gameObject in props)
+				foreach (GameObject prop in propList.Props)
 				{
-					gameObject.SetActive(false);
+					prop.SetActive(false);
 				}
 			}
 		}
@@ -207,16 +202,13 @@ public class EnemyBase : MonoBehaviour
 
 	public void DestroyAllProps()
 	{
-		PropTheme[] propThemes = PropThemes;
-		foreach (PropTheme propTheme in propThemes)
+		foreach (PropTheme propTheme in PropThemes)
 		{
-			PropList[] slots = propTheme.Slots;
-			foreach (PropList propList in slots)
+			foreach (PropList propList in propTheme.Slots)
 			{
-				GameObject[] props = propList.Props;
-				foreach (GameObject obj in props)
+				foreach (GameObject prop in propList.Props)
 				{
-					UnityEngine.Object.Destroy(obj);
+					UnityEngine.Object.Destroy(prop);
 				}
 			}
 		}
@@ -224,8 +216,8 @@ public class EnemyBase : MonoBehaviour
 
 	public void Start()
 	{
-		CapsuleCollider component = GetComponent<CapsuleCollider>();
-		collRadius = component.radius;
+		CapsuleCollider capsule = GetComponent<CapsuleCollider>();
+		collRadius = capsule.radius;
 		soundEmitter.PlayOneShot(spawnSound);
 		// Floating enemy types keep their spawn height. Every other enemy is lowered in 0.5 steps
 		// until a sphere cast finds layer 13 (mask 8192) just below it. If no such ground lies
@@ -233,10 +225,10 @@ public class EnemyBase : MonoBehaviour
 		if (GetComponent<ScubaEnemy>() == null && GetComponent<BalloonsEnemy>() == null && GetComponent<ParachuteEnemy>() == null && GetComponent<JetpackEnemy>() == null)
 		{
 			RaycastHit hitInfo;
-			Vector3 vector = new Vector3(0f, -0.5f, 0f);
+			Vector3 stepDown = new Vector3(0f, -0.5f, 0f);
 			while (!Physics.SphereCast(base.transform.position + Vector3.up * 2f * collRadius, collRadius, Vector3.down, out hitInfo, 2f * collRadius, 8192))
 			{
-				base.transform.position += vector;
+				base.transform.position += stepDown;
 			}
 			UnityEngine.Object.Instantiate(smokeParticle, base.transform.position + base.transform.up * 1.8f, Quaternion.identity);
 		}
@@ -288,42 +280,40 @@ public class EnemyBase : MonoBehaviour
 		// to layer 18 and get a 5 s self-destruct.
 		if (_activePropTheme != null && !_freezeUponDeath)
 		{
-			PropList[] slots = _activePropTheme.Slots;
-			foreach (PropList propList in slots)
+			foreach (PropList propList in _activePropTheme.Slots)
 			{
-				GameObject[] props = propList.Props;
-				foreach (GameObject gameObject in props)
+				foreach (GameObject prop in propList.Props)
 				{
-					if (gameObject == null || !gameObject.activeSelf)
+					if (prop == null || !prop.activeSelf)
 					{
 						continue;
 					}
-					gameObject.layer = 18;
+					prop.layer = 18;
 					// This needs a Splasher somewhere under the enemy. Without one, the lookup
 					// returns null and the call throws.
-					gameObject.AddComponent<Splasher>().splashingSound = GetComponentInChildren<Splasher>().splashingSound;
-					DestroyAfterTimeout destroyAfterTimeout = gameObject.AddComponent<DestroyAfterTimeout>();
+					prop.AddComponent<Splasher>().splashingSound = GetComponentInChildren<Splasher>().splashingSound;
+					DestroyAfterTimeout destroyAfterTimeout = prop.AddComponent<DestroyAfterTimeout>();
 					destroyAfterTimeout.timeout = 5f;
 					destroyAfterTimeout.smokeParticle = smokeParticle;
-					gameObject.transform.parent = base.transform.parent;
-					gameObject.collider.enabled = true;
-					gameObject.rigidbody.isKinematic = false;
-					gameObject.rigidbody.velocity = base.rigidbody.velocity * (UnityEngine.Random.value + 0.5f);
-					gameObject.rigidbody.AddRelativeTorque(UnityEngine.Random.insideUnitSphere * 20f, ForceMode.VelocityChange);
+					prop.transform.parent = base.transform.parent;
+					prop.collider.enabled = true;
+					prop.rigidbody.isKinematic = false;
+					prop.rigidbody.velocity = base.rigidbody.velocity * (UnityEngine.Random.value + 0.5f);
+					prop.rigidbody.AddRelativeTorque(UnityEngine.Random.insideUnitSphere * 20f, ForceMode.VelocityChange);
 					if (_spaceEffect)
 					{
-						gameObject.rigidbody.useGravity = false;
-						gameObject.rigidbody.drag = 0.75f;
-						gameObject.rigidbody.angularDrag = 0.9f;
+						prop.rigidbody.useGravity = false;
+						prop.rigidbody.drag = 0.75f;
+						prop.rigidbody.angularDrag = 0.9f;
 					}
 				}
 			}
 		}
-		Rigidbody[] componentsInChildren = base.gameObject.GetComponentsInChildren<Rigidbody>();
+		Rigidbody[] ragdollBodies = base.gameObject.GetComponentsInChildren<Rigidbody>();
 		if (_specialRagdollMaterial != null)
 		{
-			SkinnedMeshRenderer[] componentsInChildren2 = GetComponentsInChildren<SkinnedMeshRenderer>();
-			foreach (SkinnedMeshRenderer skinnedMeshRenderer in componentsInChildren2)
+			SkinnedMeshRenderer[] skinnedRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
+			foreach (SkinnedMeshRenderer skinnedMeshRenderer in skinnedRenderers)
 			{
 				Material[] materials = skinnedMeshRenderer.materials;
 				for (int j = 0; j < materials.Length; j++)
@@ -346,62 +336,61 @@ public class EnemyBase : MonoBehaviour
 		// smoke, so none of the later effects run.
 		if (_transformIntoObjects != null)
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(_transformIntoObjects);
-			gameObject2.layer = 18;
-			gameObject2.AddComponent<Splasher>().splashingSound = GetComponentInChildren<Splasher>().splashingSound;
-			DestroyAfterTimeout destroyAfterTimeout2 = gameObject2.AddComponent<DestroyAfterTimeout>();
-			destroyAfterTimeout2.timeout = 5f;
-			destroyAfterTimeout2.smokeParticle = smokeParticle;
-			BoxCollider boxCollider = gameObject2.AddComponent<BoxCollider>();
+			GameObject pieceTemplate = (GameObject)UnityEngine.Object.Instantiate(_transformIntoObjects);
+			pieceTemplate.layer = 18;
+			pieceTemplate.AddComponent<Splasher>().splashingSound = GetComponentInChildren<Splasher>().splashingSound;
+			DestroyAfterTimeout pieceTimeout = pieceTemplate.AddComponent<DestroyAfterTimeout>();
+			pieceTimeout.timeout = 5f;
+			pieceTimeout.smokeParticle = smokeParticle;
+			BoxCollider boxCollider = pieceTemplate.AddComponent<BoxCollider>();
 			boxCollider.center = Vector3.zero;
 			boxCollider.size = Vector3.one / 2f;
-			gameObject2.AddComponent<Rigidbody>();
-			Rigidbody[] array = componentsInChildren;
-			foreach (Rigidbody rigidbody in array)
+			pieceTemplate.AddComponent<Rigidbody>();
+			foreach (Rigidbody body in ragdollBodies)
 			{
 				// Only the root bone's rigidbody survives here, because disappear destroys
 				// rootBone along with the enemy.
-				if (rigidbody != rootBone.rigidbody && !(rigidbody.collider == null))
+				if (body != rootBone.rigidbody && !(body.collider == null))
 				{
-					UnityEngine.Object.Destroy(rigidbody.GetComponent<CharacterJoint>());
-					UnityEngine.Object.Destroy(rigidbody);
-					GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(gameObject2);
-					gameObject3.transform.parent = base.transform.parent;
-					gameObject3.transform.position = rigidbody.collider.bounds.center;
-					gameObject3.transform.rotation = rigidbody.collider.transform.rotation;
-					gameObject3.transform.localScale = rigidbody.collider.bounds.extents;
-					gameObject3.rigidbody.velocity = base.rigidbody.velocity;
-					gameObject3.rigidbody.AddRelativeTorque(UnityEngine.Random.insideUnitSphere * 120f, ForceMode.VelocityChange);
-					gameObject3.rigidbody.AddForce(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(2f, 3f), UnityEngine.Random.Range(-0.5f, 0.5f), ForceMode.Impulse);
+					UnityEngine.Object.Destroy(body.GetComponent<CharacterJoint>());
+					UnityEngine.Object.Destroy(body);
+					GameObject piece = (GameObject)UnityEngine.Object.Instantiate(pieceTemplate);
+					piece.transform.parent = base.transform.parent;
+					piece.transform.position = body.collider.bounds.center;
+					piece.transform.rotation = body.collider.transform.rotation;
+					piece.transform.localScale = body.collider.bounds.extents;
+					piece.rigidbody.velocity = base.rigidbody.velocity;
+					piece.rigidbody.AddRelativeTorque(UnityEngine.Random.insideUnitSphere * 120f, ForceMode.VelocityChange);
+					piece.rigidbody.AddForce(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(2f, 3f), UnityEngine.Random.Range(-0.5f, 0.5f), ForceMode.Impulse);
 					// A head piece keeps screaming by getting its own AudioSource and Screamer.
 					// This needs screamSounds to be non-empty.
-					if (rigidbody.name.Contains("head"))
+					if (body.name.Contains("head"))
 					{
-						GameObject gameObject4 = new GameObject("screamer");
-						gameObject4.transform.parent = gameObject3.transform;
-						Screamer screamer = gameObject4.AddComponent<Screamer>();
-						AudioSource audioSource = gameObject3.AddComponent<AudioSource>();
+						GameObject headScreamerObject = new GameObject("screamer");
+						headScreamerObject.transform.parent = piece.transform;
+						Screamer screamer = headScreamerObject.AddComponent<Screamer>();
+						AudioSource audioSource = piece.AddComponent<AudioSource>();
 						audioSource.rolloffMode = AudioRolloffMode.Linear;
-						screamer.SetCustom(audioSource, screamSounds[UnityEngine.Random.Range(0, screamSounds.Length)], gameObject3.rigidbody, screamVelocity);
+						screamer.SetCustom(audioSource, screamSounds[UnityEngine.Random.Range(0, screamSounds.Length)], piece.rigidbody, screamVelocity);
 					}
 					if (!_useTextureFromEnemyOnTransformedObjects)
 					{
 						continue;
 					}
-					SkinnedMeshRenderer[] componentsInChildren3 = GetComponentsInChildren<SkinnedMeshRenderer>();
+					SkinnedMeshRenderer[] enemyRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 					// Takes only the first renderer's material.
-					foreach (SkinnedMeshRenderer skinnedMeshRenderer2 in componentsInChildren3)
+					foreach (SkinnedMeshRenderer enemyRenderer in enemyRenderers)
 					{
-						gameObject3.renderer.material = skinnedMeshRenderer2.material;
+						piece.renderer.material = enemyRenderer.material;
 						break;
 					}
-					if (rigidbody.name.Contains("head") && FaceMaterialOnRagdoll != null)
+					if (body.name.Contains("head") && FaceMaterialOnRagdoll != null)
 					{
-						gameObject3.renderer.material = FaceMaterialOnRagdoll;
+						piece.renderer.material = FaceMaterialOnRagdoll;
 					}
 				}
 			}
-			UnityEngine.Object.Destroy(gameObject2);
+			UnityEngine.Object.Destroy(pieceTemplate);
 			disappear(false);
 			return;
 		}
@@ -415,50 +404,48 @@ public class EnemyBase : MonoBehaviour
 			}
 			rootBone.rigidbody.isKinematic = false;
 			rootBone.rigidbody.velocity = base.rigidbody.velocity;
-			Rigidbody[] array2 = componentsInChildren;
-			foreach (Rigidbody rigidbody2 in array2)
+			foreach (Rigidbody body in ragdollBodies)
 			{
-				if (rigidbody2 != rootBone.rigidbody)
+				if (body != rootBone.rigidbody)
 				{
-					UnityEngine.Object.Destroy(rigidbody2.GetComponent<FixedJoint>());
-					UnityEngine.Object.Destroy(rigidbody2.GetComponent<CharacterJoint>());
-					UnityEngine.Object.Destroy(rigidbody2);
+					UnityEngine.Object.Destroy(body.GetComponent<FixedJoint>());
+					UnityEngine.Object.Destroy(body.GetComponent<CharacterJoint>());
+					UnityEngine.Object.Destroy(body);
 				}
 			}
 		}
 		else
 		{
-			Rigidbody[] array3 = componentsInChildren;
-			foreach (Rigidbody rigidbody3 in array3)
+			foreach (Rigidbody body in ragdollBodies)
 			{
-				rigidbody3.isKinematic = false;
+				body.isKinematic = false;
 				// These three prefab clones are matched by exact name and do not inherit the
 				// enemy's velocity. Renaming the prefabs changes this.
 				if (!base.gameObject.name.Equals("FatEnemy(Clone)") && !base.gameObject.name.Equals("FatMedieval(Clone)") && !base.gameObject.name.Equals("FatPirate(Clone)"))
 				{
-					rigidbody3.velocity = base.rigidbody.velocity;
+					body.velocity = base.rigidbody.velocity;
 				}
 				if (_spaceEffect)
 				{
-					rigidbody3.useGravity = false;
-					if (rigidbody3 == rootBone.rigidbody)
+					body.useGravity = false;
+					if (body == rootBone.rigidbody)
 					{
-						rigidbody3.drag = 0.8f;
-						rigidbody3.angularDrag = 0.95f;
+						body.drag = 0.8f;
+						body.angularDrag = 0.95f;
 					}
 					else
 					{
-						rigidbody3.drag = 0f;
-						rigidbody3.angularDrag = 0f;
+						body.drag = 0f;
+						body.angularDrag = 0f;
 					}
 				}
 			}
 		}
 		if (_pinkEffect)
 		{
-			GameObject gameObject5 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("pink_set/RainbowTrail", typeof(GameObject)));
-			gameObject5.transform.parent = base.gameObject.transform;
-			gameObject5.transform.localPosition = Vector3.up;
+			GameObject rainbowTrail = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("pink_set/RainbowTrail", typeof(GameObject)));
+			rainbowTrail.transform.parent = base.gameObject.transform;
+			rainbowTrail.transform.localPosition = Vector3.up;
 			rootBone.rigidbody.AddForce(Vector3.up * 250f, ForceMode.Impulse);
 		}
 		if (_steampunkEffect)
@@ -467,31 +454,31 @@ public class EnemyBase : MonoBehaviour
 		}
 		if (_addFireParticlesToRunner)
 		{
-			GameObject gameObject6 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ballista_set/FireOnEnemyParticles", typeof(GameObject)));
-			gameObject6.transform.parent = base.gameObject.transform;
-			gameObject6.transform.localPosition = Vector3.up;
+			GameObject fireParticles = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ballista_set/FireOnEnemyParticles", typeof(GameObject)));
+			fireParticles.transform.parent = base.gameObject.transform;
+			fireParticles.transform.localPosition = Vector3.up;
 		}
 		if (_addGreaseParticlesToRunner)
 		{
-			GameObject gameObject7 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("hotrod_set/HotrodUpgradedOnEnemy", typeof(GameObject)));
-			gameObject7.transform.parent = base.gameObject.transform;
-			gameObject7.transform.localPosition = Vector3.up;
+			GameObject greaseParticles = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("hotrod_set/HotrodUpgradedOnEnemy", typeof(GameObject)));
+			greaseParticles.transform.parent = base.gameObject.transform;
+			greaseParticles.transform.localPosition = Vector3.up;
 		}
 		if (_addPaintParticlesToRunner)
 		{
-			GameObject gameObject8 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("paintball_set/PaintTrail", typeof(GameObject)));
-			gameObject8.transform.parent = base.gameObject.transform;
-			gameObject8.transform.localPosition = Vector3.up;
-			gameObject8.GetComponent<ParticleSystem>().startColor = _paintColor;
+			GameObject paintTrail = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("paintball_set/PaintTrail", typeof(GameObject)));
+			paintTrail.transform.parent = base.gameObject.transform;
+			paintTrail.transform.localPosition = Vector3.up;
+			paintTrail.GetComponent<ParticleSystem>().startColor = _paintColor;
 		}
 		// The gold effect is rolled as a 20% chance per kill. It removes the body, gives 10 coins
 		// and skips the rest of the setup.
 		if (_goldEffectOnDeath)
 		{
-			GameObject gameObject9 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("gold_set/UpgradedGoldParticles", typeof(GameObject)));
-			gameObject9.transform.parent = base.gameObject.transform.parent;
-			gameObject9.transform.position = base.gameObject.transform.position;
-			UnityEngine.Object.Destroy(gameObject9, 6f);
+			GameObject goldParticles = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("gold_set/UpgradedGoldParticles", typeof(GameObject)));
+			goldParticles.transform.parent = base.gameObject.transform.parent;
+			goldParticles.transform.position = base.gameObject.transform.position;
+			UnityEngine.Object.Destroy(goldParticles, 6f);
 			disappear(false);
 			StoreInfo.Get().AddCoins(10, true);
 			GameControl.instance.hud.UpdateCoins();
@@ -499,19 +486,19 @@ public class EnemyBase : MonoBehaviour
 		}
 		if (_attachObject != null)
 		{
-			GameObject gameObject10 = (GameObject)UnityEngine.Object.Instantiate(_attachObject);
-			gameObject10.transform.parent = base.gameObject.transform;
-			gameObject10.transform.localPosition = Vector3.up * base.gameObject.collider.bounds.size.y / 2f;
-			gameObject10.transform.localScale = new Vector3(base.gameObject.collider.bounds.size.x, base.gameObject.collider.bounds.size.y, base.gameObject.collider.bounds.size.z);
+			GameObject attachedObject = (GameObject)UnityEngine.Object.Instantiate(_attachObject);
+			attachedObject.transform.parent = base.gameObject.transform;
+			attachedObject.transform.localPosition = Vector3.up * base.gameObject.collider.bounds.size.y / 2f;
+			attachedObject.transform.localScale = new Vector3(base.gameObject.collider.bounds.size.x, base.gameObject.collider.bounds.size.y, base.gameObject.collider.bounds.size.z);
 		}
 		if (_electrifyOnDeath)
 		{
 			rootBone.AddComponent<Electrified>();
 		}
-		Collider[] componentsInChildren4 = base.gameObject.GetComponentsInChildren<Collider>();
-		foreach (Collider collider in componentsInChildren4)
+		Collider[] colliders = base.gameObject.GetComponentsInChildren<Collider>();
+		foreach (Collider childCollider in colliders)
 		{
-			collider.gameObject.layer = 18;
+			childCollider.gameObject.layer = 18;
 		}
 		// Swaps the hierarchy so the enemy object follows the physics root, which keeps
 		// transform.position tracking the ragdoll for Update and disappear.
@@ -519,9 +506,9 @@ public class EnemyBase : MonoBehaviour
 		base.transform.parent = rootBone.transform;
 		rootBone.rigidbody.AddRelativeTorque(UnityEngine.Random.insideUnitSphere * 120f, ForceMode.VelocityChange);
 		base.gameObject.SetActive(true);
-		GameObject gameObject11 = new GameObject("screamer");
-		gameObject11.transform.parent = base.gameObject.transform;
-		gameObject11.AddComponent<Screamer>();
+		GameObject screamerObject = new GameObject("screamer");
+		screamerObject.transform.parent = base.gameObject.transform;
+		screamerObject.AddComponent<Screamer>();
 	}
 
 	public void Update()
@@ -541,8 +528,8 @@ public class EnemyBase : MonoBehaviour
 			}
 			if (rootBone.rigidbody.velocity.sqrMagnitude > screamVelocity * screamVelocity)
 			{
-				int num = UnityEngine.Random.Range(0, screamSounds.Length);
-				soundEmitter.PlayOneShot(screamSounds[num]);
+				int screamIndex = UnityEngine.Random.Range(0, screamSounds.Length);
+				soundEmitter.PlayOneShot(screamSounds[screamIndex]);
 				// Raising the threshold this high limits the body to one scream.
 				screamVelocity = 999999f;
 			}
@@ -608,24 +595,24 @@ public class EnemyBase : MonoBehaviour
 	public void AwardPoints()
 	{
 		Vector3 worldPos = base.transform.position + base.transform.up * 1f + base.transform.forward * 0.5f;
-		ScoreControl.instance.EnemyKilled((int)((float)scoreValue * _personalScoreMultiplier), worldPos);
+		ScoreControl.instance.EnemyKilled((int)(scoreValue * _personalScoreMultiplier), worldPos);
 	}
 
 	private static void compactArray(EnemyBase[] arr)
 	{
-		int num = 0;
-		int num2 = 0;
-		while (num < arr.Length)
+		int readIndex = 0;
+		int writeIndex = 0;
+		while (readIndex < arr.Length)
 		{
-			if (arr[num] != null)
+			if (arr[readIndex] != null)
 			{
-				arr[num2++] = arr[num];
+				arr[writeIndex++] = arr[readIndex];
 			}
-			num++;
+			readIndex++;
 		}
-		while (num2 < arr.Length)
+		while (writeIndex < arr.Length)
 		{
-			arr[num2++] = null;
+			arr[writeIndex++] = null;
 		}
 	}
 
@@ -648,10 +635,10 @@ public class EnemyBase : MonoBehaviour
 
 	public void bodyPartHit(Collision col, BodyPartEnum bodyPart, Transform limb)
 	{
-		CannonballScript component = col.gameObject.GetComponent<CannonballScript>();
+		CannonballScript cannonball = col.gameObject.GetComponent<CannonballScript>();
 		// A dead body hit hard by a different cannonball with no ground within 3 radii below
 		// counts as a mid-air hit.
-		if (!alive && component != null && component != _cannonballThatKilledThisEnemy)
+		if (!alive && cannonball != null && cannonball != _cannonballThatKilledThisEnemy)
 		{
 			RaycastHit hitInfo;
 			if (col.relativeVelocity.magnitude > resilience && !Physics.SphereCast(base.transform.position + Vector3.up * 2f * collRadius, collRadius, Vector3.down, out hitInfo, 3f * collRadius, 8192))
@@ -666,38 +653,37 @@ public class EnemyBase : MonoBehaviour
 		}
 		if (col.gameObject.CompareTag("cannonball") && col.relativeVelocity.magnitude > resilience)
 		{
-			int num = UnityEngine.Random.Range(0, hitSounds.Length);
-			soundEmitter.PlayOneShot(hitSounds[num]);
-			ContactPoint[] contacts = col.contacts;
-			foreach (ContactPoint contactPoint in contacts)
+			int hitSoundIndex = UnityEngine.Random.Range(0, hitSounds.Length);
+			soundEmitter.PlayOneShot(hitSounds[hitSoundIndex]);
+			foreach (ContactPoint contactPoint in col.contacts)
 			{
 				UnityEngine.Object.Instantiate(hitParticle, contactPoint.point, Quaternion.identity);
 			}
 			AchievementControl.instance.OnEnemyHit(limb.name);
 			MissionsControl.Instance.OnEnemyHit(this, limb.name);
 			hitTimeout = PauseControl.instance.UnpausedTime + hitTimeoutLength;
-			if (component != null)
+			if (cannonball != null)
 			{
-				if (component.flaming)
+				if (cannonball.flaming)
 				{
 					life = 0;
 				}
-				if (component.Upgraded && GetComponent<TreasureEnemy>() == null)
+				if (cannonball.Upgraded && GetComponent<TreasureEnemy>() == null)
 				{
 					// An upgraded ball sets effect flags that enableRagdoll reads later. The flags
 					// must be set before die() is called below. TreasureEnemy gets no upgrade
 					// effect.
-					string upgradedOnHitParticle = CannonScript.cannonInfoDb.items[component.UpgradedCannonId].upgradedOnHitParticle;
+					string upgradedOnHitParticle = CannonScript.cannonInfoDb.items[cannonball.UpgradedCannonId].upgradedOnHitParticle;
 					if (upgradedOnHitParticle != null)
 					{
-						ParticleSystem component2 = (UnityEngine.Object.Instantiate(Resources.Load(upgradedOnHitParticle)) as GameObject).GetComponent<ParticleSystem>();
-						component2.transform.position = base.gameObject.transform.position + Vector3.up * 1.5f;
-						component2.Play();
-						UnityEngine.Object.Destroy(component2.gameObject, 10f);
+						ParticleSystem hitParticles = (UnityEngine.Object.Instantiate(Resources.Load(upgradedOnHitParticle)) as GameObject).GetComponent<ParticleSystem>();
+						hitParticles.transform.position = base.gameObject.transform.position + Vector3.up * 1.5f;
+						hitParticles.Play();
+						UnityEngine.Object.Destroy(hitParticles.gameObject, 10f);
 					}
 					// Every upgrade kills in one hit except triple and military, which take one
 					// life as a normal hit does.
-					if (component.UpgradedCannonId != "triple" && component.UpgradedCannonId != "military")
+					if (cannonball.UpgradedCannonId != "triple" && cannonball.UpgradedCannonId != "military")
 					{
 						life = 0;
 					}
@@ -705,11 +691,11 @@ public class EnemyBase : MonoBehaviour
 					{
 						life--;
 					}
-					switch (component.UpgradedCannonId)
+					switch (cannonball.UpgradedCannonId)
 					{
 					case "circus":
 						_disappearInsteadOfTurningIntoRagdoll = true;
-						component.Deactivate(false);
+						cannonball.Deactivate(false);
 						break;
 					case "chrome":
 						_freezeUponDeath = true;
@@ -741,22 +727,22 @@ public class EnemyBase : MonoBehaviour
 						break;
 					case "steampunk":
 						_steampunkEffect = true;
-						component.Deactivate(false);
+						cannonball.Deactivate(false);
 						break;
 					case "stealth":
-						component.Deactivate(false);
+						cannonball.Deactivate(false);
 						break;
 					case "hotrod":
 						_addGreaseParticlesToRunner = true;
 						_specialRagdollMaterial = Resources.Load("hotrod_set/GreaseCovering", typeof(Material)) as Material;
-						component.Deactivate(false);
+						cannonball.Deactivate(false);
 						break;
 					case "ice":
 						_freezeUponDeath = true;
 						_attachObject = (GameObject)Resources.Load("ice_set/IceBlock", typeof(GameObject));
 						break;
 					case "paintball":
-						_paintColor = component.GetComponent<PaintballCannonballScript>().Color;
+						_paintColor = cannonball.GetComponent<PaintballCannonballScript>().Color;
 						_specialRagdollMaterial = Resources.Load("paintball_set/PaintCovering", typeof(Material)) as Material;
 						// The loaded material is copied before tinting, so each enemy gets its own
 						// colour and the shared asset stays unchanged.
@@ -765,11 +751,11 @@ public class EnemyBase : MonoBehaviour
 						_addPaintParticlesToRunner = true;
 						break;
 					case "military":
-						component.Split(5);
+						cannonball.Split(5);
 						break;
 					case "halloween":
 						_disappearInsteadOfTurningIntoRagdoll = true;
-						component.Deactivate(false);
+						cannonball.Deactivate(false);
 						break;
 					}
 				}
@@ -787,7 +773,7 @@ public class EnemyBase : MonoBehaviour
 			// 0 or less kills.
 			if (life <= 0)
 			{
-				_cannonballThatKilledThisEnemy = component;
+				_cannonballThatKilledThisEnemy = cannonball;
 				TutorialControl.instance.OnEnemyKilled();
 				col.gameObject.SendMessage("MsgEnemyKilled", this, SendMessageOptions.DontRequireReceiver);
 				// Skipped on the last kill of the wave, where bullet time plays instead.
@@ -802,10 +788,9 @@ public class EnemyBase : MonoBehaviour
 				}
 				die();
 				// The impulse is applied after die(), so it reaches the now non-kinematic limb.
-				ContactPoint[] contacts2 = col.contacts;
-				foreach (ContactPoint contactPoint2 in contacts2)
+				foreach (ContactPoint contactPoint in col.contacts)
 				{
-					limb.rigidbody.AddForceAtPosition(contactPoint2.normal * col.relativeVelocity.magnitude, contactPoint2.point, ForceMode.VelocityChange);
+					limb.rigidbody.AddForceAtPosition(contactPoint.normal * col.relativeVelocity.magnitude, contactPoint.point, ForceMode.VelocityChange);
 				}
 			}
 			else

@@ -24,8 +24,8 @@ protected float AngleAroundAxis(Vector3 dirA, Vector3 dirB, Vector3 axis)
 {
 dirA -= Vector3.Project(dirA, axis);
 dirB -= Vector3.Project(dirB, axis);
-float single = Vector3.Angle(dirA, dirB);
-return single * (Vector3.Dot(axis, Vector3.Cross(dirA, dirB)) < 0f ? -1f : 1f);
+float angle = Vector3.Angle(dirA, dirB);
+return angle * (Vector3.Dot(axis, Vector3.Cross(dirA, dirB)) < 0f ? -1f : 1f);
 }
 private void Update()
 {
@@ -70,20 +70,20 @@ while (this.target_segment < this.bridge.num_segments && base.transform.position
 {
 this.target_segment++;
 }
-Vector3 vector3 = (this.target_segment >= this.bridge.num_segments ? this.targetWaypoint.transform.position : this.bridge.segments[this.target_segment].transform.position) - base.transform.position;
+Vector3 toTarget = (this.target_segment >= this.bridge.num_segments ? this.targetWaypoint.transform.position : this.bridge.segments[this.target_segment].transform.position) - base.transform.position;
 // Grounded walkers steer only in the horizontal plane so gravity keeps control of y.
 if (base.rigidbody.useGravity)
 {
-vector3.y = 0f;
+toTarget.y = 0f;
 }
-vector3.Normalize();
-Vector3 vector31 = vector3 * this.speed * this.difficultyMultiplier * this.speedMultiplier;
-Vector3 vector32 = vector31 - base.rigidbody.velocity;
+toTarget.Normalize();
+Vector3 desiredVelocity = toTarget * this.speed * this.difficultyMultiplier * this.speedMultiplier;
+Vector3 velocityChange = desiredVelocity - base.rigidbody.velocity;
 if (base.rigidbody.useGravity)
 {
-vector32.y = 0f;
+velocityChange.y = 0f;
 }
-float single = this.AngleAroundAxis(base.transform.forward, vector3, Vector3.up);
+float turnAngle = this.AngleAroundAxis(base.transform.forward, toTarget, Vector3.up);
 RaycastHit raycastHit = new RaycastHit();
 // Short sphere cast straight down from two radii above the pivot, against layer mask 8192, acts as
 // the ground check; steering and thrust apply only while grounded.
@@ -92,8 +92,8 @@ if (Physics.SphereCast(base.transform.position + (Vector3.up * 2f * this.collRad
 // A zero multiplier (sleeping, dizzy, throwing) leaves the body to physics instead of braking it.
 if ((this.difficultyMultiplier * this.speedMultiplier) != 0f)
 {
-base.rigidbody.angularVelocity = (Vector3.up * single) * Time.deltaTime;
-base.rigidbody.AddForce(vector32 * this.acceleration * Time.deltaTime * 10f, ForceMode.VelocityChange);
+base.rigidbody.angularVelocity = (Vector3.up * turnAngle) * Time.deltaTime;
+base.rigidbody.AddForce(velocityChange * this.acceleration * Time.deltaTime * 10f, ForceMode.VelocityChange);
 }
 // flyingTime stays -1 until the first ground contact, so MsgEnemyLanded is sent only once and
 // airtime only counts after landing.
@@ -122,8 +122,8 @@ if (base.rigidbody.useGravity)
 {
 velocity.y = 0f;
 }
-float single = this.AngleAroundAxis(base.transform.forward, -Vector3.forward, Vector3.up);
-base.rigidbody.angularVelocity = (Vector3.up * single * 5f) * Time.deltaTime;
+float turnAngle = this.AngleAroundAxis(base.transform.forward, -Vector3.forward, Vector3.up);
+base.rigidbody.angularVelocity = (Vector3.up * turnAngle * 5f) * Time.deltaTime;
 base.rigidbody.AddForce(velocity * this.acceleration * Time.deltaTime * 10f, ForceMode.VelocityChange);
 this.flyingTime = 0f;
 }
@@ -147,10 +147,10 @@ TutorialControl.instance.OnEnemyCrossed();
 
 // Turns off every child collider, then re-enables the root collider so the body still rests on the
 // ground.
-Collider[] componentsInChildren = base.gameObject.GetComponentsInChildren<Collider>();
-for (int i = 0; i < componentsInChildren.Length; i++)
+Collider[] childColliders = base.gameObject.GetComponentsInChildren<Collider>();
+for (int i = 0; i < childColliders.Length; i++)
 {
-componentsInChildren[i].enabled = false;
+childColliders[i].enabled = false;
 }
 base.collider.enabled = true;
 if (this.anim["victory"] != null)
@@ -167,7 +167,7 @@ this.anim.CrossFade("victory_ver2");
 }
 // deathTime uses unpaused time so a pause does not shorten the victory pose.
 base.deathTime = PauseControl.instance.UnpausedTime + this.disappearAfterVictoryTime;
-int num = UnityEngine.Random.Range(0, this.victorySounds.Length);
-base.soundEmitter.PlayOneShot(this.victorySounds[num]);
+int soundIndex = UnityEngine.Random.Range(0, this.victorySounds.Length);
+base.soundEmitter.PlayOneShot(this.victorySounds[soundIndex]);
 }
 }

@@ -19,8 +19,8 @@ public class FullscreenColor : MonoBehaviour {
 	
 	void Start () {
 		// Rendering
-		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>() as MeshFilter;
-		meshRenderer = gameObject.AddComponent<MeshRenderer>() as MeshRenderer;
+		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+		meshRenderer = gameObject.AddComponent<MeshRenderer>();
 		meshRenderer.renderer.sharedMaterial = material;
 		Mesh mesh = meshFilter.mesh;
 		

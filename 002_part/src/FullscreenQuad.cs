@@ -28,8 +28,8 @@ public class FullscreenQuad : MonoBehaviour {
 			}
 			material = materials[i];
 		}
-		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>() as MeshFilter;
-		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>() as MeshRenderer;
+		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
 		meshRenderer.renderer.sharedMaterial = material;
 		Mesh mesh = meshFilter.mesh;
 		

@@ -562,8 +562,8 @@ public class GameControl : MonoBehaviour {
 
 			//create a copy
 			if (!powerupQueueFull) {
-				GameObject lol = ((GameObject) Instantiate(powerupInfo));
-				powerupQueue[index] = lol.GetComponent<PowerupBase>();
+				GameObject powerupCopy = ((GameObject) Instantiate(powerupInfo));
+				powerupQueue[index] = powerupCopy.GetComponent<PowerupBase>();
 				powerupQueue[index].onAcquire();
 			}
 
@@ -576,8 +576,8 @@ public class GameControl : MonoBehaviour {
 			if (currentTimedPowerup != null) {
 				powerupTimedOut();
 			}
-			GameObject lol = ((GameObject) Instantiate(powerupInfo));
-			PowerupBase puInfo = lol.GetComponent<PowerupBase>();
+			GameObject powerupCopy = ((GameObject) Instantiate(powerupInfo));
+			PowerupBase puInfo = powerupCopy.GetComponent<PowerupBase>();
 			puInfo.onAcquire();
 			
 			StartCoroutine(timedPowerupCoroutine(puInfo) );

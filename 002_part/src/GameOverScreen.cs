@@ -303,25 +303,25 @@ public class GameOverScreen : MonoBehaviour
 
 		playAgain.activationSound = PlayButtonSound;
 
-        UIText timerText1 = redFont.addTextInstance(Localization.Get("GAME_OVER_PLAY_AGAIN"), 0, 0);
-        timerText1.textScale = 0.4f;
-        timerText1.kerningScale = 0.8f;
-        timerText1.updateText();
-        timerText1.parent = playAgain;
-		timerText1.pixelsFromCenter(3, 0);
+        UIText playAgainText = redFont.addTextInstance(Localization.Get("GAME_OVER_PLAY_AGAIN"), 0, 0);
+        playAgainText.textScale = 0.4f;
+        playAgainText.kerningScale = 0.8f;
+        playAgainText.updateText();
+        playAgainText.parent = playAgain;
+		playAgainText.pixelsFromCenter(3, 0);
 
         //Game Over message at outside
-        UIText gameOverText1 = redFont.addTextInstance(Localization.Get("GAME_OVER"), 0, 0);
-		gameOverText1.anchorInfo = new UIAnchorInfo
+        UIText gameOverText = redFont.addTextInstance(Localization.Get("GAME_OVER"), 0, 0);
+		gameOverText.anchorInfo = new UIAnchorInfo
 		{
 			OriginUIxAnchor = UIxAnchor.Center,
 			OriginUIyAnchor = UIyAnchor.Center,
 		};
-        gameOverText1.updateText();
+        gameOverText.updateText();
         // Sets the text 1.5 screen widths plus the spacing to the right of the origin. When
         // slideIn moves the toolkit left by the screen width plus the spacing, the text ends up at
         // screen center.
-        gameOverText1.position = new Vector2(Screen.width * 3f * 0.5f + gameOverMessageSpacing, Screen.height * 0.5f);
+        gameOverText.position = new Vector2(Screen.width * 3f * 0.5f + gameOverMessageSpacing, Screen.height * 0.5f);
 	
 		// Covers the screen plus an 8 px margin on every side. Screen.width is used for both
 		// sides, so the height equals the width. The area starts disabled and is only enabled
@@ -649,10 +649,10 @@ public class GameOverScreen : MonoBehaviour
 			
 			// Icons, glows and descriptions from the last pass are destroyed before this batch is
 			// built, so they do not pile up.
-			foreach (UISprite icons in _rewardsIcons)
+			foreach (UISprite icon in _rewardsIcons)
 			{
-				icons.visible = false;
-				icons.destroy();
+				icon.visible = false;
+				icon.destroy();
 			}
 			_rewardsIcons.Clear();
 			

@@ -245,8 +245,8 @@ public class HudScript : MonoBehaviour {
 
 
 
-		UIFont redFont2 = new UIFont(LastResortDimboToolkit, "dimbo_red", "dimbo_red.png");
-		UIText LastResortFreeTry = redFont2.addTextInstance(Localization.Get("LAST_RESORT_SAVE_ME"), 0, 0);
+		UIFont lastResortRedFont = new UIFont(LastResortDimboToolkit, "dimbo_red", "dimbo_red.png");
+		UIText LastResortFreeTry = lastResortRedFont.addTextInstance(Localization.Get("LAST_RESORT_SAVE_ME"), 0, 0);
 		LastResortFreeTry.textScale = 0.5f;
 		LastResortFreeTry.kerningScale = 0.75f;
 		LastResortFreeTry.updateText();
@@ -258,7 +258,7 @@ public class HudScript : MonoBehaviour {
 		LastResortFreeSprite.pixelsFromTopRight(46,bottomPadding);
 
 
-		LastResortCounter = redFont2.addTextInstance("3", 0, 0);
+		LastResortCounter = lastResortRedFont.addTextInstance("3", 0, 0);
 		LastResortCounter.textScale = 0.55f;
 		LastResortCounter.kerningScale = 0.8f;
 		LastResortCounter.updateText();

@@ -965,7 +965,7 @@ public class IngameStoreScreen : MonoBehaviour
         var font_tabs = new UIFont(ButtonsDimboToolkit, "dimbo_red", "dimbo_red.png");
         
         var spriteOffset = new UIEdgeOffsets(-10 * pixelDensityX, 10 * pixelDensityX, 10 * pixelDensityX, 0);
-        var spriteOffset2 = new UIEdgeOffsets(10 * pixelDensityX, 10 * pixelDensityX, 10 * pixelDensityX, 0);
+        var cannonsTabTouchOffsets = new UIEdgeOffsets(10 * pixelDensityX, 10 * pixelDensityX, 10 * pixelDensityX, 0);
         
         // POWER-UPS TAB //
         if (Ingame)
@@ -1009,7 +1009,7 @@ public class IngameStoreScreen : MonoBehaviour
             {
                 GetComponent<AudioSource>().PlayOneShot(ButtonSound);
             };
-            cannonsTab.normalTouchOffsets = cannonsTab.highlightedTouchOffsets = spriteOffset2;
+            cannonsTab.normalTouchOffsets = cannonsTab.highlightedTouchOffsets = cannonsTabTouchOffsets;
 
             UISprite background = BackgroundToolkit.addSprite("background_1.png", 0, 0, 1);
             background.pixelsFromCenter(-4, 36);
@@ -1033,12 +1033,12 @@ public class IngameStoreScreen : MonoBehaviour
 			{
 				GetComponent<AudioSource>().PlayOneShot(ButtonSound);
 			};
-			var tabText3 = font_item_title.addTextInstance(Localization.Get("INGAME_STORE_POWERUPS"));
-			tabText3.textScale = 0.6f;
-			tabText3.kerningScale = 0.7f;
-			tabText3.parent = powerupsTabJiggle;
-			tabText3.updateText();
-			tabText3.pixelsFromCenter(4, 0);
+			var powerupsTabText = font_item_title.addTextInstance(Localization.Get("INGAME_STORE_POWERUPS"));
+			powerupsTabText.textScale = 0.6f;
+			powerupsTabText.kerningScale = 0.7f;
+			powerupsTabText.parent = powerupsTabJiggle;
+			powerupsTabText.updateText();
+			powerupsTabText.pixelsFromCenter(4, 0);
 			
 			cannonsTabJiggle = JiggleButton.create(ButtonsToolkit, "but_mainmenu_store.png");
 			cannonsTabJiggle.pixelsFromTop(50, 70);
@@ -1050,12 +1050,12 @@ public class IngameStoreScreen : MonoBehaviour
 			{
 				GetComponent<AudioSource>().PlayOneShot(ButtonSound);
 			};
-			var tabText2 = font_item_title.addTextInstance(Localization.Get("INGAME_STORE_CANNONS"));
-			tabText2.textScale = 0.6f;
-			tabText2.kerningScale = 0.7f;
-			tabText2.parent = cannonsTabJiggle;
-			tabText2.updateText();
-			tabText2.pixelsFromCenter(4, 0);
+			var cannonsTabText = font_item_title.addTextInstance(Localization.Get("INGAME_STORE_CANNONS"));
+			cannonsTabText.textScale = 0.6f;
+			cannonsTabText.kerningScale = 0.7f;
+			cannonsTabText.parent = cannonsTabJiggle;
+			cannonsTabText.updateText();
+			cannonsTabText.pixelsFromCenter(4, 0);
 		}
         // TAB STUFF //
 
@@ -1400,9 +1400,9 @@ public class IngameStoreScreen : MonoBehaviour
             o.visible = (tab == Tab.POWERUPS);
         }
 
-        foreach (var o2 in cannonsTabHide)
+        foreach (var o in cannonsTabHide)
         {
-            o2.visible = (tab == Tab.CANNONS);
+            o.visible = (tab == Tab.CANNONS);
         }
 
         if (tab == Tab.POWERUPS)

@@ -216,14 +216,14 @@ public class LevelSelectScreen : MonoBehaviour
         UISprite sig_coin_balance = toolkit.addSprite( "moedas.png", 0, 0);
         sig_coin_balance.pixelsFromTopRight( 25 - viewportMarginX, 240 - bottomViewportMarginY );
         
-        UIText but_exp_text = buttonsRedFont.addTextInstance( StoreInfo.Get().coinBalance.ToString(), 0, 0 );
-        but_exp_text.textScale = 0.55f;
-        but_exp_text.kerningScale = 0.7f;
-        but_exp_text.updateText();
+        UIText coinBalanceText = buttonsRedFont.addTextInstance( StoreInfo.Get().coinBalance.ToString(), 0, 0 );
+        coinBalanceText.textScale = 0.55f;
+        coinBalanceText.kerningScale = 0.7f;
+        coinBalanceText.updateText();
         
-        but_exp_text.pixelsFromTopRight( 37 - viewportMarginX, 237 - bottomViewportMarginY , UIyAnchor.Top, UIxAnchor.Left);
+        coinBalanceText.pixelsFromTopRight( 37 - viewportMarginX, 237 - bottomViewportMarginY , UIyAnchor.Top, UIxAnchor.Left);
         // Kept so Update and OnBecameVisible can refresh the number.
-        text_coin_balance = but_exp_text;
+        text_coin_balance = coinBalanceText;
         #endregion
         
         #region Play button

@@ -4,15 +4,15 @@ public static class LinearPlayClipAtPoint
 {
 	public static void Play(AudioClip clip, Vector3 position, float volume = 1f)
 	{
-        GameObject _GameObject = new GameObject("One shot audio");
-        _GameObject.transform.position = position;
-        AudioSource _AudioSource = _GameObject.AddComponent<AudioSource>();
-        _AudioSource.clip = clip;
-		_AudioSource.volume = volume;
+        GameObject audioObject = new GameObject("One shot audio");
+        audioObject.transform.position = position;
+        AudioSource audioSource = audioObject.AddComponent<AudioSource>();
+        audioSource.clip = clip;
+		audioSource.volume = volume;
 		// Linear rolloff is what sets this apart from AudioSource.PlayClipAtPoint.
-		_AudioSource.rolloffMode = AudioRolloffMode.Linear;
-        _AudioSource.Play();
+		audioSource.rolloffMode = AudioRolloffMode.Linear;
+        audioSource.Play();
         // The object lives exactly the clip's length; clip must not be null.
-        Object.Destroy(_GameObject, clip.length);
+        Object.Destroy(audioObject, clip.length);
 	}
 }

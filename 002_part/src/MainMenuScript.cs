@@ -226,8 +226,8 @@ public class MainMenuScript : MonoBehaviour
                 _playButtonScaleAnimation = _playButtonGlow.parent.scaleFromTo(0.15f, Vector3.one, Vector3.one * 1.25f, Easing.Linear.easeIn);
                 _playButtonScaleAnimation.autoreverse = true;
 
-                var a = _playButtonGlow.scaleFromTo(0.15f, Vector3.one, Vector3.one * 1.3f, Easing.Linear.easeIn);
-                a.autoreverse = true;
+                var glowScaleAnimation = _playButtonGlow.scaleFromTo(0.15f, Vector3.one, Vector3.one * 1.3f, Easing.Linear.easeIn);
+                glowScaleAnimation.autoreverse = true;
             }
         }
     }

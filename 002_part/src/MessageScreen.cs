@@ -97,14 +97,14 @@ public class MessageScreen : MonoBehaviour
 		}
 		
 		string resto = balance.ToString();                        
-		// l is the number of digits left of the decimal point once scaled, and num is how many
+		// l is the number of digits left of the decimal point once scaled, and fractionDigits is how many
 		// fractional digits are needed to reach three digits.
 		int l = resto.Length - powMoney;
-		int num = Mathf.Max (3 - l, 0);
+		int fractionDigits = Mathf.Max (3 - l, 0);
 	
 		// With three or more whole digits there is no fraction, so 123456 gives "123" plus "456"
 		// and rounds to "123k".
-		if (num == 0)
+		if (fractionDigits == 0)
 		{
 			string n = resto.Substring(0, l);
 			string n2 = resto.Substring(l, powMoney);
@@ -114,21 +114,21 @@ public class MessageScreen : MonoBehaviour
 			
 			return (n + sufix);
 		}
-		int index = Mathf.Min (l + num, resto.Length);
+		int index = Mathf.Min (l + fractionDigits, resto.Length);
 		string f = resto.Substring(0, index);
 		string g = resto.Substring(index, resto.Length - index);
-		// num3 is the count of fractional digits kept in f.
-		int num3 = f.Length - l;
+		// keptFractionDigits is the count of fractional digits kept in f.
+		int keptFractionDigits = f.Length - l;
 		if (g.Length > 0)
 		{
-			int determineRounding2 = determineRounding( g );
+			int fractionRounding = determineRounding( g );
 			// Rounding adds one to the joined digits, so 99999 gives "99" plus "999" and becomes
 			// "100", which the split below shows as "10.0" and trims to "10k".
-			if (determineRounding2 == 1)
+			if (fractionRounding == 1)
 				f = (int.Parse(f) + 1).ToString();
 		}
-		string a = f.Substring(0, f.Length - num3);
-		string b = f.Substring(f.Length - num3);
+		string a = f.Substring(0, f.Length - keptFractionDigits);
+		string b = f.Substring(f.Length - keptFractionDigits);
 		// A fraction of all zeros is dropped, so "10.0k" is shown as "10k".
 		if (b.Length == 0 || int.Parse(b) == 0)
 		{

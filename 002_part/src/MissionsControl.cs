@@ -1084,7 +1084,7 @@ public class MissionsControl : MonoBehaviour {
 		// example, timestamp 172800 gives day 2. A daily mission is available while this exceeds
 		// the last day one was completed, and it stays -1 until the first server reply, so nothing
 		// is available before then.
-		_currentServerDay = (int)(timestamp / (60 * 60 * 24)); //Unix timestamp is seconds after UTC 1/1/1970
+		_currentServerDay = timestamp / (60 * 60 * 24); //Unix timestamp is seconds after UTC 1/1/1970
 		_updatingTime = false;
 	}
 	

@@ -56,12 +56,12 @@ public class MissionsScreen : MonoBehaviour
     /// </summary>
     private void init()
     {
-        UIFont font = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
-        UIFont font2 = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
-        UISprite uisprite = this.toolkit.addSprite("background.png", 0, 0);
+        UIFont redFont = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
+        UIFont whiteFont = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
+        UISprite screenOverlay = this.toolkit.addSprite("background.png", 0, 0);
         
-        uisprite.pixelsFromTopLeft(-8, -8);
-        uisprite.scale = new Vector2((float)Screen.width / 8f + 2f, (float)Screen.height / 8f + 2f);
+        screenOverlay.pixelsFromTopLeft(-8, -8);
+        screenOverlay.scale = new Vector2(Screen.width / 8f + 2f, Screen.height / 8f + 2f);
 
         this._background = this.toolkit.addSprite("getmorecoins_bg.png", 0, 0);
         this._background.positionCenter();
@@ -88,8 +88,8 @@ public class MissionsScreen : MonoBehaviour
         // Builds a modal yes/no prompt on the separate confirmation toolkits. Each call creates
         // new widgets, which hideConfirmationMessage destroys.
         Action <string, Action<JiggleButton>> displayConfirmationMessage = (string message, Action<JiggleButton> action) => {
-            UIFont font3 = new UIFont(this.ConfirmationDimboToolkit, "dimbo_red", "dimbo_red.png");
-            UIFont font4 = new UIFont(this.ConfirmationDimboToolkit, "dimbo_orange", "dimbo_orange.png");
+            UIFont confirmationRedFont = new UIFont(this.ConfirmationDimboToolkit, "dimbo_red", "dimbo_red.png");
+            UIFont confirmationOrangeFont = new UIFont(this.ConfirmationDimboToolkit, "dimbo_orange", "dimbo_orange.png");
             // This block replaces the pause screen's touch block, and ReleaseTouches in the hide
             // step clears it without restoring the earlier one.
             UIToolkit.BlockTouches(this.ConfirmationToolkit);
@@ -98,7 +98,7 @@ public class MissionsScreen : MonoBehaviour
             UISprite confirmationOverlay = this.ConfirmationToolkit.addSprite("background.png", 0, 0);
             
             confirmationOverlay.pixelsFromTopLeft(-8, -8);
-            confirmationOverlay.scale = new Vector2((float)Screen.width / 8f + 2f, (float)Screen.height / 8f + 2f);
+            confirmationOverlay.scale = new Vector2(Screen.width / 8f + 2f, Screen.height / 8f + 2f);
 
             UISprite confirmationBackground = this.ConfirmationToolkit.addSprite("getmorecoins_bg.png", 0, 0);
             confirmationBackground.scale = Vector2.one * 0.9f;
@@ -108,7 +108,7 @@ public class MissionsScreen : MonoBehaviour
             JiggleButton cancelButton = JiggleButton.create(this.ConfirmationToolkit, "but_options2.png");
             cancelButton.pixelsFromCenter(70, -80);
             
-            UIText cancelText = font3.addTextInstance(Localization.Get( "CANCEL"), 0, 0);
+            UIText cancelText = confirmationRedFont.addTextInstance(Localization.Get( "CANCEL"), 0, 0);
             cancelText.parent = cancelButton;
             cancelText.textScale = 0.75f;
             cancelText.kerningScale = 0.85f;
@@ -118,14 +118,14 @@ public class MissionsScreen : MonoBehaviour
             JiggleButton okButton = JiggleButton.create(this.ConfirmationToolkit, "but_options2.png");
             okButton.pixelsFromCenter(70, 80);
 
-            UIText accountText = font3.addTextInstance(Localization.Get("OK"), 0, 0);
+            UIText accountText = confirmationRedFont.addTextInstance(Localization.Get("OK"), 0, 0);
             accountText.parent = okButton;
             accountText.textScale = 0.75f;
             accountText.kerningScale = 0.85f;
             accountText.updateText();
             accountText.pixelsFromCenter(5, 0);
 
-            UIText confirmationMessageText = font4.addTextInstance(message, 0, 0);
+            UIText confirmationMessageText = confirmationOrangeFont.addTextInstance(message, 0, 0);
             confirmationMessageText.lineWrapWidth = 370f;
             confirmationMessageText.alignMode = UIText.AlignMode.center;
             confirmationMessageText.wrapMode = UIText.LineWrapMode.anywhere;
@@ -164,12 +164,12 @@ public class MissionsScreen : MonoBehaviour
         // the same index.
         var pauseMenuActions = new Action<JiggleButton>[] {
             sender => {
-                displayConfirmationMessage(Localization.Get("MISSIONS_CONFIRMATION"), sender2 => GameLoader.LoadSceneWithLoadingScreen("MainMenu"));
+                displayConfirmationMessage(Localization.Get("MISSIONS_CONFIRMATION"), confirmButton => GameLoader.LoadSceneWithLoadingScreen("MainMenu"));
             },
 
             delegate 
             {
-                displayConfirmationMessage(Localization.Get("MISSIONS_CONFIRMATION"), sender2 => GameLoader.LoadSceneWithLoadingScreen(StoreInfo.Get().equippedLevel));
+                displayConfirmationMessage(Localization.Get("MISSIONS_CONFIRMATION"), confirmButton => GameLoader.LoadSceneWithLoadingScreen(StoreInfo.Get().equippedLevel));
             },
 
             delegate 
@@ -186,7 +186,7 @@ public class MissionsScreen : MonoBehaviour
             this._pauseMenuButtons[j].activationSound = this.ButtonSound;
             this._pauseMenuButtons[j].onActivate += pauseMenuActions[j];
 
-            UIText pauseMenuButtonText = font.addTextInstance(Localization.Get(pauseMenuTitles[j]), 0, 0);
+            UIText pauseMenuButtonText = redFont.addTextInstance(Localization.Get(pauseMenuTitles[j]), 0, 0);
             pauseMenuButtonText.textScale = 0.6f;
             pauseMenuButtonText.kerningScale = 0.75f;
             pauseMenuButtonText.updateText();
@@ -194,56 +194,56 @@ public class MissionsScreen : MonoBehaviour
             pauseMenuButtonText.pixelsFromCenter(4, 0);
         }
         
-        UIText uitext = font.addTextInstance(Localization.Get("MISSIONS"), 0, 0);
-        uitext.kerningScale = 0.75f;
-        uitext.textScale = 0.75f;
-        uitext.alignMode = UIText.AlignMode.center;
-        uitext.updateText();
-        uitext.parent = this._background;
-        uitext.pixelsFromCenter(-106, 0);
-        UISprite uisprite2 = this.toolkit.addSprite("levelbar_bg.png", 0, 0);
-        uisprite2.parent = this._background;
-        uisprite2.pixelsFromCenter(-88, 0);
+        UIText titleText = redFont.addTextInstance(Localization.Get("MISSIONS"), 0, 0);
+        titleText.kerningScale = 0.75f;
+        titleText.textScale = 0.75f;
+        titleText.alignMode = UIText.AlignMode.center;
+        titleText.updateText();
+        titleText.parent = this._background;
+        titleText.pixelsFromCenter(-106, 0);
+        UISprite levelBarBackground = this.toolkit.addSprite("levelbar_bg.png", 0, 0);
+        levelBarBackground.parent = this._background;
+        levelBarBackground.pixelsFromCenter(-88, 0);
         this._levelBar = this.toolkit.addSprite("levelbar_front.png", 0, 0);
         this._levelBar.parent = this._background;
         this._levelBar.pixelsFromCenter(-88, 0);
-        this._levelText = font2.addTextInstance(string.Empty, 0, 0);
+        this._levelText = whiteFont.addTextInstance(string.Empty, 0, 0);
         this._levelText.textScale = 0.75f;
         this._levelText.kerningScale = 0.95f;
         this._levelText.parent = this._background;
         this._levelText.updateText();
         this._levelText.pixelsFromCenter(-88, 0);
-        UISprite uisprite3 = this.toolkit.addSprite("background_missions.png", 0, 0);
-        uisprite3.parent = this._background;
-        uisprite3.pixelsFromCenter(-53, 0);
-        UISprite uisprite4 = this.toolkit.addSprite("background_missions.png", 0, 0);
-        uisprite4.parent = this._background;
-        uisprite4.pixelsFromCenter(-53, 0);
-        UIText uitext2 = font.addTextInstance(Localization.Get("MISSIONS_DAILY"), 0, 0);
-        uitext2.alignMode = UIText.AlignMode.center;
-        uitext2.lineSpacing = 0.75f;
-        uitext2.textScale = 0.5f;
-        uitext2.kerningScale = 0.75f;
-        uitext2.updateText();
-        uitext2.parent = uisprite3;
-        uitext2.pixelsFromLeft(2, 5);
-        this._dailyMissionDescription = font2.addTextInstance(string.Empty, 0, 0);
+        UISprite dailyMissionBackground = this.toolkit.addSprite("background_missions.png", 0, 0);
+        dailyMissionBackground.parent = this._background;
+        dailyMissionBackground.pixelsFromCenter(-53, 0);
+        UISprite secondDailyMissionBackground = this.toolkit.addSprite("background_missions.png", 0, 0);
+        secondDailyMissionBackground.parent = this._background;
+        secondDailyMissionBackground.pixelsFromCenter(-53, 0);
+        UIText dailyTitleText = redFont.addTextInstance(Localization.Get("MISSIONS_DAILY"), 0, 0);
+        dailyTitleText.alignMode = UIText.AlignMode.center;
+        dailyTitleText.lineSpacing = 0.75f;
+        dailyTitleText.textScale = 0.5f;
+        dailyTitleText.kerningScale = 0.75f;
+        dailyTitleText.updateText();
+        dailyTitleText.parent = dailyMissionBackground;
+        dailyTitleText.pixelsFromLeft(2, 5);
+        this._dailyMissionDescription = whiteFont.addTextInstance(string.Empty, 0, 0);
         this._dailyMissionDescription.textScale = 0.8f;
         this._dailyMissionDescription.wrapMode = UIText.LineWrapMode.anywhere;
         this._dailyMissionDescription.lineWrapWidth = 180f;
         this._dailyMissionDescription.updateText();
-        this._dailyMissionDescription.parent = uisprite3;
+        this._dailyMissionDescription.parent = dailyMissionBackground;
         this._dailyMissionDescription.pixelsFromLeft(54);
         this._dailyTokens = new UISprite[3];
         for (int k = 0; k < 3; k++)
         {
-            UISprite uisprite5 = this.toolkit.addSprite("dailyToken_off.png", 0, 0);
-            uisprite5.parent = uisprite3;
+            UISprite tokenSlot = this.toolkit.addSprite("dailyToken_off.png", 0, 0);
+            tokenSlot.parent = dailyMissionBackground;
             // Token k sits (2 - k) * 34 pixels from the right, so token 0 is leftmost and token 2
             // is nearest the right edge.
-            uisprite5.pixelsFromRight(2 + (2 - k) * 34);
+            tokenSlot.pixelsFromRight(2 + (2 - k) * 34);
             this._dailyTokens[k] = this.toolkit.addSprite("dailyToken" + (k + 1) + ".png", 0, 0);
-            this._dailyTokens[k].parent = uisprite5;
+            this._dailyTokens[k].parent = tokenSlot;
             this._dailyTokens[k].pixelsFromCenter(0, 0);
         }
         for (int l = 0; l < 3; l++)
@@ -256,7 +256,7 @@ public class MissionsScreen : MonoBehaviour
             missionEntry.Indicator = this.toolkit.addSprite("indicador_missions.png", 0, 0);
             missionEntry.Indicator.parent = missionEntry.Background;
             missionEntry.Indicator.pixelsFromLeft(0, 8);
-            missionEntry.IndicatorNumber = font.addTextInstance((l + 1).ToString(CultureInfo.InvariantCulture), 0, 0);
+            missionEntry.IndicatorNumber = redFont.addTextInstance((l + 1).ToString(CultureInfo.InvariantCulture), 0, 0);
             missionEntry.IndicatorNumber.textScale = 0.8f;
             missionEntry.IndicatorNumber.updateText();
             missionEntry.IndicatorNumber.parent = missionEntry.Indicator;
@@ -264,7 +264,7 @@ public class MissionsScreen : MonoBehaviour
             missionEntry.IndicatorComplete = this.toolkit.addSprite("objective_complete.png", 0, 0);
             missionEntry.IndicatorComplete.parent = missionEntry.Indicator;
             missionEntry.IndicatorComplete.pixelsFromCenter(0, 0);
-            missionEntry.Description = font2.addTextInstance(string.Empty, 0, 0);
+            missionEntry.Description = whiteFont.addTextInstance(string.Empty, 0, 0);
             missionEntry.Description.textScale = 0.8f;
             missionEntry.Description.wrapMode = UIText.LineWrapMode.anywhere;
             missionEntry.Description.lineWrapWidth = 210f;
@@ -279,14 +279,14 @@ public class MissionsScreen : MonoBehaviour
             missionEntry.SkipButton.userData = missionEntry;
             missionEntry.SkipButton.activationSound = this.ButtonSound;
             missionEntry.SkipButton.onActivate += SkipButtonOnOnActivate;
-            missionEntry.Price = font.addTextInstance(string.Empty, 0, 0);
+            missionEntry.Price = redFont.addTextInstance(string.Empty, 0, 0);
             missionEntry.Price.textScale = 0.5f;
             missionEntry.Price.kerningScale = 0.75f;
             missionEntry.Price.updateText();
 
             missionEntry.Price.parent = missionEntry.SkipButton;
             missionEntry.Price.pixelsFromCenter(4, 9);
-            missionEntry.SkipText = font2.addTextInstance(Localization.Get("MISSIONS_SKIP"), 0, 0);
+            missionEntry.SkipText = whiteFont.addTextInstance(Localization.Get("MISSIONS_SKIP"), 0, 0);
             missionEntry.SkipText.textScale = 0.6f;
             missionEntry.SkipText.kerningScale = 1f;
             missionEntry.SkipText.updateText();

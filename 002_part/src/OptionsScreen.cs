@@ -149,23 +149,23 @@ public class OptionsScreen : MonoBehaviour
 		backText.parent = backButton;
 		backText.pixelsFromCenter(5, 3);
 		
-		UIText backText2 = dimbo_orange.addTextInstance(Localization.Get("OPTIONS"), 0, 0);
-		backText2.kerningScale = .75f;
-		backText2.textScale = 1f;
-		backText2.alignMode = UIText.AlignMode.Centered;
-		backText2.updateText();
-		backText2.xPercentage(.5f).yPercentage(0.125f);
+		UIText titleText = dimbo_orange.addTextInstance(Localization.Get("OPTIONS"), 0, 0);
+		titleText.kerningScale = .75f;
+		titleText.textScale = 1f;
+		titleText.alignMode = UIText.AlignMode.Centered;
+		titleText.updateText();
+		titleText.xPercentage(.5f).yPercentage(0.125f);
 		
 		UISprite leftoptionsicon = toolkit.addSprite("options_icon.png");
-		leftoptionsicon.parent = backText2;
+		leftoptionsicon.parent = titleText;
 		leftoptionsicon.pixelsFromRight(-6, -48);
 		
 		UISprite rightoptionsicon = toolkit.addSprite("options_icon.png");
-		rightoptionsicon.parent = backText2;
+		rightoptionsicon.parent = titleText;
 		rightoptionsicon.pixelsFromLeft(-6, -48);
 		
-		UISprite optionsproericon = toolkit.addSprite("controls_icon.png");
-		optionsproericon.xPercentage(0.1f).yPercentage(.3f);
+		UISprite controlsIcon = toolkit.addSprite("controls_icon.png");
+		controlsIcon.xPercentage(0.1f).yPercentage(.3f);
 		
 		UIText optionstext_sensibility = dimbo_red.addTextInstance(Localization.Get("OPTIONS_SENSIBILITY"), 0, 0);
 		optionstext_sensibility.kerningScale = .8f;
@@ -242,15 +242,15 @@ public class OptionsScreen : MonoBehaviour
 		optionstext_shigh.updateText();
 		optionstext_shigh.xPercentage(0.86f, UIxAnchor.LEFTEDGE).yPercentage(.315f);
 	
-		UISprite optionsproricon = toolkit.addSprite("sound_icon.png");
-		optionsproricon.xPercentage(0.1f).yPercentage(.5f);
+		UISprite soundIcon = toolkit.addSprite("sound_icon.png");
+		soundIcon.xPercentage(0.1f).yPercentage(.5f);
 
-		UIText optionsprotext = dimbo_red.addTextInstance(Localization.Get("OPTIONS_SOUND"), 0, 0);
-		optionsprotext.kerningScale = .8f;
-		optionsprotext.textScale = .75f;
-		optionsprotext.alignMode = UIText.AlignMode.Centered;
-		optionsprotext.updateText();
-		optionsprotext.xPercentage(0.175f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
+		UIText soundText = dimbo_red.addTextInstance(Localization.Get("OPTIONS_SOUND"), 0, 0);
+		soundText.kerningScale = .8f;
+		soundText.textScale = .75f;
+		soundText.alignMode = UIText.AlignMode.Centered;
+		soundText.updateText();
+		soundText.xPercentage(0.175f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
 
 		but_music = JiggleButton.create(toolkit, "but_music.png");
 		but_music.setSize(80, 80);
@@ -265,12 +265,12 @@ public class OptionsScreen : MonoBehaviour
 			};
 		but_music.activationSound = ButtonSound;
 
-		UIText optionsprotext_ads = dimbo_orange.addTextInstance(Localization.Get("OPTIONS_MUSIC"), 0, 0);
-		optionsprotext_ads.kerningScale = .75f;
-		optionsprotext_ads.textScale = .65f;
-		optionsprotext_ads.alignMode = UIText.AlignMode.Centered;
-		optionsprotext_ads.updateText();
-		optionsprotext_ads.xPercentage(0.5025f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
+		UIText musicText = dimbo_orange.addTextInstance(Localization.Get("OPTIONS_MUSIC"), 0, 0);
+		musicText.kerningScale = .75f;
+		musicText.textScale = .65f;
+		musicText.alignMode = UIText.AlignMode.Centered;
+		musicText.updateText();
+		musicText.xPercentage(0.5025f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
 
 		but_soundfx = JiggleButton.create(toolkit, "but_sfx.png");
 		but_soundfx.setSize(80, 80);
@@ -283,12 +283,12 @@ public class OptionsScreen : MonoBehaviour
 			};
 		but_soundfx.activationSound = ButtonSound;
 
-		UIText optionsprotext_giftcard = dimbo_orange.addTextInstance(Localization.Get("OPTIONS_SOUND_FX"), 0, 0);
-		optionsprotext_giftcard.kerningScale = .75f;
-		optionsprotext_giftcard.textScale = .65f;
-		optionsprotext_giftcard.alignMode = UIText.AlignMode.Centered;
-		optionsprotext_giftcard.updateText();
-		optionsprotext_giftcard.xPercentage(0.7525f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
+		UIText soundFxText = dimbo_orange.addTextInstance(Localization.Get("OPTIONS_SOUND_FX"), 0, 0);
+		soundFxText.kerningScale = .75f;
+		soundFxText.textScale = .65f;
+		soundFxText.alignMode = UIText.AlignMode.Centered;
+		soundFxText.updateText();
+		soundFxText.xPercentage(0.7525f, UIxAnchor.LEFTEDGE).yPercentage(.51f);
 
 		UISprite helptutorial = toolkit.addSprite("tutorial_icon.png");
 		helptutorial.xPercentage(0.1f).yPercentage(.71f);

@@ -54,8 +54,8 @@ public class PauseControl : MonoBehaviour
 		gamePaused = true;
 
         GameObject[] gameObjects = FindObjectsOfType(typeof(GameObject)) as GameObject[];
-        foreach( GameObject obj in gameObjects ) {
-            obj.SendMessage( "OnPauseGame", SendMessageOptions.DontRequireReceiver );
+        foreach( GameObject go in gameObjects ) {
+            go.SendMessage( "OnPauseGame", SendMessageOptions.DontRequireReceiver );
         }
 
         // Physics is frozen by making every body kinematic; velocities are saved first because
@@ -113,9 +113,9 @@ public class PauseControl : MonoBehaviour
         originalAngVel = null;
 
         GameObject[] gameObjects = FindObjectsOfType(typeof(GameObject)) as GameObject[];
-        foreach (GameObject obj in gameObjects)
+        foreach (GameObject go in gameObjects)
         {
-            obj.SendMessage("OnUnpauseGame", SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnUnpauseGame", SendMessageOptions.DontRequireReceiver);
         }
 
     }

@@ -28,14 +28,14 @@ public class PowerupPiranha : PowerupBase {
 		
 		// The bomb faces back toward the spawner's centre line, opposite its random offset.
 		Quaternion initialRotation = Quaternion.LookRotation(new Vector3(-randomX, 0, 0));
-		GameObject obj = Instantiate(bombPrefab, p, initialRotation) as GameObject;
+		GameObject bomb = Instantiate(bombPrefab, p, initialRotation) as GameObject;
 		
 		// Launch speed needed to rise dy under gravity, v = sqrt(2*g*dy); with g 9.81 and dy 5
 		// this is about 9.9. dy must be positive.
 		float vy = Mathf.Sqrt(2*-Physics.gravity.y*dy);
 		// An impulse of mass times speed gives that speed whatever the prefab's mass.
-		float forceMagnitude = obj.rigidbody.mass * vy;
-		obj.rigidbody.AddForce(new Vector3(-randomX*5, forceMagnitude, 0), ForceMode.Impulse);
+		float forceMagnitude = bomb.rigidbody.mass * vy;
+		bomb.rigidbody.AddForce(new Vector3(-randomX*5, forceMagnitude, 0), ForceMode.Impulse);
 		// The bomb is spawned here, so no bullet prefab is returned.
 		return null;
 	}

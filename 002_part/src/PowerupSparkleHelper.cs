@@ -11,7 +11,7 @@ public class PowerupSparkleHelper : MonoBehaviour {
 	/// repositioned by hand each frame.
 	/// </summary>
 	public void InitiateParticles(bool alternativeParticles=false) {
-		sparkles = (GameObject)Instantiate(alternativeParticles ? alternativeSparklesPrefab : sparklesPrefab) as GameObject;
+		sparkles = (GameObject)Instantiate(alternativeParticles ? alternativeSparklesPrefab : sparklesPrefab);
 		
 		var sparkleFollow = sparkles.GetComponent<FollowAndRotate>();
 		if (sparkleFollow == null) {

@@ -26,7 +26,7 @@ public class PowerupSpawnerScript : MonoBehaviour {
 
 	public void Start() {
 		// Runs once; reloading the scene rebuilds from the inspector value.
-		spawnInterval /= (float)CoinsBetweenPowerups + 1f;
+		spawnInterval /= CoinsBetweenPowerups + 1f;
 		StartCoroutine(spawnPowerupLoop());
 	}
 

@@ -22,8 +22,8 @@ public class RandomizePowerup : MonoBehaviour {
 		// collision.
 		var sourceMesh = sourceInfo.customMesh == null ? ps.DefaultMesh : sourceInfo.customMesh;
 		
-		var collider = GetComponent<MeshCollider>();
-		collider.sharedMesh = sourceMesh;
+		var meshCollider = GetComponent<MeshCollider>();
+		meshCollider.sharedMesh = sourceMesh;
 		meshfilter.mesh = sourceMesh;
 		
 		var sa = GetComponent<PowerupSparkleHelper>();

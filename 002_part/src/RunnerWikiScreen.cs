@@ -175,7 +175,7 @@ public class RunnerWikiScreen : MonoBehaviour
 		_runnersScroll.alignMode = UIAbstractContainer.UIContainerAlignMode.Center;
 		_runnersScroll.position = new Vector2(0.0f, sep.position.y + 6*pixelMultiplier);
 		// Height fills from just below the second separator down to the bottom of the screen.
-		_runnersScroll.setSize(900.0f, (float)Screen.height - _runnersScroll.position.y);
+		_runnersScroll.setSize(900.0f, Screen.height - _runnersScroll.position.y);
 		_runnersScroll.depth = 3;
 		
 		_runnersScroll.beginUpdates();

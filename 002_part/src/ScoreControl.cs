@@ -118,7 +118,7 @@ public class ScoreControl : MonoBehaviour {
 			enemiesCombo = 0;
 		
 		currentMultiplier = calcComboMultiplier(enemiesCombo);
-		currentMultiplierFloat = (float)(currentMultiplier) * 0.1f;
+		currentMultiplierFloat = currentMultiplier * 0.1f;
 		
 		hud.UpdateMultiplier(currentMultiplierFloat);
 	}

@@ -52,17 +52,17 @@ public class TreasureEnemy : MonoBehaviour
 				transform.position,
 				Quaternion.AngleAxis( Random.value * 360f, Vector3.up )
 			);
-			Rigidbody rigidbody = coin.rigidbody;
+			Rigidbody coinRigidbody = coin.rigidbody;
 			
 			// Push coin outwards.
 			Vector2 outwardsForce = Random.insideUnitCircle * coinOutwardsForce;
-			rigidbody.AddForce(
+			coinRigidbody.AddForce(
 				new Vector3( outwardsForce.x, Random.Range(coinForceMin, coinForceMax), outwardsForce.y ),
 				ForceMode.Impulse
 			);
 			
 			// Spin rigidbody along vertical axis.
-			rigidbody.AddTorque(
+			coinRigidbody.AddTorque(
 				Vector3.up * Random.Range(coinSpinMin, coinSpinMax),
 				ForceMode.Impulse
 			);

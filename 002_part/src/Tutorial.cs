@@ -59,8 +59,8 @@ public class Tutorial : MonoBehaviour
 	/// </summary>
 	private void init() {
 		int p = UIRelative.pixelDensityMultiplier();
-		UIFont pdf1 = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
-		UIFont pdf2 = new UIFont(DimboToolkit, "dimbo_orange", "dimbo_orange.png");
+		UIFont redFont = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
+		UIFont orangeFont = new UIFont(DimboToolkit, "dimbo_orange", "dimbo_orange.png");
 		
 		_skipButton = UIButton.create(toolkit, "skip.png", "skip.png", 0, 0);
 		_skipButton.pixelsFromTopRight(78, 42);
@@ -70,7 +70,7 @@ public class Tutorial : MonoBehaviour
 		// anything is shown.
 		_skipButton.disabled = true;
 		
-		UIText text_skip = pdf1.addTextInstance(Localization.Get("TUTORIAL_SKIP"), 0, 0);
+		UIText text_skip = redFont.addTextInstance(Localization.Get("TUTORIAL_SKIP"), 0, 0);
 		text_skip.kerningScale = 0.73f; 
 		text_skip.textScale = 0.67f;
 		text_skip.updateText();
@@ -79,39 +79,39 @@ public class Tutorial : MonoBehaviour
 		text_skip.pixelsFromCenter(5, -5);
 		
 		
-		_tutorialTitle = pdf1.addTextInstance(Localization.Get("TUTORIAL"), 0, 0);
+		_tutorialTitle = redFont.addTextInstance(Localization.Get("TUTORIAL"), 0, 0);
 		_tutorialTitle.textScale = 0.82f;
 		_tutorialTitle.kerningScale = 0.72f;
 		_tutorialTitle.updateText();
 		_tutorialTitle.pixelsFromTop(44);
 		
-		UIText tut1 = pdf2.addTextInstance(Localization.Get("TUTORIAL_PROTECT_THE_BRIDGE"), 0, 0);
-		tut1.alignMode = UIText.AlignMode.Center;
-		tut1.textScale = 0.5f;
-		tut1.kerningScale = 0.8f;
-		tut1.updateText();
-		tut1.pixelsFromTop(80);
-		Fade(tut1, false, 0.0f);
-		_stepSprites[TutorialStep.YouHaveToProtectTheBridge] = tut1;
+		UIText protectBridgeText = orangeFont.addTextInstance(Localization.Get("TUTORIAL_PROTECT_THE_BRIDGE"), 0, 0);
+		protectBridgeText.alignMode = UIText.AlignMode.Center;
+		protectBridgeText.textScale = 0.5f;
+		protectBridgeText.kerningScale = 0.8f;
+		protectBridgeText.updateText();
+		protectBridgeText.pixelsFromTop(80);
+		Fade(protectBridgeText, false, 0.0f);
+		_stepSprites[TutorialStep.YouHaveToProtectTheBridge] = protectBridgeText;
 		
 		UISprite tutSeta2 = toolkit.addSprite("seta_2.png", 0, 0);
 		tutSeta2.centerize();
 		tutSeta2.pixelsFromCenter(-4, 0);	
 		
-		UIText tut2 = pdf2.addTextInstance(Localization.Get("TUTORIAL_DONT_CROSS_IT"), 0, 0);
-		tut2.alignMode = UIText.AlignMode.Center;
-		tut2.textScale = 0.5f;
-		tut2.kerningScale = 0.8f;
-		tut2.updateText();
-		tut2.parent = tutSeta2;
-		tut2.pixelsFromTop(-40);
+		UIText dontCrossText = orangeFont.addTextInstance(Localization.Get("TUTORIAL_DONT_CROSS_IT"), 0, 0);
+		dontCrossText.alignMode = UIText.AlignMode.Center;
+		dontCrossText.textScale = 0.5f;
+		dontCrossText.kerningScale = 0.8f;
+		dontCrossText.updateText();
+		dontCrossText.parent = tutSeta2;
+		dontCrossText.pixelsFromTop(-40);
 		Fade(tutSeta2, false, 0.0f);
 		_stepSprites[TutorialStep.DontLetAnyoneCrossIt] = tutSeta2;
 		
 		_stepSprites[TutorialStep.CutsceneCameraDelay] = new UIObject();
 		
 		
-		UIText movement = pdf2.addTextInstance(Localization.Get("TUTORIAL_MOVEMENT"), 0, 0);
+		UIText movement = orangeFont.addTextInstance(Localization.Get("TUTORIAL_MOVEMENT"), 0, 0);
 		movement.textScale = 0.6f;
 		movement.kerningScale = 0.85f;
 		movement.alignMode = UIText.AlignMode.Center;
@@ -121,7 +121,7 @@ public class Tutorial : MonoBehaviour
 		_stepSprites[TutorialStep.Movement] = movement;
 		
 		
-		UIText _clickHereToShoot = pdf2.addTextInstance(Localization.Get("TUTORIAL_CLICK_TO_SHOOT"), 0, 0);
+		UIText _clickHereToShoot = orangeFont.addTextInstance(Localization.Get("TUTORIAL_CLICK_TO_SHOOT"), 0, 0);
 		_clickHereToShoot.textScale = 0.6f;
 		_clickHereToShoot.kerningScale = 0.85f;
 		_clickHereToShoot.alignMode = UIText.AlignMode.Center;
@@ -134,17 +134,17 @@ public class Tutorial : MonoBehaviour
 		UISprite tutSeta1 = toolkit.addSprite("seta_glow.png", 0, 0);
 		tutSeta1.centerize();
 		
-		UIText tut3 = pdf2.addTextInstance(Localization.Get("TUTORIAL_SHOOT_THE_RUNNERS"), 0, 0);
-		tut3.textScale = 0.5f;
-		tut3.kerningScale = 0.8f;
-		tut3.alignMode = UIText.AlignMode.Center;
-		tut3.updateText();
+		UIText shootRunnersText = orangeFont.addTextInstance(Localization.Get("TUTORIAL_SHOOT_THE_RUNNERS"), 0, 0);
+		shootRunnersText.textScale = 0.5f;
+		shootRunnersText.kerningScale = 0.8f;
+		shootRunnersText.alignMode = UIText.AlignMode.Center;
+		shootRunnersText.updateText();
 		
-		tut3.parent = tutSeta1;
+		shootRunnersText.parent = tutSeta1;
 		// Shifts the label left by its own width, divided by the pixel density multiplier so the
 		// offset is in the same units pixelsFromLeft expects; e.g. width 200 at density 2 gives
 		// -100.
-		tut3.pixelsFromLeft(-(int)(((UIObject)tut3).width / p));
+		shootRunnersText.pixelsFromLeft(-(int)(((UIObject)shootRunnersText).width / p));
 		
 		Fade(tutSeta1, false, 0.0f);
 		_stepSprites[TutorialStep.ShootTheRunners] = tutSeta1;
@@ -152,19 +152,19 @@ public class Tutorial : MonoBehaviour
 		UISprite tutSeta2a = toolkit.addSprite("seta_glow.png", 0, 0);
 		tutSeta2a.centerize();
 		
-		UIText tut4 = pdf2.addTextInstance(Localization.Get("TUTORIAL_DONT_LET_THEM_CROSS"), 0, 0);
-		tut4.textScale = 0.5f;
-		tut4.kerningScale = 0.8f;
-		tut4.alignMode = UIText.AlignMode.Center;
-		tut4.updateText();
+		UIText dontLetThemCrossText = orangeFont.addTextInstance(Localization.Get("TUTORIAL_DONT_LET_THEM_CROSS"), 0, 0);
+		dontLetThemCrossText.textScale = 0.5f;
+		dontLetThemCrossText.kerningScale = 0.8f;
+		dontLetThemCrossText.alignMode = UIText.AlignMode.Center;
+		dontLetThemCrossText.updateText();
 		
-		tut4.parent = tutSeta2a;
-		tut4.pixelsFromRight(-(int)(((UIObject)tut4).width / p));
+		dontLetThemCrossText.parent = tutSeta2a;
+		dontLetThemCrossText.pixelsFromRight(-(int)(((UIObject)dontLetThemCrossText).width / p));
 		
 		Fade(tutSeta2a, false, 0.0f);
 		_stepSprites[TutorialStep.DontLetThemCross] = tutSeta2a;
 		
-		UIText tutTryAgain = pdf2.addTextInstance(Localization.Get("TUTORIAL_TRY_AGAIN"), 0, 0);
+		UIText tutTryAgain = orangeFont.addTextInstance(Localization.Get("TUTORIAL_TRY_AGAIN"), 0, 0);
 		tutTryAgain.textScale = 0.5f;
 		tutTryAgain.kerningScale = 0.8f;
 		tutTryAgain.alignMode = UIText.AlignMode.Center;
@@ -179,7 +179,7 @@ public class Tutorial : MonoBehaviour
 		UISprite tutSeta2b = toolkit.addSprite("seta_glow.png", 0, 0);
 		tutSeta2b.centerize();
 		
-		UIText someAreTougher = pdf2.addTextInstance(Localization.Get("TUTORIAL_SOME_ARE_TOUGHER"), 0, 0);
+		UIText someAreTougher = orangeFont.addTextInstance(Localization.Get("TUTORIAL_SOME_ARE_TOUGHER"), 0, 0);
 		someAreTougher.textScale = 0.5f;
 		someAreTougher.kerningScale = 0.8f;
 		someAreTougher.alignMode = UIText.AlignMode.Center;
@@ -191,7 +191,7 @@ public class Tutorial : MonoBehaviour
 		Fade(tutSeta2b, false, 0.0f);
 		_stepSprites[TutorialStep.SomeAreTougher] = tutSeta2b;
 		
-		UIText UpgradesAndCrates = pdf2.addTextInstance(Localization.Get("TUTORIAL_POWERUPS"), 0, 0);
+		UIText UpgradesAndCrates = orangeFont.addTextInstance(Localization.Get("TUTORIAL_POWERUPS"), 0, 0);
 		UpgradesAndCrates.textScale = 0.6f;
 		UpgradesAndCrates.kerningScale = 0.85f;
 		UpgradesAndCrates.alignMode = UIText.AlignMode.Center;
@@ -201,7 +201,7 @@ public class Tutorial : MonoBehaviour
 		Fade(UpgradesAndCrates, false, 0.0f);
 		_stepSprites[TutorialStep.PowerUpsAndCrates] = UpgradesAndCrates;
 		
-		UIText UsePowerUp = pdf2.addTextInstance(Localization.Get("TUTORIAL_USE_POWERUP"), 0, 0);
+		UIText UsePowerUp = orangeFont.addTextInstance(Localization.Get("TUTORIAL_USE_POWERUP"), 0, 0);
 		UsePowerUp.textScale = 0.6f;
 		UsePowerUp.kerningScale = 0.85f;
 		UsePowerUp.alignMode = UIText.AlignMode.Center;
@@ -217,7 +217,7 @@ public class Tutorial : MonoBehaviour
 		// below so it reads the right way.
 		crateGlow.scale = new Vector2(1, -1);
 			
-		UIText crate = pdf2.addTextInstance(Localization.Get("TUTORIAL_CRATES"), 0, 0);
+		UIText crate = orangeFont.addTextInstance(Localization.Get("TUTORIAL_CRATES"), 0, 0);
 		crate.textScale = 0.5f;
 		crate.kerningScale = 0.8f;
 		crate.alignMode = UIText.AlignMode.Center;
@@ -230,7 +230,7 @@ public class Tutorial : MonoBehaviour
 		Fade(crateGlow, false, 0.0f);
 		_stepSprites[TutorialStep.Crates] = crateGlow;
 		
-		UIText FinalStuff = pdf2.addTextInstance(Localization.Get("TUTORIAL_FINAL"), 0, 0);
+		UIText FinalStuff = orangeFont.addTextInstance(Localization.Get("TUTORIAL_FINAL"), 0, 0);
 		FinalStuff.textScale = 0.5f;
 		FinalStuff.kerningScale = 0.8f;
 		FinalStuff.alignMode = UIText.AlignMode.Center;

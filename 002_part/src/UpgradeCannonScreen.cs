@@ -44,8 +44,8 @@ public class UpgradeCannonScreen : MonoBehaviour
 	
 	private void init()
 	{
-		UIFont pdf = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
-		UIFont pdf2 = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
+		UIFont redFont = new UIFont(DimboToolkit, "dimbo_red", "dimbo_red.png");
+		UIFont whiteFont = new UIFont(DimboToolkit, "dimbo_white", "dimbo_white.png");
 		
 		font_item_title = new UIFont(DimboToolkit, "dimbo_orange", "dimbo_orange.png");
 
@@ -57,7 +57,7 @@ public class UpgradeCannonScreen : MonoBehaviour
 		};
 		_backButton.activationSound = BackButtonSound;
 		
-		UIText text_exit = pdf.addTextInstance("Cancel", 0, 0);
+		UIText text_exit = redFont.addTextInstance("Cancel", 0, 0);
 		text_exit.kerningScale = 0.8f;
 		text_exit.textScale = 0.5f;
 		text_exit.alignMode = UIText.AlignMode.Center;
@@ -85,7 +85,7 @@ public class UpgradeCannonScreen : MonoBehaviour
 		
 		text_upgradeString.pixelsFromCenter(-70, 0);
 		
-		_cannonName = pdf2.addTextInstance(string.Empty, 0, 0);
+		_cannonName = whiteFont.addTextInstance(string.Empty, 0, 0);
 		_cannonName.kerningScale = 1f;
 		_cannonName.textScale = 1f;
 		_cannonName.alignMode = UIText.AlignMode.Center;
@@ -104,7 +104,7 @@ public class UpgradeCannonScreen : MonoBehaviour
 			_starsOn[i].pixelsFromCenter(-20, (i - 1) * 25);
 		}
 		
-		_upgradeDescription = pdf2.addTextInstance(string.Empty, 0, 0);
+		_upgradeDescription = whiteFont.addTextInstance(string.Empty, 0, 0);
 		_upgradeDescription.lineWrapWidth = 250;
 		_upgradeDescription.wrapMode = UIText.LineWrapMode.Wrap;
 		_upgradeDescription.alignMode = UIText.AlignMode.Center;
