@@ -255,11 +255,11 @@ public class AchievementsScreen : MonoBehaviour {
 				createFaceBookPost.activationSound = ButtonSound;
 				// Despite its name, this counter increases for every row, so it equals the row
 				// index.
-				int anon_arg = completedAchievements;
-				var _spriteName1 = pair.Value.SpriteName;
+				int rowIndex = completedAchievements;
+				var spriteName = pair.Value.SpriteName;
 				createFaceBookPost.onActivate += (JiggleButton sender) => {
 					UIToolkit.BlockTouches(DimboToolkit);
-					Brag(anon_arg,_spriteName1);
+					Brag(rowIndex,spriteName);
 				};	
 			}
 			completedAchievements ++;

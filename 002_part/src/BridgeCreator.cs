@@ -64,8 +64,8 @@ public class BridgeCreator : MonoBehaviour
         plank.layer = 13;
 
         // Add a collider.
-        BoxCollider collider = plank.AddComponent<BoxCollider>();
-        collider.size = new Vector3(segment_direction.magnitude, thickness, width);
+        BoxCollider plankCollider = plank.AddComponent<BoxCollider>();
+        plankCollider.size = new Vector3(segment_direction.magnitude, thickness, width);
 
         // Add a rigidbody to the thing.
         Rigidbody plank_rigidbody = plank.AddComponent<Rigidbody>();

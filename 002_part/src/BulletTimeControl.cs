@@ -152,8 +152,8 @@ public class BulletTimeControl : MonoBehaviour {
 		}
 		
 		// Set values to the game's previous camera values
-		Vector3 targetPosition2 = previousCamera.transform.position;
-		Quaternion targetRotation2 = previousCamera.transform.rotation;
+		Vector3 returnPosition = previousCamera.transform.position;
+		Quaternion returnRotation = previousCamera.transform.rotation;
 		targetFov = previousCamera.fieldOfView;
 		
 		if (_pauseInsteadOfSlow) {
@@ -222,8 +222,8 @@ public class BulletTimeControl : MonoBehaviour {
 		{
 			// Returning uses a faster factor of 16 so the camera snaps back within the 0.4 second
 			// window.
-			bulletTimeCamera.transform.position = Vector3.Lerp (bulletTimeCamera.transform.position, targetPosition2, Time.deltaTime * 16.0f);
-			bulletTimeCamera.transform.rotation = Quaternion.Lerp (bulletTimeCamera.transform.rotation, targetRotation2, Time.deltaTime * 16.0f);
+			bulletTimeCamera.transform.position = Vector3.Lerp (bulletTimeCamera.transform.position, returnPosition, Time.deltaTime * 16.0f);
+			bulletTimeCamera.transform.rotation = Quaternion.Lerp (bulletTimeCamera.transform.rotation, returnRotation, Time.deltaTime * 16.0f);
 			bulletTimeCamera.fieldOfView = Mathf.Lerp (bulletTimeCamera.fieldOfView, targetFov, Time.deltaTime * 16.0f);
 			yield return new WaitForEndOfFrame ();
 		}

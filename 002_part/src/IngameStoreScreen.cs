@@ -199,8 +199,8 @@ public class IngameStoreScreen : MonoBehaviour
         {
             cannonScroll.setSize(464 * pixelDensityX, 224 * pixelDensityX);
             var top = (int)(cannonsTabJiggle.touchFrame.yMax + 5f);
-            var right = Screen.height - pixelDensityX * 10;
-            var center = top + (right - top) / 2;
+            var bottom = Screen.height - pixelDensityX * 10;
+            var center = top + (bottom - top) / 2;
             
             cannonScroll.position = new Vector2(screenCenterX - cannonScroll.width / 2, center - cannonScroll.height / 2);
         }
@@ -2389,12 +2389,12 @@ public class IngameStoreScreen : MonoBehaviour
             //Cannon offer
             var cannonsPricesRange = new List<ItemInfo>();
 
-            var minPrice = CannonOfferPriceRange();
+            var maxPrice = CannonOfferMaxPrice();
 
             foreach (var item in StoreInfo.Get().cannonInfo.items)
             {
                 // Cannon offers only pick cannons not bought yet (LOCKED) at or below the level-based price ceiling.
-                if (item.Value.status == BuyStatus.LOCKED && item.Value.price <= minPrice)
+                if (item.Value.status == BuyStatus.LOCKED && item.Value.price <= maxPrice)
                     cannonsPricesRange.Add(item.Value);
             }
             if (cannonsPricesRange.Count >= 1)
@@ -2409,16 +2409,16 @@ public class IngameStoreScreen : MonoBehaviour
         }
     }
 
-    private int CannonOfferPriceRange()
+    private int CannonOfferMaxPrice()
     {
         // Up to level 5 the ceiling is 1200, up to 10 it is 4000, above that any price qualifies.
-        var minPrice = int.MaxValue;
+        var maxPrice = int.MaxValue;
         //Defining today's max price
         if (MissionsControl.Instance.Level <= 5)
-            minPrice = 1200;
+            maxPrice = 1200;
         else if (MissionsControl.Instance.Level <= 10)
-            minPrice = 4000;
-        return minPrice;
+            maxPrice = 4000;
+        return maxPrice;
     }
 
     private void UpdateCannons()

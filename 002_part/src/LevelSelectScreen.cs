@@ -150,7 +150,7 @@ public class LevelSelectScreen : MonoBehaviour
         yield return StartCoroutine( NotEnoughCoinsScreen.Show( coinsRequired ) );
     }
     
-    private void askGameMode(ITouchable sender)
+    private void playSelectedLevel(ITouchable sender)
     {
         currentSelectedLevelEntry = Mathf.RoundToInt(-levelScroll.ScrollPosition / levelScroll.PageSize);
         // Play does nothing while the selected level is locked.
@@ -231,7 +231,7 @@ public class LevelSelectScreen : MonoBehaviour
         but_play.pixelsFromBottomRight(6 - viewportMarginY, 22 - bottomViewportMarginY);
         but_play.centerize();
         
-        but_play.onActivate += askGameMode;
+        but_play.onActivate += playSelectedLevel;
         
         but_play.activationSound = PlayButtonSound;
         

@@ -574,10 +574,10 @@ public class MissionsControl : MonoBehaviour {
 		get { return _currentServerDay > _lastDailyMissionDay; }
 	}
 
-	string aux = string.Empty;
+	string timeServerErrors = string.Empty;
 	
 	void OnGUI() {
-		GUI.Label(new Rect(100, 100, 100, 100), aux);
+		GUI.Label(new Rect(100, 100, 100, 100), timeServerErrors);
 	}
 
 	public int DailyTokens {
@@ -1059,7 +1059,7 @@ public class MissionsControl : MonoBehaviour {
 		// On a network error or an unparsable reply, the day and the countdown keep their old
 		// values and the flag is released so a later call can try again.
 		if (www.error != null) {
-			aux += www.error;
+			timeServerErrors += www.error;
 			_updatingTime = false;
 			yield break;
 		}

@@ -118,12 +118,12 @@ public class MissionsScreen : MonoBehaviour
             JiggleButton okButton = JiggleButton.create(this.ConfirmationToolkit, "but_options2.png");
             okButton.pixelsFromCenter(70, 80);
 
-            UIText accountText = confirmationRedFont.addTextInstance(Localization.Get("OK"), 0, 0);
-            accountText.parent = okButton;
-            accountText.textScale = 0.75f;
-            accountText.kerningScale = 0.85f;
-            accountText.updateText();
-            accountText.pixelsFromCenter(5, 0);
+            UIText okText = confirmationRedFont.addTextInstance(Localization.Get("OK"), 0, 0);
+            okText.parent = okButton;
+            okText.textScale = 0.75f;
+            okText.kerningScale = 0.85f;
+            okText.updateText();
+            okText.pixelsFromCenter(5, 0);
 
             UIText confirmationMessageText = confirmationOrangeFont.addTextInstance(message, 0, 0);
             confirmationMessageText.lineWrapWidth = 370f;
@@ -143,7 +143,7 @@ public class MissionsScreen : MonoBehaviour
                 cancelButton.destroy();
                 cancelText.destroy();
                 okButton.destroy();
-                accountText.destroy();
+                okText.destroy();
                 confirmationMessageText.destroy();
 
                 ConfirmationToolkit.renderer.enabled = ConfirmationDimboToolkit.renderer.enabled = false;

@@ -11,7 +11,7 @@ public class ParticleEmissionFromVelocity : MonoBehaviour
 	
 	
 	ParticleSystem ps;
-	float a, b;
+	float velocityScale, velocityOffset;
 	float emissionSpan;
 	
 	void Awake()
@@ -19,8 +19,8 @@ public class ParticleEmissionFromVelocity : MonoBehaviour
 		ps = GetComponent<ParticleSystem>();
 		// Maps speed to 0..1. With the defaults, speed 15 gives 0.5 and so emission 50.
 		// minVelocity must differ from maxVelocity.
-		a = 1 / (maxVelocity - minVelocity);
-		b = -minVelocity / (maxVelocity - minVelocity);
+		velocityScale = 1 / (maxVelocity - minVelocity);
+		velocityOffset = -minVelocity / (maxVelocity - minVelocity);
 		emissionSpan = maxEmission - minEmission;
 	}
 	
@@ -31,7 +31,7 @@ public class ParticleEmissionFromVelocity : MonoBehaviour
 			// The parent must have a rigidbody.
 			Rigidbody owner = transform.parent.rigidbody;
 			float velo = owner.velocity.magnitude;
-			float tnorm = Mathf.Clamp01(velo * a + b);
+			float tnorm = Mathf.Clamp01(velo * velocityScale + velocityOffset);
 			ps.emissionRate = tnorm * emissionSpan + minEmission;
 		}
 	}

@@ -405,45 +405,45 @@ public class WaveController : MonoBehaviour {
 		anchor_info.OriginUIxAnchor = UIxAnchor.Center;
 		anchor_info.OriginUIyAnchor = UIyAnchor.Center;
 		
-		UIText go_sprite = orangeFont.addTextInstance(message, 0, 0);
+		UIText messageText = orangeFont.addTextInstance(message, 0, 0);
 
-		go_sprite.updateText();
+		messageText.updateText();
 
-		go_sprite.anchorInfo = anchor_info;
-		go_sprite.pixelsFromCenter(0, 0);
-		UIAnimation scale_anim = go_sprite.scaleFromTo(0.5f, Vector3.one * 8f, Vector3.one, Easing.Exponential.easeIn);
-		UIAnimation color_anim = go_sprite.colorFromTo(0.5f, new Color(0f, 0f, 0f, 0f), new Color(1f, 1f, 1f, 1f), Easing.Exponential.easeIn);
+		messageText.anchorInfo = anchor_info;
+		messageText.pixelsFromCenter(0, 0);
+		UIAnimation scale_anim = messageText.scaleFromTo(0.5f, Vector3.one * 8f, Vector3.one, Easing.Exponential.easeIn);
+		UIAnimation color_anim = messageText.colorFromTo(0.5f, new Color(0f, 0f, 0f, 0f), new Color(1f, 1f, 1f, 1f), Easing.Exponential.easeIn);
 
 		yield return scale_anim.chain();
 		yield return color_anim.chain();
 
 
-		UIText go_sprite_effect = orangeFont.addTextInstance(Localization.Get("GO"), 0, 0);
+		UIText goText = orangeFont.addTextInstance(Localization.Get("GO"), 0, 0);
 		
-		go_sprite_effect.updateText();
+		goText.updateText();
 
-		go_sprite_effect.anchorInfo = anchor_info;
-		go_sprite_effect.pixelsFromCenter(0, 0);
+		goText.anchorInfo = anchor_info;
+		goText.pixelsFromCenter(0, 0);
 		
-		scale_anim = go_sprite_effect.scaleFromTo(0.6f, Vector3.one, Vector3.one * 6f, Easing.Exponential.easeOut);
-		color_anim = go_sprite_effect.colorFromTo(0.6f, new Color(1f, 1f, 1f, 1f), new Color(0f, 0f, 0f, 0f), Easing.Exponential.easeOut);
+		scale_anim = goText.scaleFromTo(0.6f, Vector3.one, Vector3.one * 6f, Easing.Exponential.easeOut);
+		color_anim = goText.colorFromTo(0.6f, new Color(1f, 1f, 1f, 1f), new Color(0f, 0f, 0f, 0f), Easing.Exponential.easeOut);
 		
 		yield return scale_anim.chain();
 		yield return color_anim.chain();
 
 		yield return StartCoroutine(Clk.WaitSeconds(timeToStay));
 
-		go_sprite_effect.text = string.Empty;
-		go_sprite_effect.updateText();
-		go_sprite_effect.destroy();
+		goText.text = string.Empty;
+		goText.updateText();
+		goText.destroy();
 
-		color_anim = go_sprite.colorFromTo(0.8f, new Color(1f, 1f, 1f, 1f), new Color(0f, 0f, 0f, 0f), Easing.Exponential.easeIn);
+		color_anim = messageText.colorFromTo(0.8f, new Color(1f, 1f, 1f, 1f), new Color(0f, 0f, 0f, 0f), Easing.Exponential.easeIn);
 
 		yield return color_anim.chain();
 		
-		go_sprite.text = string.Empty;
-		go_sprite.updateText();
-		go_sprite.destroy();
+		messageText.text = string.Empty;
+		messageText.updateText();
+		messageText.destroy();
 	}
 
 	/// <summary>
